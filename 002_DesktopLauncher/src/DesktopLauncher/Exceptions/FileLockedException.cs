@@ -1,0 +1,8 @@
+using System;
+
+namespace DesktopLauncher.Exceptions
+{
+	internal class FileLockedException : Exception
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows.Forms;
+
+namespace WelraTro.Controls
+{
+  /// <summary>
+  /// Summary description for FlowLayoutPanelEx
+  /// </summary>
+  public class FlowLayoutPanelEx : FlowLayoutPanel
+  {
+    public FlowLayoutPanelEx() :
+      base()
+    {
+      // UserPaint, AllPaintingInWmPaint and DoubleBuffer together paint off-screen in one pass,
+      // reducing flicker.
+      this.SetStyle(ControlStyles.UserPaint, true);
+      this.SetStyle(ControlStyles.AllPaintingInWmPaint, true);
+      this.SetStyle(ControlStyles.DoubleBuffer, true);
+    }
+  }
+}

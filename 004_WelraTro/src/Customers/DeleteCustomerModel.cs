@@ -1,0 +1,11 @@
+using System;
+
+namespace WelraTro.Customers
+{
+    public class DeleteCustomerModel
+    {
+        public Guid CustomerId { get; set; }
+        public string Name { get; set; }
+        public bool IsInstalled { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace WelraTro.Logging
+{
+	/// <summary>
+	/// Supplies the correlation for the current operation.
+	/// </summary>
+	public interface ICorrelationProvider
+	{
+		Correlation GetCorrelation();
+	}
+}

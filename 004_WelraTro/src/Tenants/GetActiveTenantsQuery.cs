@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using WelraTro.Infrastructure.Mediator;
+using WelraTro.Infrastructure.Security;
+
+namespace WelraTro.Tenants
+{
+    /// <summary>
+    /// Takes no parameters; the handler decides the scope.
+    /// </summary>
+    public class GetActiveTenantsQuery : IRequest<GetActiveTenantsResponse>
+    {
+    }
+
+    public class GetActiveTenantsResponse
+    {
+        public ICollection<Tenant> Tenants { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+using WelraTro.Infrastructure.Mediator;
+using WelraTro.Infrastructure.Security;
+
+namespace WelraTro.Tenants
+{
+    public class GetOrganizationItemAncestorQuery : IRequest<List<Guid>>
+    {
+        /// <summary>
+        /// Starts empty, not null.
+        /// </summary>
+        public List<string> OrgItemTypeFilter { get; set; } = new List<string>();
+
+        /// <summary>
+        /// Cache is used unless turned off.
+        /// </summary>
+        public bool UseCache { get; set; } = true;
+    }
+}

@@ -1,0 +1,10 @@
+namespace WelraTro.Users
+{    
+    public enum UserNotificationTypes
+    {
+        /// <summary>
+        /// Email is currently the only delivery type.
+        /// </summary>
+        Email
+    }
+}

@@ -1,0 +1,34 @@
+namespace WelraTro.Framework.Meta
+{
+    using System;
+    using System.Linq;
+
+    public static class DataTypeExtensions
+    {
+        /// <summary>
+        /// Only these three types count as numeric.
+        /// </summary>
+        private static readonly DataType[] NumericTypes = new[] { DataType.Long, DataType.Money, DataType.Number };
+
+        public static bool IsNumeric(this DataType dataType)
+        {
+            return NumericTypes.Contains(dataType);
+        }
+
+        public static Type ToType(this DataType dataType)
+        {
+            switch (dataType)
+            {
+                case DataType.String: return typeof(String);
+                // Long maps to Int32, so values outside the 32-bit range will not fit.
+                case DataType.Long: return typeof(Int32);
+                case DataType.Money: return typeof(Decimal);
+                case DataType.Number: return typeof(Double);
+                case DataType.DateTime: return typeof(DateTime);
+                case DataType.Boolean: return typeof(Boolean);
+                // Any type not listed, including new enum members, falls back to Object.
+                default: return typeof(Object);
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace WelraTro.Reporting
+{
+    /// <summary>
+    /// Kinds of module information.
+    /// </summary>
+    public enum ModuleInfoType
+    {
+	    Module = 0,
+	    Dimension = 1,
+	    Attribute = 2,
+		HiddenItems = 3,
+        FactSet = 4
+    }
+}

@@ -1,0 +1,13 @@
+namespace WelraTro.Reporting
+{
+    public enum StoreResultLevel
+    {
+		/// <summary>
+		/// Ordered by severity.
+		/// </summary>
+		Ok,
+		Info,
+		Warning,
+		Error
+	}
+}

@@ -1,0 +1,5 @@
+namespace WelraTro.Toolkit.StringTemplate
+{
+	internal class TemplateTokenCollection : NamedObjectCollection<TemplateToken>
+	{}
+}

@@ -1,0 +1,8 @@
+namespace WelraTro.Toolkit.StringTemplate
+{
+	using System;
+	using System.Collections.Generic;
+
+	internal class TypeExtenderCollection : Dictionary<Type, Type>
+	{}
+}
