@@ -244,7 +244,7 @@ namespace WelraTro.Toolkit
         {
             return array == null || array.Length == 0;
         }
-        public static string[] TrimWhitespace(string[] array)
+        public static string[] TrimWhitespace(this string[] array)
         {
             if (array == null)
             {

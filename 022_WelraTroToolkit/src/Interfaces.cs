@@ -59,7 +59,7 @@ namespace WelraTro.Toolkit
     public interface INameValueItem
     {
         string Name { get; set; }
-        string Value { get; set; }
+        object Value { get; set; }
     }
 
     public interface INameValueItem<T>

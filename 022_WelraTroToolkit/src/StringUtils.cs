@@ -520,7 +520,7 @@ namespace WelraTro.Toolkit
 		/// <param name="obj">Any object - ToString'd.</param>
 		/// <param name="length">The length of the string.</param>
 		/// <returns></returns>
-		public static string FixedLength( object obj, int length )
+		public static string FixedLength( this object obj, int length )
 		{
 			string blank = new string( ' ', length );
 			if ( obj != null )

@@ -742,7 +742,7 @@ namespace WelraTro.Toolkit
         /// </summary>
         /// <param name="obj"></param>
         /// <returns></returns>
-        public static bool IsPrimitive(object obj)
+        public static bool IsPrimitive(this object obj)
         {
             return IsPrimitive(obj.GetType());
         }

@@ -1,4 +1,3 @@
-using WelraTro.Toolkit.Extensions;
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;

@@ -56,7 +56,7 @@ namespace WelraTro.Toolkit.IO
             }
             catch (Exception e)
             {
-                Toolkit.IO.Logger.Global.LogWarning("Unable to delete temporary folder: "+Directory.FullName, e);
+                Toolkit.Logger.Global.LogWarning("Unable to delete temporary folder: "+Directory.FullName, e);
             }
         }
         #endregion

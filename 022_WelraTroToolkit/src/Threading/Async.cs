@@ -14,6 +14,8 @@ namespace WelraTro.Toolkit.Threading
 				try
 				{
 					action();
+					if (onSuccess != null)
+						onSuccess();
 				}
 				catch (Exception e)
 				{
@@ -37,7 +39,10 @@ namespace WelraTro.Toolkit.Threading
 			{
 				try
 				{
-					return action();
+					T result = action();
+					if (onSuccess != null)
+						onSuccess(result);
+					return result;
 				}
 				catch (Exception e)
 				{

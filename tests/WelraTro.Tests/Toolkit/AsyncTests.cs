@@ -1,0 +1,23 @@
+using System;
+using System.Threading;
+using WelraTro.Toolkit.Threading;
+using Xunit;
+
+namespace WelraTro.Tests.Toolkit
+{
+    public class AsyncTests
+    {
+        [Fact]
+        public void CallHandsResultToOnSuccessOrErrorToOnError()
+        {
+            var done = new CountdownEvent(2);
+            int result = 0;
+            Exception error = null;
+            Async.Call(() => 7, r => result = r, null, () => done.Signal());
+            Async.Call(() => throw new InvalidOperationException(), () => { }, e => error = e, () => done.Signal());
+            Assert.True(done.Wait(5000));
+            Assert.Equal(7, result);
+            Assert.IsType<InvalidOperationException>(error);
+        }
+    }
+}
