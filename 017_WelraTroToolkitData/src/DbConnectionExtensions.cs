@@ -1,5 +1,5 @@
 using WelraTro.Toolkit.Collections.Generic;
-using WelraTro.Toolkit.Logger;
+using static WelraTro.Toolkit.Logger;
 using System;
 using System.Collections.Generic;
 using System.Data;

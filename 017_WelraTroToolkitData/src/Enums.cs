@@ -81,6 +81,7 @@ namespace WelraTro.Toolkit.Data
         SubQueryObj
     }
 
+#if ENUMS_DUPLICATE
     /// <summary>
     /// Describes a database connection by server, database and credentials. ProviderType selects
     /// the kind of database.
@@ -94,6 +95,7 @@ namespace WelraTro.Toolkit.Data
         string User { get; set; }
         string Password { get; set; }
     }
+#endif
 
     public enum JoinType
     {
@@ -110,6 +112,7 @@ namespace WelraTro.Toolkit.Data
         Descending
     }
 
+#if ENUMS_DUPLICATE
     public enum ProviderType
     {
         None,
@@ -121,6 +124,7 @@ namespace WelraTro.Toolkit.Data
         OleDb,
         Odbc,
     }
+#endif
 
     /// <summary>
     /// RenderRowCount uses Count to produce its COUNT(*) column.

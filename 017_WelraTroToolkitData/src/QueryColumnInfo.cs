@@ -76,6 +76,51 @@ namespace WelraTro.Toolkit.Data
     }
 
     /// <summary>
+    /// One result column as described by a reader's schema table.
+    /// </summary>
+    public class QueryColumnInfo
+    {
+        public string ColumnName { get; set; }
+        public int ColumnOrdinal { get; set; }
+        public int ColumnSize { get; set; }
+        public int? NumericPrecision { get; set; }
+        public int? NumericScale { get; set; }
+        public string BaseSchemaName { get; set; }
+        public string BaseTableName { get; set; }
+        public string BaseColumnName { get; set; }
+        public string DataTypeName { get; set; }
+        public bool AllowDbNull { get; set; }
+        public bool? IsKey { get; set; }
+        public bool? IsAliased { get; set; }
+        public bool? IsExpression { get; set; }
+        public Type DataType { get; set; }
+
+        /// <summary>
+        /// T-SQL column definition, e.g. "[Name] nvarchar(50) NOT NULL"; sizes over 8000 give (max).
+        /// </summary>
+        public string GetColumnDeclaration()
+        {
+            var type = DataTypeName;
+            switch (type.ToLowerInvariant())
+            {
+                case "char":
+                case "varchar":
+                case "nchar":
+                case "nvarchar":
+                case "binary":
+                case "varbinary":
+                    type += ColumnSize > 8000 ? "(max)" : "(" + ColumnSize + ")";
+                    break;
+                case "decimal":
+                case "numeric":
+                    type += "(" + NumericPrecision + ", " + NumericScale + ")";
+                    break;
+            }
+            return "[" + ColumnName.Replace("]", "]]") + "] " + type + (AllowDbNull ? " NULL" : " NOT NULL");
+        }
+    }
+
+    /// <summary>
     /// One declaration per visible column, in the same order as QueryColumnInfoList.
     /// </summary>
     public class QueryColumnDeclarationList : List<string>

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
-using WelraTro.Toolkit.Logger;
-using WelraTro.Toolkit.ORM;
+using static WelraTro.Toolkit.Logger;
 
 namespace WelraTro.Toolkit.Data
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
-using WelraTro.Toolkit.Logger;
+using static WelraTro.Toolkit.Logger;
 
 namespace WelraTro.Toolkit.Data
 {
