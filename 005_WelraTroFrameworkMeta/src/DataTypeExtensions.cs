@@ -19,7 +19,7 @@ namespace WelraTro.Framework.Meta
         {
             switch (dataType)
             {
-                case DataType.String: return typeof(String);
+                case DataType.Text: return typeof(String);
                 // Long maps to Int32, so values outside the 32-bit range will not fit.
                 case DataType.Long: return typeof(Int32);
                 case DataType.Money: return typeof(Decimal);

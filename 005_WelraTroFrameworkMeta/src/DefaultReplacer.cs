@@ -59,6 +59,11 @@ namespace WelraTro.Framework.Meta
             return result.ToString();
         }
 
+        public string Replace(string text, Func<string, string> additionalValuesParser)
+        {
+            throw new NotSupportedException();
+        }
+
         #endregion
     }
 }

@@ -197,7 +197,7 @@ namespace WelraTro.Framework.Meta
         switch (attributeType)
         {
           case DimensionAttributeType.PrimaryKey:
-          case DimensionAttributeType.Id:
+          case DimensionAttributeType.ForeignKey:
           case DimensionAttributeType.Measure:
           case DimensionAttributeType.Group:
           case DimensionAttributeType.AttributeTemplate:

@@ -512,7 +512,7 @@ namespace WelraTro.Framework.Meta
         
         private void AddTermIfCustom(TermStringDictionary dict, MetaBase mb)
         {
-        	if (mb.Customization == Customization.None)
+        	if (mb.Customization == Customization.Standard)
         		return;
         	string termRef = mb.TermRef;
         	if (dictionary.TryGetValue(termRef, out string value))

@@ -254,7 +254,7 @@ namespace WelraTro.Framework.Meta
                 if (ToDimension != null)
                 {
                     ret = ToDimension.DimensionAttributes.Find(
-                        delegate(DimensionAttribute a) { return a.LookupDisplay == LookupDisplay.English_Business; });
+                        delegate(DimensionAttribute a) { return a.LookupDisplay == (int) LookupDisplay.English_Business; });
 
                     if (ret == null && ToDimension != null)
                         ret = ToDimension.DimensionAttributes.Find(

@@ -1,4 +1,3 @@
-using WelraTro.Data;
 using WelraTro.Framework.Meta.Custom;
 using WelraTro.Toolkit.Data;
 using System;

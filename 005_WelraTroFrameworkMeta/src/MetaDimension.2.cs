@@ -370,9 +370,9 @@ namespace WelraTro.Framework.Meta
             string strRequiredObjects = dim.RequiredObjects;
             string db = string.Empty, sc = string.Empty, tbl = string.Empty;
 
-            MetaDimension.ParseBasedOn(dim, replacer, out db, out sc, out tbl);
+            MetaDimension.ParseBasedOn(dim, replacer, ref db, ref sc, ref tbl);
 
-            if (dim.BasedOnType == BasedOnType.Table)
+            if (dim.BasedOnType == BasedOnType.SqlTable)
                 list.Add(new MetaBaseSchemaTableColumn(dim, db, sc, tbl, string.Empty));
 
             if (!string.IsNullOrEmpty(strRequiredObjects))
@@ -414,10 +414,10 @@ namespace WelraTro.Framework.Meta
             string strRequiredObjects = attr.RequiredObjects;
             string db = string.Empty, sc = string.Empty, tbl = string.Empty;
 
-            MetaDimension.ParseBasedOn(attr.MetaDimension, replacer, out db, out sc, out tbl);
+            MetaDimension.ParseBasedOn(attr.MetaDimension, replacer, ref db, ref sc, ref tbl);
 
             if (attr.FormulaType == FormulaType.SqlColumn &&
-                        attr.MetaDimension.BasedOnType == BasedOnType.Table)
+                        attr.MetaDimension.BasedOnType == BasedOnType.SqlTable)
             {
                 //subquery/functioncall/chart, no need to check
                 //(for now, data object sets not supported)

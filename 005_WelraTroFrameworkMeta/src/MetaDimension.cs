@@ -1384,6 +1384,22 @@ namespace WelraTro.Framework.Meta
             ReverseLinks.ForEach(lnk => lnk.DimensionNameHasChanged(oldName, newName));
         }
 
+        public void CreateCombinedDimensionAttributes()
+        {
+            MetaDimensionList subDims = SubDimensions;
+            if (subDims.Count == 0)
+            {
+                return;
+            }
+            foreach (DimensionAttribute subAttr in subDims[0].DimensionAttributes)
+            {
+                if (!DimensionAttributes.Contains(subAttr.Name) && subDims.TrueForAll(d => d.DimensionAttributes.Contains(subAttr.Name)))
+                {
+                    DimensionAttributes.Add(new DimensionAttribute(subAttr) { MetaDimension = this, Model = Model, ParentCollection = DimensionAttributes });
+                }
+            }
+        }
+
         /// <summary>
         /// Creates the links of a CombinedDimension from the links that all of its sub dimensions have in common
         /// </summary>
@@ -1970,7 +1986,7 @@ namespace WelraTro.Framework.Meta
             var conditions = validator.AnalyzeLink(link,false);
             foreach (LinkCondition condition in conditions)
             {
-                if (condition.ComparisonOperator == RelationOperator.Eq &&
+                if (condition.ComparisonOperator == ComparisonOperator.Equal &&
                     condition.Attribute1 != null && condition.Attribute2 != null)
                 {
                     string name = condition.Attribute2.Name;
@@ -2279,11 +2295,11 @@ namespace WelraTro.Framework.Meta
             table = string.Empty;
             // The model's default schema, without brackets, applies unless BasedOn names one.
             // database is changed only for three-part names.
-            schema = dim.Model.DefaultSchema.RemoveBrackets();
+            schema = StringUtils.RemoveBrackets(dim.Model.DefaultSchema);
             switch (dim._basedOnType)
             {
                 case BasedOnType.SqlTable:
-                    string[] splitBasedOn = (replacer != null ? replacer.Replace(dim.BasedOn) : dim.BasedOn).SplitDotList();
+                    string[] splitBasedOn = StringUtils.SplitDotList(replacer != null ? replacer.Replace(dim.BasedOn) : dim.BasedOn);
                     // Only SqlTable sources are parsed. One, two or three dot parts map to table,
                     // schema.table or db.schema.table. Any other count leaves the table empty.
                     switch (splitBasedOn.GetLength(0))

@@ -905,7 +905,7 @@ namespace WelraTro.Framework.Meta
 				}
 			}
 
-			return model._serializedVersion.DeserializeFromString<MetaModel>();
+			return XmlUtils.DeserializeFromString<MetaModel>(model._serializedVersion);
 		}
 
 		public override void Remove(MetaBaseList removedObjects)
@@ -1270,7 +1270,7 @@ namespace WelraTro.Framework.Meta
 				var first = true;
 				attrs.ForEach(attr =>
 				{
-					if (dim.BasedOnType == BasedOnType.Tables && attr.FormulaType == FormulaType.SqlColumn)
+					if (dim.BasedOnType == BasedOnType.SqlTable && attr.FormulaType == FormulaType.SqlColumn)
 					{
 						allDynamicAttributes.Add(attr);
 						// Each dimension's table is listed once. Column names are merged across
@@ -1329,14 +1329,14 @@ namespace WelraTro.Framework.Meta
 
 			dims.ForEach(dim =>
 			{
-				if (dim.BasedOnType != BasedOnType.Tables)
+				if (dim.BasedOnType != BasedOnType.SqlTable)
 					return;
 				var attrs = dim.DimensionAttributes.FindAll(attr => attr.FormulaType == FormulaType.SqlColumn);
 				var first = true;
 				attrs.ForEach(attr =>
 				{
 					// This repeats the outer filters, so it never returns early.
-					if (dim.BasedOnType != BasedOnType.Tables || attr.FormulaType != FormulaType.SqlColumn)
+					if (dim.BasedOnType != BasedOnType.SqlTable || attr.FormulaType != FormulaType.SqlColumn)
 						return;
 					allDefaultValueAttributes.Add(attr);
 					if (first)
@@ -1379,7 +1379,7 @@ namespace WelraTro.Framework.Meta
 		public int SetPrimaryKeys(MetaDimension dim, DimensionAttributeList attributes, IDatabase conn)
 		{
 			Func<string, IDataReader> df = sql => conn.ExecuteReader(sql);
-			if (dim.BasedOnType != BasedOnType.Tables)
+			if (dim.BasedOnType != BasedOnType.SqlTable)
 				return 0;
 
 			string systemName = string.Empty, objName = string.Empty, schemaName = string.Empty;
@@ -1641,7 +1641,7 @@ namespace WelraTro.Framework.Meta
 			// function definition. This keeps repeated calls from adding duplicates.
 			if (dim.DimensionAttributes.Count > 2 * FunctionDefinitions.Count)
 				return;
-			dim.TemporaryStorage = IsStagingModel ? TemporaryStorage.Input : TemporaryStorage.Default;
+			dim.TemporaryStorage = IsStagingModel ? TemporaryStorage.PublicTempTable : TemporaryStorage.LocalTempTable;
 			var defAttr = dim.DefaultAttribute;
 			foreach (string suffix in FunctionDefinition.ColumnSuffixes)
 			{
@@ -2272,7 +2272,7 @@ namespace WelraTro.Framework.Meta
 			{
 				XmlUtils.Serialize(this, plain);
 				plain.Position = 0;
-				plain.Encrypt(encrypted, encryptionKey, true);
+				Crypto.Encrypt(plain, encrypted, encryptionKey, true);
 				// The stream is closed before ToArray, which still works on a closed MemoryStream.
 				encrypted.Close();
 				return new EncryptedMetaModel

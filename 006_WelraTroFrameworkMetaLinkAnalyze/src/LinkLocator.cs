@@ -18,7 +18,7 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
 
             // see if there are any 'other' detail dimensions to include
             string detailDimension = null;
-            var otherDetailDimensionNames = dimensionNames.Where(dName => model.MetaDimensions[dName].DimensionType == DimensionType.Detail).ToArray();
+            var otherDetailDimensionNames = dimensionNames.Where(dName => model.MetaDimensions[dName].DimensionType == DimensionType.Factset).ToArray();
             if (otherDetailDimensionNames.Length > 1)
             {
                 var otherDetailDims = otherDetailDimensionNames.ToHashSet();
@@ -42,10 +42,10 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
                         // A link whose source joins to another requested detail dimension sorts
                         // first, then links from detail sources, then the one from the chosen
                         // detail dimension.
-                        var hasSubLink = l.FromDimension.Links.Any(subLink => subLink.ToDimension.DimensionType == DimensionType.Detail && allDimensions.Contains(subLink.ToDimension.Name));
+                        var hasSubLink = l.FromDimension.Links.Any(subLink => subLink.ToDimension.DimensionType == DimensionType.Factset && allDimensions.Contains(subLink.ToDimension.Name));
                         return hasSubLink ? 0 : 1;
                     })
-                    .ThenBy(l => l.FromDimension.DimensionType != DimensionType.Detail)
+                    .ThenBy(l => l.FromDimension.DimensionType != DimensionType.Factset)
                     .ThenBy(l => l.FromName != detailDimension)
                     .First())
                 .OrderByDescending(GetLinkOrder);
@@ -103,7 +103,7 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
                 {
                     var dim = model.FindDimension(d);
                     if (dim == null) return false;
-                    return dim.DimensionType == DimensionType.Detail;
+                    return dim.DimensionType == DimensionType.Factset;
                 }) ?? dimensionNames.First();
             return dimensionNames
                 .Where(d => !links.Any(l => (l.FromDimension.Name == d && l.ToDimension.Name == baseDimension) ||
@@ -188,7 +188,7 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
                 FromDimension = link.ToDimension,
                 ToAttributes = link.FromAttributes,
                 FromAttributes = link.ToAttributes,
-                LinkType = LinkType.Reverse
+                LinkType = LinkType.RightOuterJoin
             };
         }
 
@@ -199,10 +199,10 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
         private int GetLinkOrder(Link link)
         {
             var bigness = 0;
-            bigness += (link.FromDimension.DimensionType == DimensionType.Detail && link.ToDimension.DimensionType == DimensionType.Detail ? 4 : 0);
-            bigness += (link.FromDimension.DimensionType == DimensionType.Detail ? 2 : 0);
-            bigness += (link.ToDimension.DimensionType == DimensionType.Detail ? 1 : 0);
-            bigness += (link.FromAttributes != null && link.FromAttributes.Any(a => a.FormulaType == FormulaType.Aggregation) ? -1 : 0);
+            bigness += (link.FromDimension.DimensionType == DimensionType.Factset && link.ToDimension.DimensionType == DimensionType.Factset ? 4 : 0);
+            bigness += (link.FromDimension.DimensionType == DimensionType.Factset ? 2 : 0);
+            bigness += (link.ToDimension.DimensionType == DimensionType.Factset ? 1 : 0);
+            bigness += (link.FromAttributes != null && link.FromAttributes.Any(a => a.FormulaType == FormulaType.SqlSubquery) ? -1 : 0);
             return bigness;
         }
 
@@ -221,11 +221,11 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
                     var linksFound = new List<MultiLink>();
 
                     // find detail->detail links
-                    if (dim1.DimensionType == DimensionType.Detail)
+                    if (dim1.DimensionType == DimensionType.Factset)
                     {
                         // Reverse links into a detail dimension that come from another detail
                         // dimension; after reversal each one starts a path at dim1.
-                        var detailDetailLinks = dim1.ReverseLinks.Where(lnk => lnk.FromDimension.DimensionType == DimensionType.Detail);
+                        var detailDetailLinks = dim1.ReverseLinks.Where(lnk => lnk.FromDimension.DimensionType == DimensionType.Factset);
                         foreach (var detailDetailLink in detailDetailLinks)
                         {
                             // The detail-to-detail start is taken only when the target or the
@@ -256,9 +256,9 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
                             if (link.ToDimension == reverseLink.FromDimension)
                             {
                                 // a path through a detail dim is only taken when one of its links is detail->detail
-                                if (link.ToDimension.DimensionType != DimensionType.Detail ||
-                                    (link.ToDimension.DimensionType == DimensionType.Detail && link.FromDimension.DimensionType == DimensionType.Detail ||
-                                     reverseLink.ToDimension.DimensionType == DimensionType.Detail && reverseLink.FromDimension.DimensionType == DimensionType.Detail))
+                                if (link.ToDimension.DimensionType != DimensionType.Factset ||
+                                    (link.ToDimension.DimensionType == DimensionType.Factset && link.FromDimension.DimensionType == DimensionType.Factset ||
+                                     reverseLink.ToDimension.DimensionType == DimensionType.Factset && reverseLink.FromDimension.DimensionType == DimensionType.Factset))
                                     linksFound.Add(new MultiLink
                                     {
                                         Link1 = link,
@@ -289,9 +289,9 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
                 List<Link> links;
 
                 // find detail->detail links to start with
-                if (dim1.DimensionType == DimensionType.Detail)
+                if (dim1.DimensionType == DimensionType.Factset)
                 {
-                    var detailDetailLinks = dim1.ReverseLinks.Where(lnk => lnk.FromDimension.DimensionType == DimensionType.Detail);
+                    var detailDetailLinks = dim1.ReverseLinks.Where(lnk => lnk.FromDimension.DimensionType == DimensionType.Factset);
                     foreach (var ddLink in detailDetailLinks)
                     {
                         // The detail-to-detail link is stored against dim1, so it is turned around
@@ -371,10 +371,10 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
         /// </summary>
         private bool IsLinkDirectionIsOk(Link link)
         {
-            if (link.ToDimension.DimensionType != DimensionType.Detail)
+            if (link.ToDimension.DimensionType != DimensionType.Factset)
                 return false;
 
-            if (link.ToDimension.DimensionType == DimensionType.Detail && link.FromDimension.DimensionType == DimensionType.Detail)
+            if (link.ToDimension.DimensionType == DimensionType.Factset && link.FromDimension.DimensionType == DimensionType.Factset)
                 return false;
 
             return true;
@@ -395,7 +395,7 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
 
 
             // Select Factsets in PrimaryDimensions
-            var factsets = partitionsDimensions.Where(d => model.MetaDimensions[d].DimensionType == DimensionType.Detail).ToHashSet();
+            var factsets = partitionsDimensions.Where(d => model.MetaDimensions[d].DimensionType == DimensionType.Factset).ToHashSet();
 
             ILink[] links;
             ILink link;
@@ -537,7 +537,7 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
         {
             var fromDimension = l.FromDimension;
             var toDimension = l.ToDimension;
-            if (l.LinkType == LinkType.Reverse)
+            if (l.LinkType == LinkType.RightOuterJoin)
             {
                 fromDimension = l.ToDimension;
                 toDimension = l.FromDimension;
@@ -546,7 +546,7 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
             return new
             {
                 ToDimension = toDimension.Name,
-                FromDimension = (fromDimension.DimensionType == DimensionType.Detail && primaryDimensions.Contains(toDimension.Name)) && allowMultipleLinksFromFactsets ? fromDimension.Name : ""
+                FromDimension = (fromDimension.DimensionType == DimensionType.Factset && primaryDimensions.Contains(toDimension.Name)) && allowMultipleLinksFromFactsets ? fromDimension.Name : ""
             };
         }
 

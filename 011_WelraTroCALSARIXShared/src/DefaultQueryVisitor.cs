@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WelraTro.CALSARIX.Shared.Connection;
 using WelraTro.CALSARIX.Shared.Tree;
 
 namespace WelraTro.CALSARIX.Shared

@@ -573,8 +573,8 @@ namespace WelraTro.CALSARIX.Shared
     {
       // A null value stored under the key falls back to DataType.String, the same as a missing
       // key.
-      if (column.ExtendedProperties.ContainsKey("AttributeType")) { return (DataType)(column.ExtendedProperties["AttributeType"] ?? DataType.String); }
-      return DataType.String;
+      if (column.ExtendedProperties.ContainsKey("AttributeType")) { return (DataType)(column.ExtendedProperties["AttributeType"] ?? DataType.Text); }
+      return DataType.Text;
     }
 
     /// <summary>
@@ -585,8 +585,8 @@ namespace WelraTro.CALSARIX.Shared
     public static DimensionAttributeType GetDimensionAttributeType(this DataColumn column)
     {
       // A null value stored under the key falls back to Regular, the same as a missing key.
-      if (column.ExtendedProperties.ContainsKey("DimensionAttributeType")) { return (DimensionAttributeType)(column.ExtendedProperties["DimensionAttributeType"] ?? DimensionAttributeType.Regular); }
-      return DimensionAttributeType.Regular;
+      if (column.ExtendedProperties.ContainsKey("DimensionAttributeType")) { return (DimensionAttributeType)(column.ExtendedProperties["DimensionAttributeType"] ?? DimensionAttributeType.Group); }
+      return DimensionAttributeType.Group;
     }
   }
 }

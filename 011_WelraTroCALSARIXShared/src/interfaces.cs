@@ -86,7 +86,7 @@ namespace WelraTro.CALSARIX.Shared
     public interface IQueryTree
     {
         QueryNodeScript Root { get; set; }
-        TreeType TreeType { get; }
+        Tree.TreeType TreeType { get; }
     }
 
     /// <summary>

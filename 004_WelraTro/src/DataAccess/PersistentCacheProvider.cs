@@ -113,7 +113,7 @@ namespace WelraTro.DataAccess
         {
             _scopeFactory.CreateAndSaveChanges(() =>
             {
-                var cache = GetByDbKey(key);
+                var cache = _repository.Read().FirstOrDefault(i => i.Key == key);
                 if (cache == null)
                 {
                     cache = new PersistentCache

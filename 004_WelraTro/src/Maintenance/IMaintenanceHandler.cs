@@ -10,4 +10,8 @@ namespace WelraTro.Maintenance
     {
         Task HandleAsync(MaintenanceItem item, ILogger log);
     }
+
+    public interface IMaintenanceHandler<T> : IMaintenanceHandler
+    {
+    }
 }

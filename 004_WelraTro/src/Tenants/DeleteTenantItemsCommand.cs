@@ -1,6 +1,5 @@
 using System;
 using WelraTro.Infrastructure.Mediator;
-using WelraTro.Infrastructure.Security;
 
 namespace WelraTro.Tenants
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using WelraTro.Infrastructure.Mediator;
-using WelraTro.Infrastructure.Security;
 
 namespace WelraTro.Tenants
 {

@@ -1,5 +1,4 @@
 using WelraTro.Infrastructure.Mediator;
-using WelraTro.Infrastructure.Security;
 
 namespace WelraTro.Tenants
 {

@@ -1,10 +1,6 @@
 using System;
 using System.Linq.Expressions;
 using WelraTro.DataAccess;
-using WelraTro.DataAccess.Query;
-using WelraTro.Promotion;
-using Toolkit.Constants;
-using Toolkit.Exceptions;
 
 namespace WelraTro.Tenants
 {

@@ -311,8 +311,7 @@ namespace WelraTro.Tenants
                         if (rowForAncestory.ParentId != null)
                         {
                             OrganizationTreeRow parentRow;
-                            // When the parent id is not in the index, rowForAncestory is left
-                            // unchanged and the loop repeats on the same row.
+                            // When the parent id is not in the index, the walk ends here.
                             if (_rowsById.TryGetValue(rowForAncestory.ParentId.Value, out parentRow))
                             {
                                 if (!filter.IncludeSystemLevel && parentRow.SourceType == "System")
@@ -323,6 +322,10 @@ namespace WelraTro.Tenants
                                 {
                                     rowForAncestory = parentRow;
                                 }
+                            }
+                            else
+                            {
+                                rowForAncestory = null;
                             }
                         }
                         else

@@ -25,7 +25,7 @@ namespace WelraTro.Framework.Meta.Custom
         /// Constructor.
         /// </summary>
         /// <param name="modelType">Model type</param>
-		public ModelExtensionInfo(string name, ModelType modelType, string path)
+		public ModelExtensionInfo(string name, ModelType modelType, string path = null)
 		{
 			Name = name;
 			ModelType = modelType;

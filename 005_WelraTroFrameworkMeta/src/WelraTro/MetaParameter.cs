@@ -133,6 +133,10 @@ namespace WelraTro
             return _parentParameter;
           }
         }
+
+        public override MetaBase FindMatchingMetaObject(MetaModel model) {
+          return (Parent.FindMatchingMetaObject(model) as MetaParameter)?.PromptTerm;
+        }
         
         public override bool ContainsExtension(string extensionTag) {
           // Extension membership is taken from the parameter, which always answers false.
@@ -204,6 +208,12 @@ namespace WelraTro
       [XmlIgnore]
       [Browsable(false)]
       public MetaDimension MetaDimension { get; set; }
+
+      public override MetaBase FindMatchingMetaObject(MetaModel model)
+      {
+        var dim = (MetaDimension)MetaDimension.FindMatchingMetaObject(model);
+        return dim?.Parameters.Find(p => p.Name == Name);
+      }
 
       public override void Remove(MetaBaseList removedObjects)
       {

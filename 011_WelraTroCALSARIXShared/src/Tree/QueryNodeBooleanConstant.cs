@@ -21,7 +21,7 @@ namespace WelraTro.CALSARIX.Shared.Tree
         {
             // Convert.ToBoolean accepts only true or false text, ignoring case; anything else
             // throws.
-            get { return Convert.ToBoolean(Value); }
+            get { return System.Convert.ToBoolean(Value); }
         }
 
         public override LeafDataType DataType

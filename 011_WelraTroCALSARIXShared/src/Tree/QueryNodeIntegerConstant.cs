@@ -21,7 +21,7 @@ namespace WelraTro.CALSARIX.Shared.Tree
         {
             // Read as a 64-bit value, so text beyond the int range still parses; non-numeric text
             // throws.
-            get { return Convert.ToInt64(Value); }
+            get { return System.Convert.ToInt64(Value); }
         }
 
         public override LeafDataType DataType

@@ -10,7 +10,8 @@ namespace WelraTro.CALSARIX.Shared.Tree
         Count,
         Kpi,
         Tree,
-        Group
+        Group,
+        DistinctCount
     }
 
     public enum DeclareType
@@ -121,6 +122,7 @@ namespace WelraTro.CALSARIX.Shared
         BeginsWith,
         EndsWith,
         Contains,
-        Like
+        Like,
+        NotContains
     }
 }

@@ -16,6 +16,8 @@ namespace System.Runtime.CompilerServices
     [Microsoft.CodeAnalysis.Embedded]
     internal sealed partial class NullableAttribute : Attribute
     {
+        public readonly byte[] NullableFlags;
+
         /// <summary>
         /// <para>
         /// Creates a <see cref="NullableAttribute" /> for a reference type, generic type, or generic method's type parameter constraint.

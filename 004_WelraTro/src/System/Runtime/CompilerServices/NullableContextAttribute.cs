@@ -15,6 +15,8 @@ namespace System.Runtime.CompilerServices
     [Microsoft.CodeAnalysis.Embedded]
     internal sealed partial class NullableContextAttribute : Attribute
     {
+        public readonly byte Flag;
+
         /// <summary>
         /// <para>
         /// Creates a <see cref="NullableContextAttribute" /> for a type or method.

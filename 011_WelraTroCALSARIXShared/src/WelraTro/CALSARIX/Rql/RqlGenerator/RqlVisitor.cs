@@ -894,7 +894,7 @@ namespace WelraTro.CALSARIX.Rql.RqlGenerator
             item.TreePathId.Accept(this);
             _sb.Append(RqlKeywords.Rparen);
             // None means no property, and ".Property" is omitted.
-            if (item.TreeProperty != QueryNodeTreeItem.TreeProperties.None)
+            if (item.TreeProperty != TreeNodeProperty.None)
             {
                 _sb.Append(RqlKeywords.Dot);
                 _sb.Append(item.TreeProperty.ToString());
