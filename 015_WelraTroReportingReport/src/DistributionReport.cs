@@ -10,6 +10,7 @@ namespace WelraTro.Reporting.Report
     /// </summary>
     public class DistributionReport : DefinitionHeader
     {
+        [System.Xml.Serialization.XmlElement(Order = 24)]
         public Guid? ParentId { get; set; }
     }
 

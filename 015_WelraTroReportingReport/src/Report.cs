@@ -16,12 +16,16 @@ namespace WelraTro.Reporting.Report
     {
         [SolrodorKey]
         // ReSharper disable once InconsistentNaming
+        [XmlElement(Order = 24)]
         public Guid ContextId { get; set; }
 
+        [XmlElement(Order = 25)]
         public Guid DefinitionId { get; set; }
 
+        [XmlElement(Order = 26)]
         public Guid ModelId { get; set; }
 
+        [XmlElement(Order = 27)]
         public string Type { get; set; }
 
         /// <summary>
@@ -30,10 +34,12 @@ namespace WelraTro.Reporting.Report
         /// </summary>
         [Column("UsedDimensions")]
 
+        [XmlElement(Order = 28)]
         public string UsedDimensionsCsv { get; set; }
 
         [NotMapped]
 
+        [XmlArray(Order = 29)]
         public List<string> UsedDimensions
         {
             get
@@ -54,10 +60,12 @@ namespace WelraTro.Reporting.Report
 
         [Column("UsedExpressions")]
 
+        [XmlElement(Order = 30)]
         public string UsedExpressionsCsv { get; set; }
 
         [NotMapped]
 
+        [XmlArray(Order = 31)]
         public List<string> UsedExpressions
         {
             get

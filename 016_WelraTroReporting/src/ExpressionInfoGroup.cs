@@ -22,7 +22,7 @@ namespace WelraTro.Reporting
 		private readonly ExpressionInfoCollection _filters;
 
 		public ExpressionInfoGroup()
-			: this(null)
+			: this((string)null)
 		{ }
 
 		public ExpressionInfoGroup(string name)
@@ -403,7 +403,7 @@ namespace WelraTro.Reporting
 
 		public static bool IsAggregated(this ExpressionInfoGroup eiGroup)
 		{
-			return eiGroup.Filters.Any(f => f.Aggregation != AggregateType.None);
+			return eiGroup.Filters.Any(f => f.Aggregation != RqlAggregation.None);
 		}
 
 		/// <summary>

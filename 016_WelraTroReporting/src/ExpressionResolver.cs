@@ -1,5 +1,4 @@
 using Autofac;
-using WelraTro.StateHandling;
 
 namespace WelraTro.Reporting
 {

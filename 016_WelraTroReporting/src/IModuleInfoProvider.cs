@@ -1,7 +1,6 @@
 using WelraTro.Customers;
 using WelraTro.Events;
 using WelraTro.Framework.Meta;
-using WelraTro.Framework.Modules.Security;
 using WelraTro.Reporting.Period;
 using WelraTro.Reporting.Rql;
 using WelraTro.Reporting.Security;

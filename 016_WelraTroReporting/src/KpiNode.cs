@@ -54,7 +54,7 @@ namespace WelraTro.Reporting
 		/// <summary>
 		/// Every KPI node is a number measure in the "KPI" dimension with no storage.
 		/// </summary>
-		public KpiNode(string name, string displayName) : base(name, displayName, DimensionName, null, Rql.ModuleAttributeType.Measure, Rql.ModuleAttributeDataType.Number, DefaultableBoolean.Default, ModuleStorageType.None)
+		public KpiNode(string name, string displayName) : base(name, displayName, DimensionName, null, ModuleAttributeType.Measure, ModuleAttributeDataType.Number, DefaultableBoolean.Default, ModuleStorageType.None)
 		{
 		}
 

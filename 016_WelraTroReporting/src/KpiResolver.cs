@@ -1,5 +1,3 @@
-using ChangeHandling;
-using WelraTro.StateHandling;
 
 namespace WelraTro.Reporting
 {

@@ -52,7 +52,7 @@ namespace WelraTro.Reporting
 			string displayName,
 			string dimensionName,
 			ModuleStorageType storageType
-		) : this(name, displayName, dimensionName, null, null, null, ModuleAttributeType.ForeignKey, ModuleAttributeDataType.Text, DefaultableBoolean.TrueValue, storageType)
+		) : this(name, displayName, dimensionName, null, null, null, ModuleAttributeType.ForeignKey, ModuleAttributeDataType.Text, DefaultableBoolean.True, storageType)
 		{
 		}
 
@@ -63,7 +63,7 @@ namespace WelraTro.Reporting
 			ModuleAttributeType attrType, 
 			ModuleAttributeDataType dataType,
 			ModuleStorageType storageType
-		) : this(name, displayName, dimensionName, null, null, null, attrType, dataType, DefaultableBoolean.TrueValue, storageType)
+		) : this(name, displayName, dimensionName, null, null, null, attrType, dataType, DefaultableBoolean.True, storageType)
 		{
 		}
 

@@ -9,6 +9,7 @@ namespace WelraTro.Reporting.Report.Definition
     [XmlInclude(typeof(ParameterElement))]
     [XmlInclude(typeof(ReferenceElement))]
     [XmlInclude(typeof(SelectionElement))]
+    [XmlInclude(typeof(ExpressionTreeElement))]
     public abstract class DefinitionElement
     {
         public abstract DefinitionElement Clone();

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using WelraTro.Reporting.Services.Accessors;
 using WelraTro.Toolkit;
 
 namespace WelraTro.Reporting.Report.Definition

@@ -1,6 +1,5 @@
 using System;
 using WelraTro.Reporting.Rql;
-using WelraTro.Core.Shared;
 
 
 namespace WelraTro.Reporting.Report.Definition

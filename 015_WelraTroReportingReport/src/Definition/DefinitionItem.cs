@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Xml.Serialization;
 using WelraTro.Reporting.Report;
-using WelraTro.Core.Shared;
 using WelraTro.Reporting.Rql;
 using WelraTro.Toolkit;
 using WelraTro.Toolkit.Collections.Generic;
@@ -144,8 +143,8 @@ namespace WelraTro.Reporting.Report.Definition
                 {
                     foreach (var attribute in selem.Columns)
                     {
-                        if (attribute.Aggregation == RqlAggregation.None || attribute.Aggregation == RqlAggregation.GroupBy)
-                            attribute.Aggregation = value ? RqlAggregation.GroupBy : RqlAggregation.None;
+                        if (attribute.Aggregation == RqlAggregation.None || attribute.Aggregation == RqlAggregation.Group)
+                            attribute.Aggregation = value ? RqlAggregation.Group : RqlAggregation.None;
                     }
                 }
             }

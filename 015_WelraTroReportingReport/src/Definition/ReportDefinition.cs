@@ -7,7 +7,6 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 using System.Diagnostics;
 
-using WelraTro.Reporting.Shared.IO;
 using WelraTro.Toolkit;
 
 namespace WelraTro.Reporting.Report.Definition
@@ -209,6 +208,13 @@ namespace WelraTro.Reporting.Report.Definition
 		}
 
 		#region Serialization
+
+		public ReportDefinition Clone()
+		{
+			var clone = XmlUtils.DeserializeFromString<ReportDefinition>( XmlUtils.SerializeToString( this ) );
+			clone.FileName = FileName;
+			return clone;
+		}
 
 		public void Serialize( string fileName )
 		{

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using WelraTro.Reporting.Shared.Sdk;
 using WelraTro.Reporting.Rql;
 
 

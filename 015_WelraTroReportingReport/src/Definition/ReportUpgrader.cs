@@ -140,8 +140,8 @@ namespace WelraTro.Reporting.Report.Definition
 			{
 				switch ( item.Type )
 				{
-					case DefinitionItemType.Group:
-					case DefinitionItemType.RecordList:
+					case DefinitionItemType.Column:
+					case DefinitionItemType.Row:
 						// Items without a function are skipped; cells only have column functions
 						// cleared.
 						if ( item.SelectionElement.Function == null )
@@ -188,7 +188,7 @@ namespace WelraTro.Reporting.Report.Definition
 			if ( filter == null )
 			{
 				UpgradeMessages.Add( $"No filters on Period ID was found. Creating new." );
-				filter = new ExpressionInfo( _context.PeriodDimension ) { Operator = RqlOperator.Equals };
+				filter = new ExpressionInfo( _context.PeriodDimension ) { Operator = RqlOperator.Equal };
 			}
 
 			var condition = filter.Condition;
@@ -214,7 +214,7 @@ namespace WelraTro.Reporting.Report.Definition
 						var exInfo = new ExpressionInfo( sAttr )
 						{
 							LogicalOperator = RqlLogicalOperator.And,
-							Operator = RqlOperator.Equals,
+							Operator = RqlOperator.Equal,
 							Condition = sAttr.Condition
 						};
 						var groupName = _context.FilterGroupResolver.GetGroupName( sAttr );

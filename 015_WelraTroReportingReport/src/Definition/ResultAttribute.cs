@@ -44,16 +44,16 @@ namespace WelraTro.Reporting.Report.Definition
             }
         }
 
-        public ResultAttribute(string dimensionName, string attributeName, RqlAggregation aggregation = RqlAggregation.Unspecified, bool lookup = false) : base(dimensionName, attributeName)
+        public ResultAttribute(string dimensionName, string attributeName, RqlAggregation aggregation = RqlAggregation.None, bool lookup = false) : base(dimensionName, attributeName)
         {
             Aggregation = aggregation;
             Lookup = lookup;
         }
 
-        [XmlAttribute, DefaultValue(RqlSorting.Unspecified)]
+        [XmlAttribute, DefaultValue(RqlSorting.None)]
         public RqlSorting Sorting { get; set; }
 
-        [XmlAttribute, DefaultValue(RqlAggregation.Unspecified)]
+        [XmlAttribute, DefaultValue(RqlAggregation.None)]
         public RqlAggregation Aggregation
         {
             get => _aggregation;

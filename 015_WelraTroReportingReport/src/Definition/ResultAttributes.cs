@@ -20,7 +20,7 @@ namespace WelraTro.Reporting.Report.Definition
         public IEnumerable<string> Keys
         {
             // Only GroupBy columns act as keys.
-            get { return this.Where(rAttr => rAttr.Aggregation == RqlAggregation.GroupBy).Select(rAttr => rAttr.ColumnName); }
+            get { return this.Where(rAttr => rAttr.Aggregation == RqlAggregation.Group).Select(rAttr => rAttr.ColumnName); }
         }
 
         public IEnumerable<string> Dimensions
@@ -44,7 +44,7 @@ namespace WelraTro.Reporting.Report.Definition
             {
                 base.Add(attr);
             }
-            else if (attr.Sorting != RqlSorting.Unspecified)
+            else if (attr.Sorting != RqlSorting.None)
             {
                 existing.Sorting = attr.Sorting;
             }

@@ -32,7 +32,7 @@ namespace WelraTro.Reporting.Report.Definition
 
         public static IEnumerable<ResultAttribute> FindGroupAttributes(this SelectionElement element)
         {
-            return element.Columns.Where(rAttr => rAttr.Aggregation == RqlAggregation.GroupBy);
+            return element.Columns.Where(rAttr => rAttr.Aggregation == RqlAggregation.Group);
         }
 
         public static IEnumerable<ResultAttribute> FindLookupAttributes(this SelectionElement element)
@@ -66,9 +66,9 @@ namespace WelraTro.Reporting.Report.Definition
 
                 // Overwrite forces SelectedGroup; else the group is skipped when it shares any
                 // filter attribute with our group of the same name, and inherited whole otherwise.
-                var inherit = overwriteExisting ? ExpressionInheritance.SelectedGroup :
+                var inherit = overwriteExisting ? ExpressionInheritance.Overwrite :
                     filterGroup.GetFilterAttributes().Any(a => filterAtts.Contains(a)) ?
-                        ExpressionInheritance.None : ExpressionInheritance.Group;
+                        ExpressionInheritance.KeepExisting : ExpressionInheritance.Add;
 
                 element.FilterGroups.Inherit(filterGroup, inherit);
             }
@@ -150,7 +150,7 @@ namespace WelraTro.Reporting.Report.Definition
                 new ExpressionInfo{ DimensionName = dimensionName, Name = attrName, Operator = op, Condition = condition }
             };
 
-            element.FilterGroups.Inherit(dimensionName, es, ExpressionInheritance.SelectedGroup);
+            element.FilterGroups.Inherit(dimensionName, es, ExpressionInheritance.Overwrite);
         }
     }
 }

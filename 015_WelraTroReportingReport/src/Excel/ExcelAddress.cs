@@ -52,7 +52,7 @@ namespace WelraTro.Reporting.Report.Excel
 		{
 			// The sheet is always quoted here, whereas the overload taking row and column never
 			// adds quotes.
-			return string.Format("'{0}'!{1}", sheet, name);
+			return string.IsNullOrEmpty(sheet) ? name : string.Format("'{0}'!{1}", sheet, name);
 		}
 		
 		public static int GetRowIndex(string range)

@@ -554,7 +554,7 @@ namespace WelraTro.Reporting.Report.Instance
         {
             // Float values are written through decimal so they appear as plain invariant digits
             // without exponent form; very large doubles overflow decimal and throw.
-            if (attrValue.GetType().IsFloatNumeric())
+            if (TypeUtils.IsFloatNumeric(attrValue.GetType()))
                 return Convert.ToDecimal(attrValue).ToString(System.Globalization.CultureInfo.InvariantCulture);
             else
                 return "N'" + (attrValue.ToString(System.Globalization.CultureInfo.InvariantCulture) ?? string.Empty).Replace("'", "''") + "'";

@@ -1,4 +1,3 @@
-using WelraTro.Reporting.Shared.Models;
 using WelraTro.Toolkit;
 
 namespace WelraTro.Reporting.Report.Parameters

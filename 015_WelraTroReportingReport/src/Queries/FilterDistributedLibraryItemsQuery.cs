@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using WelraTro.Infrastructure.Mediator;
-using WelraTro.Reporting.Report.Distributions;
 
 namespace WelraTro.Reporting.Report.Queries
 {

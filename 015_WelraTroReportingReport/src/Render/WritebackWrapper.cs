@@ -32,7 +32,7 @@ namespace WelraTro.Reporting.Report.Render
         {
             // The storage array is serialized to XML and then GZip-compressed as UTF-8, so Extract
             // must undo both steps in reverse order.
-            var writeback = GetSerializer().SerializeToString(storage).GZipString(Encoding.UTF8);
+            var writeback = StringUtils.GZipString(GetSerializer().SerializeToString(storage), Encoding.UTF8);
             return
                 new RenderResult(FileName, RenderFormats.GenerateWriteback)
                 {
@@ -47,7 +47,7 @@ namespace WelraTro.Reporting.Report.Render
 
         public static IEnumerable<StorageInfo> Extract(byte[] content)
         {
-            var source = content.UnGZipString(Encoding.UTF8);
+            var source = StringUtils.UnGZipString(content, Encoding.UTF8);
             return GetSerializer().DeserializeFromString<StorageInfo[]>(source);
         }
 

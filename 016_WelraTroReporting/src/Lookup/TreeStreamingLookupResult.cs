@@ -56,7 +56,7 @@ namespace WelraTro.Reporting.Lookup
             Columns = new[]
             {
                 columns.First(),
-                columns.Single(i => i.Name == treeTypeMapping[TreeType.Code].LongName),
+                columns.Single(i => i.Name == treeTypeMapping[TreeType.TreeId].LongName),
                 columns.Single(i => i.Name == treeTypeMapping[TreeType.Id].LongName),
                 columns.Single(i => i.Name == treeTypeMapping[TreeType.Description].LongName),
                 columns.Single(i => i.Name == treeTypeMapping[TreeType.LevelNo].LongName)

@@ -29,7 +29,7 @@ namespace WelraTro.Reporting.Period
         public PeriodCalc(PeriodEntries periodEntries, IEnumerable<NameValueItem<string>> functionExpressions = null, IStringReplacer replacer = null)
 		{
 		    _replacer = replacer ?? 
-                new StringTemplate(null, parseOnly: true);
+                new StringTemplate(null, isRecursive: false);
 			_periodEntries = periodEntries;
 			_minPeriod = new PeriodInfo(this, -1);
 			_maxPeriod = new PeriodInfo(this, PeriodCount);

@@ -3,7 +3,6 @@ using WelraTro.Reporting.Rql;
 using WelraTro.Toolkit;
 using WelraTro.Toolkit.Linq;
 using WelraTro.Toolkit.StringTemplate;
-using Knt.LookupExpressions;
 
 namespace WelraTro.Reporting.Rql
 {

@@ -20,6 +20,7 @@ namespace WelraTro.Reporting.Rql
 		Count,
 		Kpi,
 		Expression,
+		CountDistinct,
 		/// <summary>
 		/// Kept out of display terms; its value is far from the rest so new aggregations can be
 		/// appended without clashing.

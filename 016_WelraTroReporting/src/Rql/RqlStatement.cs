@@ -15,8 +15,8 @@ namespace WelraTro.Reporting.Rql
 
         public RqlColumnList Columns { get; } = new RqlColumnList();
 
-        public RqlConditionList Conditions { get; } = new RqlConditionList(filter: false);
-        public RqlConditionList Filters { get; } = new RqlConditionList(filter: true);
+        public RqlConditionList Conditions { get; } = new RqlConditionList(isFilter: false);
+        public RqlConditionList Filters { get; } = new RqlConditionList(isFilter: true);
 
         public RqlMetaParameterList Parameters { get; } = new RqlMetaParameterList();
 
@@ -86,7 +86,7 @@ namespace WelraTro.Reporting.Rql
             {
                 buf.Replace(Environment.NewLine, " ");
                 var str = buf.ToString();
-                return str.RemoveMultiple(' ').Trim();
+                return StringUtils.RemoveMultiple(str, ' ').Trim();
             }
             else
             {

@@ -107,7 +107,7 @@ namespace WelraTro.Reporting.Rql
         /// </summary>
         public static void AddCondition(this RqlStatement statement, string dimension, string attribute, IEnumerable<string> values)
         {
-            var condition = RqlHelper.MakeCondition(values.ToArray(), addParenthesis: true);
+            var condition = RqlHelper.MakeCondition(values.ToArray());
 
             var newCondition = new RqlCondition(dimension, attribute, RqlOperator.In, condition);
             statement.Conditions.Add(newCondition);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using WelraTro.Core;
+using Environment = System.Environment;
 
 namespace WelraTro.Reporting.Rql
 {

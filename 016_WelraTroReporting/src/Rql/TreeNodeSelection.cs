@@ -1,5 +1,3 @@
-using WelraTro.Framework.Meta.Definitions;
-using WelraTro.Reporting.DTO;
 
 namespace WelraTro.Reporting.Rql
 {

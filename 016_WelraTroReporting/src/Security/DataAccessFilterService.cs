@@ -98,7 +98,7 @@ namespace WelraTro.Reporting.Security
             // already has open.
             _scopeFactory.CreateAndSaveChanges(() => {
                 _dataAccessFilterRepository.Create(filter);
-            }, UnitOfWorkScopeOption.RequiresNew);
+            }, UnitOfWorkScopeOption.ForceCreateNew);
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace WelraTro.Reporting.Security
         {
             _scopeFactory.CreateAndSaveChanges(() => {
                 _dataAccessFilterRepository.Delete(x => x.Id == id);
-            }, UnitOfWorkScopeOption.RequiresNew);
+            }, UnitOfWorkScopeOption.ForceCreateNew);
         }
 
         public void DeleteFilterByPrincipalId(params Guid[] principalIds)
@@ -117,7 +117,7 @@ namespace WelraTro.Reporting.Security
             _scopeFactory.CreateAndSaveChanges(() => {
                 // An empty principal array deletes nothing.
                 _dataAccessFilterRepository.BatchDelete(i => principalIds.Contains(i.PrincipalId));
-            }, UnitOfWorkScopeOption.RequiresNew);
+            }, UnitOfWorkScopeOption.ForceCreateNew);
         }
 
         public void DeleteFilterByCompanyCode(string companyCode, string systemConnectionName)
@@ -126,14 +126,14 @@ namespace WelraTro.Reporting.Security
                 // A null connection name matches only rows whose connection name compares equal to
                 // null in the query provider.
                 _dataAccessFilterRepository.BatchDelete(i => i.Company == companyCode && i.SystemConnectionName == systemConnectionName);
-            }, UnitOfWorkScopeOption.RequiresNew);
+            }, UnitOfWorkScopeOption.ForceCreateNew);
         }
 
         public void DeleteFiltersBySystemConnection(string connectionName)
         {
             _scopeFactory.CreateAndSaveChanges(() => {
                 _dataAccessFilterRepository.BatchDelete(i => i.SystemConnectionName == connectionName);
-            }, UnitOfWorkScopeOption.RequiresNew);
+            }, UnitOfWorkScopeOption.ForceCreateNew);
         }
 
         public void DeleteFiltersByIntegration(string integrationName)
@@ -142,7 +142,7 @@ namespace WelraTro.Reporting.Security
                 // The comparison is case-insensitive. A null integrationName throws when ToLower
                 // is called on it.
                 _dataAccessFilterRepository.BatchDelete(i => i.IntegrationName.ToLower() == integrationName.ToLower());
-            }, UnitOfWorkScopeOption.RequiresNew);
+            }, UnitOfWorkScopeOption.ForceCreateNew);
         }
     }
 }

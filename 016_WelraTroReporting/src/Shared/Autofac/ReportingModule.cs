@@ -40,7 +40,7 @@ namespace WelraTro.Reporting.Shared.Autofac
 				// for the deleted company's customer and tenant.
 				using (new CustomerScope((System.Guid) customerId))
 				using (new TenantScope((System.Guid) tenantId))
-				using (var uow = container.Resolve<IUnitOfWorkScopeFactory>().Create(callingTransactionSupport: UnitOfWorkScopeOption.Required))
+				using (var uow = container.Resolve<IUnitOfWorkScopeFactory>().Create(UnitOfWorkScopeOption.JoinExisting))
 				{
 					container.Resolve<IDataAccessFilterService>().DeleteFilterByCompanyCode(args.CompanyCode, args.SystemConnectionName);
 					// Without this call the filter deletion is not persisted.

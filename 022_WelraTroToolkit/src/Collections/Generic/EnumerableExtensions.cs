@@ -90,5 +90,11 @@ namespace WelraTro.Toolkit.Collections.Generic
         {
             return source.SkipWhile(x => !Equals(x, item)).Skip(1).FirstOrDefault();
         }
+
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            foreach (var item in source)
+                action(item);
+        }
     }
 }
