@@ -36,12 +36,12 @@ namespace Toolkit.Web
                 // again and recurse.
                 client.Authenticator = null;
                 var response = client.Get(new RestRequest(_authenticationUrl));
-                var authCookie = response.Cookies.FirstOrDefault(x => x.Name == FormsAuthentication.FormsCookieName || x.Name == ".AspNet.Cookies");
+                var authCookie = response.Cookies.FirstOrDefault(x => x.Name == ".AspNet.Cookies" || x.Name == FormsAuthentication.FormsCookieName);
 
                 if (authCookie == null)
                 {
                     var cookies = string.Join(", ", response.Cookies?.Select(x => x.Name));
-                    throw new Exception($@"Authentication failed. Please try again.
+                    throw new System.Security.Authentication.AuthenticationException($@"Authentication failed. Please try again.
 
 Base URL: {client.BaseUrl}
 Request URL: {_authenticationUrl}

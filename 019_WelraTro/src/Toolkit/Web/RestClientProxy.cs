@@ -39,7 +39,7 @@ namespace Toolkit.Web
             var request = new RestRequest(url);
             if (DefaultFormat == RestDataFormat.Json)
             {
-                request.RequestFormat = DataFormat.Xml;
+                request.RequestFormat = DataFormat.Json;
             }
             prepareRequest?.Invoke(request);
             return request;
