@@ -302,10 +302,10 @@ namespace WelraTro.CALSARIX.Rql.Parser
                     return ((QueryNodeDeclareList)ParserExpression(0)).AddDeclare((QueryNodeDeclare)ParserExpression(2));
 
                 case ProductionIndex.Declare_Int_Eq: // declare=variablename int eq integerliteral;
-                    return new QueryNodeDeclare(DeclareType.Integer, (QueryNodeIdentifier)ParserExpression(1), (QueryNodeIntegerConstant)ParserExpression(3));
+                    return new QueryNodeDeclare(DeclareType.Int, (QueryNodeIdentifier)ParserExpression(1), (QueryNodeIntegerConstant)ParserExpression(3));
 
                 case ProductionIndex.Declare_Int: // declare=variablename int;
-                    return new QueryNodeDeclare(DeclareType.Integer, (QueryNodeIdentifier)ParserExpression(1), null);
+                    return new QueryNodeDeclare(DeclareType.Int, (QueryNodeIdentifier)ParserExpression(1), null);
 
                 case ProductionIndex.Declare_Double_Eq: // declare=variablename double eq numberliteral;
                     return new QueryNodeDeclare(DeclareType.Double, (QueryNodeIdentifier)ParserExpression(1), (QueryNodeRealConstant)ParserExpression(3));
@@ -435,7 +435,7 @@ namespace WelraTro.CALSARIX.Rql.Parser
                     return new QueryNodeSpec(false, null);
 
                 case ProductionIndex.Objectnamelist: // objectnamelist=objectname;
-                    return new QueryNodeIdentifierList().AddObjectName((QueryNodeIdentifier)ParserExpression(1));
+                    return new QueryNodeIdentifierList().AddObjectName((QueryNodeIdentifier)ParserExpression(0));
 
                 case ProductionIndex.Objectnamelist_Comma: // objectnamelist=objectnamelist comma objectname;
                     return ((QueryNodeIdentifierList)ParserExpression(0)).AddObjectName((QueryNodeIdentifier)ParserExpression(2));
@@ -511,13 +511,13 @@ namespace WelraTro.CALSARIX.Rql.Parser
                     return new QueryNodeAggregationType(AggregationType.Min);
 
                 case ProductionIndex.Aggregation_Avg: // aggregation=avg;
-                    return new QueryNodeAggregationType(AggregationType.Average);
+                    return new QueryNodeAggregationType(AggregationType.Avg);
 
                 case ProductionIndex.Aggregation_Count: // aggregation=count;
                     return new QueryNodeAggregationType(AggregationType.Count);
 
                 case ProductionIndex.Aggregation_Group: // aggregation=group;
-                    return new QueryNodeAggregationType(AggregationType.GroupBy);
+                    return new QueryNodeAggregationType(AggregationType.Group);
 
                 // Constant operands are folded by comparing their text. "true or x" and "x or
                 // true" become true, and "false or x" becomes x. When the left side is already
@@ -808,7 +808,7 @@ namespace WelraTro.CALSARIX.Rql.Parser
                     return new QueryNodeLevel(LevelType.All, null);
 
                 case ProductionIndex.Level2: // level=integerliteral;
-                    return new QueryNodeLevel(LevelType.Numeric, (QueryNodeIntegerConstant)ParserExpression(0));
+                    return new QueryNodeLevel(LevelType.Absolute, (QueryNodeIntegerConstant)ParserExpression(0));
 
                 case ProductionIndex.Level_Plus: // level=plus integerliteral;
                     return new QueryNodeLevel(LevelType.Plus, (QueryNodeIntegerConstant)ParserExpression(1));
@@ -845,10 +845,10 @@ namespace WelraTro.CALSARIX.Rql.Parser
                     return ((QueryNodeKpiDefinition)ParserExpression(0)).SetInnerExpression(ParserExpression(1));
 
                 case ProductionIndex.Kpidefinitionstart_Kpi_Measures: // kpidefinitionstart=kpi lparen measures comma;
-                    return new QueryNodeKpiDefinition(KpiFormulaType.Measure, null);
+                    return new QueryNodeKpiDefinition(KpiFormulaType.Measures, null);
 
                 case ProductionIndex.Kpidefinitionstart_Kpi_Expressions: // kpidefinitionstart=kpi lparen qualifiedattributename comma;
-                    return new QueryNodeKpiDefinition(KpiFormulaType.Expression, (QueryNodeDimensionAttribute)ParserExpression(2));
+                    return new QueryNodeKpiDefinition(KpiFormulaType.Expressions, (QueryNodeDimensionAttribute)ParserExpression(2));
 
                 case ProductionIndex.Kpiadditiveexpression_Plus: // kpiadditiveexpression=kpiadditiveexpression plus kpimultiplicativeexpression;
                 case ProductionIndex.Kpiadditiveexpression_Minus: // kpiadditiveexpression=kpiadditiveexpression minus kpimultiplicativeexpression;
