@@ -11,6 +11,9 @@ namespace WelraTro.Reporting
 	    Dimension = 1,
 	    Attribute = 2,
 		HiddenItems = 3,
-        FactSet = 4
+        FactSet = 4,
+        Tree = 5,
+        FactAttribute = 6,
+        Undefined = 7
     }
 }

@@ -33,5 +33,6 @@ namespace WelraTro.Reporting.Report.Definition
         FolderName,
         URL,
         ConnectionString,
+        Company,
     }
 }
