@@ -92,6 +92,10 @@ namespace WelraTro.Framework.Meta
         /// <summary>
         /// Unspecified error. Use this when there is no error code available.
         /// </summary>
-        Unspecified=100
+        Unspecified=100,
+
+        FormulaNotset=101,
+
+        ErrorInRqlFormula=102
 	}
 }

@@ -84,6 +84,9 @@ namespace WelraTro.Reporting.Rql
 		/// </summary>
 		[DisplayTerm("Like")]
 		Like = 0xA + 0x1,
+
+		[DisplayTerm("Not contains")]
+		NotContains = 0xC,
     }
 
 	/// <summary>

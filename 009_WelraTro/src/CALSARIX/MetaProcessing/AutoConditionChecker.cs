@@ -83,14 +83,14 @@ namespace WelraTro.CALSARIX.MetaProcessing
 
 			// Joins every collected message, including ones left over from earlier dimensions,
 			// into the error text.
-			dim.SetError(ErrorType.ErrorInAutoCondition, string.Join(";", _messages.Select(msg => msg.ToString())));
+			dim.SetError(ErrorType.SyntaxErrorAutoCondition, string.Join(";", _messages.Select(msg => msg.ToString())));
 			return false;
 		}
 
 		internal QueryNodePredicateExpression ParseAutoCondition(MetaDimension dimension)
 		{
 			//-24320 if no condition then nothing to check
-			if (string.IsNullOrEmpty(dimension?.AutoCondition) || dimension.DimensionType == DimensionType.Fact)
+			if (string.IsNullOrEmpty(dimension?.AutoCondition) || dimension.DimensionType == DimensionType.Factset)
 			{
 				return null;
 			}

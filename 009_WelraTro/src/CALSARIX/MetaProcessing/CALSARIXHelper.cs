@@ -24,12 +24,12 @@ namespace WelraTro.CALSARIX.MetaProcessing
     internal static bool IsFactsetDimension(string dimensionName, MetaModel model)
     {
       var dimension = model.FindDimension(dimensionName);
-      return dimension != null && dimension.DimensionType == DimensionType.Fact;
+      return dimension != null && dimension.DimensionType == DimensionType.Factset;
     }
     internal static bool IsPeriodDimension(string dimensionName, MetaModel model)
     {
       var dimension = model.FindDimension(dimensionName);
-      return dimension != null && dimension.DimensionType == DimensionType.Period;
+      return dimension != null && dimension.DimensionType == DimensionType.PeriodDimension;
     }
   }
 }

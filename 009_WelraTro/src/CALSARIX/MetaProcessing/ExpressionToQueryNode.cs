@@ -17,7 +17,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
 
 		public QueryNodePredicateExpression GetExpressionQueryNode(Expression expression)
 		{
-			var visitor = new RqlStatementToQueryNodeVisitor(ignoreCulture: true, attributeNodeBuilder: _attributeNodeBuilder);
+			var visitor = new RqlStatementToQueryNodeVisitor(true, _attributeNodeBuilder);
 			QueryNodePredicateExpression result = null;
 			// Each filter group becomes one predicate, and groups are chained with AND from left
 			// to right: groups A, B, C give ((A AND B) AND C). With no groups the result is null.

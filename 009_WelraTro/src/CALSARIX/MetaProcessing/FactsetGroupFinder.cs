@@ -200,9 +200,9 @@ namespace WelraTro.CALSARIX.MetaProcessing
             var primaryDimensions2 = groupAllAttributes2.Select(a => a.DimensionName).ToHashSet();
 
             // Leave out pivot dimensions that are not reached through the factset links
-            if (primaryDimensions2.Any(d => _runtimeModel.MetaDimensions[d].DimensionType == DimensionType.Pivot))
+            if (primaryDimensions2.Any(d => _runtimeModel.MetaDimensions[d].DimensionType == DimensionType.AccountDimension))
             {
-                var unwantedFactsetAllDims = primaryDimensions2.Where(d => _runtimeModel.MetaDimensions[d].DimensionType == DimensionType.Pivot
+                var unwantedFactsetAllDims = primaryDimensions2.Where(d => _runtimeModel.MetaDimensions[d].DimensionType == DimensionType.AccountDimension
                     && (factsetLinkCollection == null || !factsetLinkCollection.Any(lnk => lnk.ToDimension.Name == d)));
                 groupAllAttributes2.ExceptWith(groupAllAttributes2.Where(a => unwantedFactsetAllDims.Contains(a.DimensionName)).ToArray());
             }
@@ -213,7 +213,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                 // A non-pivot dimension counts as used when the group-all set holds any dimension
                 // other than itself.
                 var allUsedDimensions = part.AttributeNodes.Select(a => a.DimensionName).Distinct()
-                .Where(d => _runtimeModel.MetaDimensions[d].DimensionType != DimensionType.Pivot
+                .Where(d => _runtimeModel.MetaDimensions[d].DimensionType != DimensionType.AccountDimension
                             && primaryDimensions2.Any(pd => pd != d)).ToHashSet();
 
                 var dimensionPartitions = new LinkLocator().GetDimensionPartitions(_runtimeModel,
@@ -238,7 +238,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                         {
                             var factsetGroup = new QueryNodeFactsetGroup()
                             {
-                                FactsetGroupType = FactsetGroupType.IndependentGroup,
+                                FactsetGroupType = FactsetGroupType.GroupAll,
                             };
                             factsetGroup.AttributeNodes.AddRange(group);
                             factsetGroup.PrimaryDimensions = factsetGroup.AttributeNodes.Select(a => a.DimensionName).Distinct().ToArray();
@@ -285,10 +285,10 @@ namespace WelraTro.CALSARIX.MetaProcessing
         {
             bool resolveMore;
             var attributes = factsetGroup.AttributeNodes.Where(a => factsetGroup.PrimaryDimensions.Any(d => d == a.DimensionName)).ToList();
-            if (factsetGroup.PrimaryDimensions.All(d => !(_runtimeModel.MetaDimensions[d].DimensionType == DimensionType.Pivot)))
+            if (factsetGroup.PrimaryDimensions.All(d => !(_runtimeModel.MetaDimensions[d].DimensionType == DimensionType.AccountDimension)))
             {
                 // Make sure multifact dimensions are approved for read attribute operations
-                attributes.AddRange(factsetGroup.AttributeNodes.Where(a => _runtimeModel.MetaDimensions[a.DimensionName].DimensionType == DimensionType.Pivot));
+                attributes.AddRange(factsetGroup.AttributeNodes.Where(a => _runtimeModel.MetaDimensions[a.DimensionName].DimensionType == DimensionType.AccountDimension));
             }
 
             // Each pass rebuilds Links from scratch against the attribute set grown by the
@@ -366,7 +366,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                 FromDimensionId = link.ToDimensionId,
                 FromDimensionAttributes = link.ToDimensionAttributes,
 
-                LinkType = LinkType.ManyToOne,
+                LinkType = Shared.LinkType.LeftOuterJoin,
             };
         }
 
@@ -475,7 +475,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
         /// </summary>
         private QueryNodePredicateExpression GetCompaniesCondition(MetaDimension dimension, CompaniesResolver getAllowedCompanyCodes)
         {
-            if (dimension.DimensionType == DimensionType.Calendar)
+            if (dimension.DimensionType == DimensionType.PeriodDimension)
             {
                 // Ignore time dimensions in this regard
                 return null;
@@ -526,11 +526,11 @@ namespace WelraTro.CALSARIX.MetaProcessing
         /// </summary>
         private static RqlCondition CreateCompaniesCondition(DimensionAttribute attr, IReadOnlyCollection<string> allowedCompanyCodes)
         {
-            bool isString = attr.DataType == DataType.String;
+            bool isString = attr.DataType == DataType.Text;
             var condition = new RqlCondition(
                 attr.MetaDimension.Name,
                 attr.Name,
-                RqlOperator.IN,
+                RqlOperator.In,
                 string.Join(",", RqlHelper.MakeCondition(allowedCompanyCodes, isString)) + ",NULL")
             {
                 LogicalOperator = RqlLogicalOperator.And,

@@ -71,7 +71,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
             // and builder set there.
             switch (_kpiDefinition.KpiFormulaType)
             {
-                case KpiFormulaType.Expression:
+                case KpiFormulaType.Expressions:
 
                     var expressionSet = item.Term.QualifierIdentifier?.Value;
                     var expressionName = item.Term.ObjectIdentifier.Value;
@@ -99,7 +99,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                         new QueryNodeRealConstant("0.0"));
                     break;
 
-                case KpiFormulaType.Measure:
+                case KpiFormulaType.Measures:
 
                     factor = _attributeNodeBuilder.GetAttributeNode(
                         new QueryNodeDimensionAttribute(item.Term.QualifierIdentifier, item.Term.ObjectIdentifier),

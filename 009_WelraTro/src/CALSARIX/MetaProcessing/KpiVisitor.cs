@@ -46,17 +46,17 @@ namespace WelraTro.CALSARIX.MetaProcessing
             // Other modes leave the text null.
             switch (kpi.KpiFormulaMode)
             {
-                case KpiFormulaMode.Expression:
+                case KpiFormulaMode.Expressions:
                     kpiDefinition = @"KPI EXPRESSIONS " + kpi.Measure + " " + kpi.Formula;
                     break;
-                case KpiFormulaMode.Measure:
+                case KpiFormulaMode.Measures:
                     kpiDefinition = @"KPI MEASURES " + kpi.Formula;
                     break;
             }
 
             // Get the query node for the formula
             RqlParser parser = new RqlParser();
-            IQueryNodeProvider qnp = parser.GetQueryTree(kpiDefinition, _attributeNodeBuilder, null);
+            IQueryTree qnp = parser.GetQueryTree(kpiDefinition, _attributeNodeBuilder, null);
             // Assumes the parser root wraps a KPI definition; any other root throws on the cast.
             var kpiDefinitionQueryNode = (QueryNodeKpiDefinition)qnp.Root.InnerExpression;
      

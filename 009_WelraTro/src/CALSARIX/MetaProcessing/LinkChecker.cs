@@ -69,7 +69,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
             // parsing.
             if (!metaLink.FromDimension.IsValidOrNotChecked)
             {
-                metaLink.SetError(ErrorType.ParserMetaDimensionMissingInLink, null);
+                metaLink.SetError(ErrorType.MissingLinkFrom, null);
                 _messages.Add(
                     new ModelObjectMessage("The meta dimension '{Dimension}' is missing in link formula '{Formula}'.")
                     {
@@ -166,7 +166,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                         });
                     // The error is recorded but the loop goes on, so every missing attribute gets
                     // its own message.
-                    metaLink.SetError(ErrorType.ParserMetaDimensionAttrMissingInLinkForm, new[]{fromDim.FullName});
+                    metaLink.SetError(ErrorType.MissingLinkFromAttributes, new[]{fromDim.FullName});
                 }
                 else
                 {
@@ -192,7 +192,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                             Attribute = ((QueryNodeLeaf) toDim.Attribute).Value,
                             Formula = metaLink.Formula
                         });
-                    metaLink.SetError(ErrorType.ParserMetaDimensionAttrMissingInLinkTo, new[]{toDim.FullName});
+                    metaLink.SetError(ErrorType.MissingLinkToAttributes, new[]{toDim.FullName});
                 }
                 else
                 {
@@ -222,13 +222,13 @@ namespace WelraTro.CALSARIX.MetaProcessing
             var lt = (Shared.LinkType)linkType;
             // Reversing only swaps the direction, e.g. ManyToOne becomes OneToMany; other types
             // come back unchanged.
-            if (reverse && lt == Shared.LinkType.ManyToOne)
+            if (reverse && lt == Shared.LinkType.LeftOuterJoin)
             {
-                return Shared.LinkType.OneToMany;
+                return Shared.LinkType.RightOuterJoin;
             }
-            else if (reverse && lt == Shared.LinkType.OneToMany)
+            else if (reverse && lt == Shared.LinkType.RightOuterJoin)
             {
-                return Shared.LinkType.ManyToOne;
+                return Shared.LinkType.LeftOuterJoin;
             }
             return lt;
         }
@@ -261,7 +261,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
             // The parser's default dimension is the target for ManyToOne links and the source
             // otherwise, so ToDimension must already be set for ManyToOne links.
             var tree = parser.GetQueryTree(replacedFormula, _attributeNodeBuilder,
-                metaLink.LinkType == Framework.Meta.LinkType.ManyToOne ? metaLink.ToDimension.Name : metaLink.FromDimension.Name);
+                metaLink.LinkType == Framework.Meta.LinkType.LeftOuterJoin ? metaLink.ToDimension.Name : metaLink.FromDimension.Name);
             if (tree == null || tree.Root == null || tree.Root.InnerExpression == null ||
                 !(tree.Root.InnerExpression is QueryNodePredicateExpression))
             {

@@ -165,7 +165,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                     return false;
                 }
 
-                return dim.DimensionType == DimensionType.Fact;
+                return dim.DimensionType == DimensionType.Factset;
             }) ?? dimensionNames.First();
 
             return dimensionNames.Where(d => links.Any(l => ((l.FromDimensionName == d && l.ToDimensionName == baseDimension) ||
@@ -209,7 +209,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
             {
                 FromDimensionName = model.PeriodDimension.Name,
                 ToDimensionName = model.PeriodDimension.Name,
-                LinkType = LinkType.And,
+                LinkType = Shared.LinkType.InnerJoin,
                 LinkConditionTree = CreateFuncDefBetween(model.PeriodDimension.Name,
                                                           model.PeriodDimension.MainPrimaryKey.Name,
                                                           functionDefinitionName)
@@ -321,7 +321,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                 // When the new link shares a target with a link that starts at a fact dimension,
                 // it is placed after that fact link. In that case the model must know the source
                 // dimension, or the lookup throws.
-                if (link.ToDimensionName == singleLink.ToDimensionName && model.FindDimension(singleLink.FromDimensionName).DimensionType == DimensionType.Fact)
+                if (link.ToDimensionName == singleLink.ToDimensionName && model.FindDimension(singleLink.FromDimensionName).DimensionType == DimensionType.Factset)
                 {
                     fromLinkIndex = index;
                 }

@@ -41,14 +41,14 @@ namespace WelraTro.CALSARIX.MetaProcessing
                 retrieveItem.ColumnOrder = colOrder++;
 
             var primaryDimensionNames = GetPrimaryDimensionNames();
-            var allUniqueDimensionNames = new NodeAttributeVisitor(partslogReCache: true).GetUniqueDimensionNames(_query);
+            var allUniqueDimensionNames = new NodeAttributeVisitor(visitAttributeNodes: true).GetUniqueDimensionNames(_query);
 
             //  Try finding FactsetDimension on rows dimension...
-            if (primaryDimensionNames.All(dimName => _runtimeModel.FindDimension(dimName).DimensionType != DimensionType.FactsetDimension))
+            if (primaryDimensionNames.All(dimName => _runtimeModel.FindDimension(dimName).DimensionType != DimensionType.Factset))
             {
                 // When no row dimension is a factset, all factset dimensions of the query join the
                 // primary set.
-                primaryDimensionNames = primaryDimensionNames.Union(allUniqueDimensionNames.Where(dimName => _runtimeModel.FindDimension(dimName).DimensionType == DimensionType.FactsetDimension)).ToHashSet();
+                primaryDimensionNames = primaryDimensionNames.Union(allUniqueDimensionNames.Where(dimName => _runtimeModel.FindDimension(dimName).DimensionType == DimensionType.Factset)).ToHashSet();
             }
 
             //  ...and if we still didn't find it then check filter, split and condition dimensions (all query dimensions instead rows only)
@@ -79,7 +79,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
             if (primaryDimensionNames.Count > 0)
                 return primaryDimensionNames;
             // The RQL is truncated to 32000 characters in the exception data to keep it bounded.
-            throw new RqlStatementException("No primary dimension in query") { Data = { ["RQL"] = _query.ToRql().Ellipsify(32000, "...") } };
+            throw new RqlStatementException("No primary dimension in query") { Data = { ["RQL"] = StringUtils.Ellipsify(_query.ToRql(), 32000, "...") } };
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
             // Columns must be resolved before attribute nodes are gathered, because the visitor
             // reads the resolved tree.
             partition = (QueryNodePartition)partition.Accept(columnResolver);
-            partition.AttributeNodes = new NodeAttributeVisitor(partslogReCache: false).GetUniqueNodeAttributes(partition);
+            partition.AttributeNodes = new NodeAttributeVisitor(visitAttributeNodes: false).GetUniqueNodeAttributes(partition);
             partition.SelectSpec = (QueryNodeSpec)cloned.SelectSpec.Clone();
 
             var fgFinder = new FactsetGroupFinder(_attributeNodeBuilder, _replacer, _runtimeModel);

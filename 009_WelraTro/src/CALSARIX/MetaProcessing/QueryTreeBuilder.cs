@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WelraTro.Core.Shared.Tools;
 using WelraTro.Framework.Meta;
 using WelraTro.CALSARIX.MetaProcessing.Validator;
 using WelraTro.CALSARIX.MetaProcessing.Visitor;
 using WelraTro.CALSARIX.Rql.Parser;
-using WelraTro.CALSARIX.Rql.Query;
 using WelraTro.CALSARIX.Shared;
 using WelraTro.CALSARIX.Shared.Tree;
 using WelraTro.Reporting;
@@ -113,7 +111,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                 var d = _runtimeModel.FindDimension(dim);
                 if (d == null)
                     return false;
-                return d.DimensionType == DimensionType.Tree;
+                return d.DimensionType == DimensionType.TreeDimension;
             }).ToArray();
             if (!treeDimNames.Any())
                 return;
@@ -126,7 +124,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                 var d = _runtimeModel.FindDimension(dim);
                 if (d == null)
                     return false;
-                return d.DimensionType == DimensionType.Tree;
+                return d.DimensionType == DimensionType.TreeDimension;
             }))
                 return;
 
@@ -137,7 +135,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                 // reverse link. Reverse-link order decides which one is picked when there are
                 // several.
                 var ancestorDimension = treeDimension.ReverseLinks.SelectMany(l => new List<MetaDimension> { l.FromDimension, l.ToDimension })
-                    .FirstOrDefault(dim => dim != null && dim.DimensionType == DimensionType.Dimension);
+                    .FirstOrDefault(dim => dim != null && dim.DimensionType == DimensionType.BaseDimension);
 
                 // A tree dimension with no such ancestor is left unchanged in the query.
                 if (ancestorDimension == null)
@@ -206,7 +204,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
         private void ProcessAccessFilters(QueryNodeRetrieveQuery query)
         {
             // Qualified attributes in the filter definitions are ignored during conversion.
-            var accessVisitor = new RqlStatementToQueryNodeVisitor(ignoreQualifiedAttributes: true, builder: _attributeNodeBuilder);
+            var accessVisitor = new RqlStatementToQueryNodeVisitor(true, _attributeNodeBuilder);
             QueryNodePredicateExpression accessExpr = null;
             // Filters inside one group are joined with AND, and the groups are joined with OR. For
             // example, groups {A, B} and {C} give (A AND B) OR C.

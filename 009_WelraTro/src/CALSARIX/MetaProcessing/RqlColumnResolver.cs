@@ -28,7 +28,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
             // Assumes the dimension and attribute exist in the runtime model; a missing dimension
             // fails here rather than being skipped.
             var attribute = _runtimeModel.FindDimension(item.DimensionName).DimensionAttributes[item.AttributeName];
-            if (attribute.FormulaType == FormulaType.DimensionAttribute)
+            if (attribute.FormulaType == FormulaType.Rql)
             {
                 // The formula is parsed in the context of the owning dimension, so unqualified
                 // references resolve against it.

@@ -60,7 +60,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
 
             var alias = new QueryNodeIdentifier(item.Alias);
 
-            if (_aggregated && item.Aggregate == RqlAggregation.GroupBy)
+            if (_aggregated && item.Aggregate == RqlAggregation.Group)
             {
                 return new QueryNodeRetrieveItem(attribute, alias);
             }
@@ -140,7 +140,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
 
         public object VisitRqlCondition(RqlCondition item)
         {
-            var attributeNode = _attributeBuilder.GetAttributeNode(new QueryNodeDimensionAttribute(item.Dimension, item.Attribute));
+            QueryNode attributeNode = _attributeBuilder.GetAttributeNode(new QueryNodeDimensionAttribute(item.Dimension, item.Attribute));
             // Aggregating the condition attribute turns it into a condition on aggregated values.
             if (_aggregated && item.Aggregate != RqlAggregation.None)
                 attributeNode = new QueryNodeAggregation(GetAggregation(item.Aggregate), attributeNode);
@@ -152,20 +152,20 @@ namespace WelraTro.CALSARIX.MetaProcessing
                     // The whole expression is passed as one replaceable constant, so the list of
                     // values is left to the engine to expand.
                     rangeExpression.AddElement(new QueryNodeRangeElement(new QueryNodeReplaceableConstant(item.Expression), null));
-                    return new QueryNodeInRangeExpression(attributeNode, rangeExpression);
+                    return new QueryNodeInRangeExpression(attributeNode, rangeExpression, false);
 
                 case RqlOperator.Contains:
                 case RqlOperator.EndsWith:
                 case RqlOperator.NotContains:
-                case RqlOperator.StartsWith:
+                case RqlOperator.BeginsWith:
                     return new QueryNodeStringCompareExpression(attributeNode, new QueryNodeReplaceableConstant(item.Expression), GetStringOperator(item.Operator));
 
-                case RqlOperator.Equals:
-                case RqlOperator.Greater:
-                case RqlOperator.GreaterOrEqual:
-                case RqlOperator.Less:
-                case RqlOperator.LessOrEqual:
-                case RqlOperator.NotEquals:
+                case RqlOperator.Equal:
+                case RqlOperator.GreaterThan:
+                case RqlOperator.GreaterThanOrEqual:
+                case RqlOperator.LessThan:
+                case RqlOperator.LessThanOrEqual:
+                case RqlOperator.NotEqual:
                     return new QueryNodeCompareExpression(attributeNode, new QueryNodeReplaceableConstant(item.Expression), GetOperatorAsString(item.Operator));
 
                 default:
@@ -186,8 +186,8 @@ namespace WelraTro.CALSARIX.MetaProcessing
                 case RqlOperator.NotContains:
                     return StringCompareOperator.NotContains;
 
-                case RqlOperator.StartsWith:
-                    return StringCompareOperator.StartsWith;
+                case RqlOperator.BeginsWith:
+                    return StringCompareOperator.BeginsWith;
                     
                 default:
                     throw new NotImplementedException("Invalid string operator " + op);
@@ -198,18 +198,18 @@ namespace WelraTro.CALSARIX.MetaProcessing
         {
             switch (op)
             {
-                case RqlOperator.GreaterOrEqual:
+                case RqlOperator.GreaterThanOrEqual:
                     return ">=";
-                case RqlOperator.NotEquals:
+                case RqlOperator.NotEqual:
                     return "!=";
-                case RqlOperator.LessOrEqual:
+                case RqlOperator.LessThanOrEqual:
                     return "<=";
-                case RqlOperator.Greater:
+                case RqlOperator.GreaterThan:
                     return ">";
-                case RqlOperator.Less:
+                case RqlOperator.LessThan:
                     return "<";
 
-                case RqlOperator.Equals:
+                case RqlOperator.Equal:
                     return "=";
 
                 default:
@@ -239,7 +239,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
         {
             // Validation runs before conversion so the precedence logic only sees well-formed
             // lists.
-            item.Conditions.Validate();
+            RqlHelper.Validate(item.Conditions);
             var conditionConverter = new ConditionListConverter();
             return conditionConverter.HandleConditionList(item, this);
         }
@@ -295,16 +295,18 @@ namespace WelraTro.CALSARIX.MetaProcessing
                 // non-GroupBy column.
                 case RqlAggregation.None:
                     return AggregationType.Count;
-                case RqlAggregation.Minimum:
+                case RqlAggregation.Sum:
+                    return AggregationType.Sum;
+                case RqlAggregation.Min:
                     return AggregationType.Min;
-                case RqlAggregation.Maximum:
+                case RqlAggregation.Max:
                     return AggregationType.Max;
-                case RqlAggregation.Counter:
+                case RqlAggregation.Count:
                     return AggregationType.Count;
                 case RqlAggregation.CountDistinct:
                     return AggregationType.DistinctCount;
                 case RqlAggregation.Average:
-                    return AggregationType.Average;
+                    return AggregationType.Avg;
                 default:
                     throw new ApplicationException("Unknow aggregation type: " +
                                                    Enum.GetName(typeof (RqlAggregation), aggregation).ToUpper());

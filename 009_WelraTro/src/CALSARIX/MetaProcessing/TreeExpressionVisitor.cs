@@ -31,11 +31,11 @@ namespace WelraTro.CALSARIX.MetaProcessing
             
             // An unset lower level defaults to 1 and an unset upper level to 99, e.g. From=2 with
             // no To gives BETWEEN 2 AND 99.
-            var level1 = expression.LevelFrom.LevelType == LevelType.Value
+            var level1 = expression.LevelFrom.LevelType == LevelType.Absolute
                 ? expression.LevelFrom.Level
                 : 1;
             
-            var level96 = expression.LevelTo.LevelType == LevelType.Value
+            var level96 = expression.LevelTo.LevelType == LevelType.Absolute
                 ? expression.LevelTo.Level
                 : 99;
 

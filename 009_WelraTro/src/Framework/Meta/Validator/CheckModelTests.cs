@@ -96,7 +96,7 @@ namespace WelraTro.Framework.Meta.Validator
             {
                 // Dimensions based on a factset are skipped entirely, including their attribute
                 // and link checks.
-                if (dim.BasedOnType == BasedOnType.Factset) continue;
+                if (dim.BasedOnType == BasedOnType.CombinedDimensions) continue;
                 
                 // The dimension-level checks run only when the dimension has attributes. Attribute
                 // and link checks below still run either way.
@@ -136,7 +136,7 @@ namespace WelraTro.Framework.Meta.Validator
         public static TestResult CheckPeriodDimensions(MetaModel model)
         {
             var periodDims = model.MetaDimensions.FindAll(
-                d => d.DimensionType == DimensionType.Period);
+                d => d.DimensionType == DimensionType.PeriodDimension);
             MetaDimensionList dims = new MetaDimensionList(periodDims);
             // Zero period dimensions is accepted; only two or more are reported, and the message
             // lists all their names.
@@ -208,7 +208,7 @@ namespace WelraTro.Framework.Meta.Validator
         {
             // Unlike CheckDimensionReferenced, this check covers only factsets, and only those not
             // based on another factset.
-            if (dim.DimensionType == DimensionType.Factset && dim.BasedOnType != BasedOnType.Factset &&
+            if (dim.DimensionType == DimensionType.Factset && dim.BasedOnType != BasedOnType.CombinedDimensions &&
                 dim.Links.Count <= 0 && dim.ReverseLinks.Count <= 0)
                 return MakeTestResult(DimensionHasNoLinks, Severity.Warning, dim, designModel);
             return NoProblem;
@@ -259,7 +259,7 @@ namespace WelraTro.Framework.Meta.Validator
             if (attr.FormulaType != FormulaType.None && string.IsNullOrWhiteSpace(attr.Formula))
                 return MakeTestResult(AttributeFormulaEmpty, Severity.Critical, attr, designModel);
 
-            if (attr.FormulaType == FormulaType.Constant)
+            if (attr.FormulaType == FormulaType.Text)
             {
                 var strippedFormula = attr.Formula.Trim();
 
@@ -295,11 +295,11 @@ namespace WelraTro.Framework.Meta.Validator
         {
             // Native attributes are flagged unless their data type is DateTime, Boolean, Currency
             // or Double. FormulaType is not considered here.
-            if ((attr.AttributeType == DimensionAttributeType.Native)
+            if ((attr.AttributeType == DimensionAttributeType.Measure)
                 && (attr.DataType != DataType.DateTime
                     && attr.DataType != DataType.Boolean
-                    && attr.DataType != DataType.Currency
-                    && attr.DataType != DataType.Double))
+                    && attr.DataType != DataType.Money
+                    && attr.DataType != DataType.Number))
             {
                 return MakeTestResult(AttributeTypeInconsistency, Severity.Warning, attr, designModel);
             }

@@ -21,7 +21,7 @@ namespace WelraTro.Framework.Meta.Validator
                 try
                 {
                     var attrs = dim.GetAttributes()
-                        .Where(a => a.Visibility !=  Visibility.Hidden)
+                        .Where(a => a.Visibility !=  Visibility.Never)
                         .Select(a => a.Name)
                         .OrderBy(i => i);
                     
@@ -109,7 +109,7 @@ namespace WelraTro.Framework.Meta.Validator
                             {
                                 Severity = Severity.Warning, 
                                 MetaObject = link, 
-                                Message = $"{dv.Count} non-unique entries\n{dv.ToTable().ToString(',', 15, true)}"
+                                Message = $"{dv.Count} non-unique entries\n{DataUtils.ToString(dv.ToTable(), ',', 15, true)}"
                             };
                         }
                         catch (Exception ex)

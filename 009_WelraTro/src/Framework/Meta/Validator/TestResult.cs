@@ -1,4 +1,3 @@
-using WelraTro.Framework.Meta.QueryEngine;
 
 namespace WelraTro.Framework.Meta.Validator
 {
