@@ -1,5 +1,4 @@
 using WelraTro.Toolkit;
-using WelraTro.Toolkit.Misc;
 using System;
 using System.IO;
 using System.Linq;

@@ -1,3 +1,4 @@
+using WelraTro.Reporting;
 using WelraTro.Reporting.Report.Definition;
 using WelraTro.Reporting.Report.Instance;
 

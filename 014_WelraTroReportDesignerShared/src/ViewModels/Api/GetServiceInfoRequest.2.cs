@@ -2,10 +2,9 @@ using System;
 
 namespace WelraTro.ReportDesigner.Shared.ViewModels.Api
 {
-    public class GetServiceInfoRequest
+    public partial class GetServiceInfoRequest
     {
         public Guid TenantId { get; set; }
-        public string ClientVersion { get; set; }
         public string ExcelVersion { get; set; }
     }
 }

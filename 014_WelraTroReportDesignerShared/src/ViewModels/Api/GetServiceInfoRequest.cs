@@ -1,6 +1,6 @@
 namespace WelraTro.ReportDesigner.Shared.ViewModels.Api
 {
-    public class GetServiceInfoRequest
+    public partial class GetServiceInfoRequest
     {
         public string ClientName { get; set; }
         public string ClientVersion { get; set; }

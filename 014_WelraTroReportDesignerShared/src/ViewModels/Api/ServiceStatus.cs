@@ -10,6 +10,8 @@ namespace WelraTro.ReportDesigner.Shared.ViewModels.Api
         Unavailable = 2,
         ClientUpgradeAvailable = 3,
         ClientIncompatible = 4,
-        ServerIncompatible = 5
+        ServerIncompatible = 5,
+        Enterprise = 6,
+        StandAlone = 7
     }
 }

@@ -1,6 +1,5 @@
 using WelraTro.Reporting;
 using WelraTro.Reporting.Expressions;
-using WelraTro.Reporting.Filters;
 using WelraTro.Reporting.Report.Definition;
 using WelraTro.Reporting.Rql;
 using WelraTro.Toolkit;
@@ -423,7 +422,7 @@ namespace WelraTro.ReportDesigner.Shared.ViewModels.Windows
                 throw new System.ArgumentNullException(nameof(reference));
             }
 
-            if (reference.Type == NodeReferenceType.Expression)
+            if (reference.Type == NodeReferenceType.Expressions)
             {
                 return this.GetExpressionNode(reference.Path);
             }

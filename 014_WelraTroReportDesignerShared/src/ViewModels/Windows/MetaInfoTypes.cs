@@ -21,6 +21,15 @@ namespace WelraTro.ReportDesigner.Shared.ViewModels.Windows
         /// ~None is all ones; shifting left by 8 and inverting leaves the low eight bits set, 255,
         /// which covers every flag from Modules to Expressions.
         /// </summary>
-        All = ~(~None << 8)
+        All = ~(~None << 8),
+        Kpis = KPIs,
+        Dimensions = Modules,
+        Patterns = KPIs,
+        Blocks = Expressions,
+        Rules = Functions,
+        Lookup = Modules,
+        TextOnly = Modules,
+        Subreports = Expressions,
+        WithExpressions = Modules | Expressions
     }
 }
