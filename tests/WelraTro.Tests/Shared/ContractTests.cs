@@ -118,7 +118,7 @@ namespace WelraTro.Tests.Shared
         {
             var sent = BuildMeta();
             sent.TypesContained = MetaInfoTypes.WithExpressions;
-            var received = Toolkit.XmlUtils.DeserializeFromString<MetaInfo>(Toolkit.XmlUtils.SerializeToString(sent));
+            var received = global::WelraTro.Toolkit.XmlUtils.DeserializeFromString<MetaInfo>(global::WelraTro.Toolkit.XmlUtils.SerializeToString(sent));
 
             var cache = new MetaInfo();
             cache.Merge(received);
