@@ -55,7 +55,10 @@ namespace WelraTro.Controls
 
     private void UpdateCue() {
       if(IsHandleCreated) {
-        SendMessage(new HandleRef(this, Handle), EM_SETCUEBANNER, IntPtr.Zero, m_cueBanner);
+        try {
+          SendMessage(new HandleRef(this, Handle), EM_SETCUEBANNER, IntPtr.Zero, m_cueBanner);
+        } catch(DllNotFoundException) {
+        }
       }
     }
   }

@@ -28,7 +28,7 @@ namespace WelraTro.Controls
         private IDataObject GetDataObject(ModuleNode node)
         {
             // Only backend modules produce data. Other module types return null.
-            if (node.Type == ModuleInfoType.BackendModule)
+            if ((node.Type == ModuleInfoType.Attribute || node.Type == ModuleInfoType.FactAttribute))
             {
                 var dataObj = new DataObject();
                 // The text format carries the formula for plain-text targets. The named formats
@@ -42,7 +42,7 @@ namespace WelraTro.Controls
         }
         private IDataObject GetDataObject(KpiNode node)
 		{
-			if (node.Type == ModuleInfoType.BackendModule)
+			if ((node.Type == ModuleInfoType.Attribute || node.Type == ModuleInfoType.FactAttribute))
             {
                 var dataObj = new DataObject();
                 dataObj.SetText(node.Info.ToExcelFormula());

@@ -20,7 +20,7 @@ namespace WelraTro.Controls
 
         private IDataObject GetDataObject(ModuleNode node)
 		{
-			if (node.Type == ModuleInfoType.BackendModule)
+			if ((node.Type == ModuleInfoType.Attribute || node.Type == ModuleInfoType.FactAttribute))
             {
                 var dataObj = new DataObject();
                 // Wrapped so the payload goes through DataContainer's serialization instead of the

@@ -67,9 +67,9 @@ namespace WelraTro.Controls
 			var type = m.Info.Type;
 			// The type test runs before the External test, so an external upload node still gets
 			// 1.
-			if (type == ModuleInfoType.Upload || type == ModuleInfoType.Facet || type == ModuleInfoType.IncludeAll)
+			if (type == ModuleInfoType.Module || type == ModuleInfoType.Dimension || type == ModuleInfoType.FactSet)
 				return 1;
-			if (m.Info.AttributeType == ModuleAttributeType.External)
+			if (m.Info.AttributeType == ModuleAttributeType.ForeignKey)
 				return 4;
 			if (!m.HasChildren)
 				return 2;
@@ -79,7 +79,7 @@ namespace WelraTro.Controls
 		public int GetExpandedImageIndex(ItemNode item, TreeNode node)
 		{
 			var type = (item as ModuleNode).Info.Type;
-			if (type == ModuleInfoType.Upload || type == ModuleInfoType.Facet || type == ModuleInfoType.IncludeAll)
+			if (type == ModuleInfoType.Module || type == ModuleInfoType.Dimension || type == ModuleInfoType.FactSet)
 				return 0;
 			return GetCollapsedImageIndex(item, node);
 		}

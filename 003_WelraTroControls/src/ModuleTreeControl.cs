@@ -745,7 +745,7 @@ namespace WelraTro.Controls
                                         f.LogicalOperator.HasFlag(RqlLogicalOperator.Not)
                                             ? "NOT"
                                             : "",
-                                        f.Parenthesis.HasFlag(RqlParenthesis.Open)
+                                        f.Parenthesis.HasFlag(RqlParenthesis.Left)
                                             ? "("
                                             : "",
                                         f.UniqueName,
@@ -753,7 +753,7 @@ namespace WelraTro.Controls
                                             .ToString()
                                             .ToUpper(),
                                         f.Condition,
-                                        f.Parenthesis.HasFlag(RqlParenthesis.Close)
+                                        f.Parenthesis.HasFlag(RqlParenthesis.Right)
                                             ? ")"
                                             : ""));
                     toolTipText =

@@ -9,6 +9,9 @@ namespace WelraTro.Reporting
 		Value = 4,
 		Modify = 5,
 		Insert = 6,
+		KeyValue = 7,
+		StoredKey = 8,
+		StoredHiddenKey = 9,
 		/// <summary>
 		/// Dimension is the only negative value.
 		/// </summary>

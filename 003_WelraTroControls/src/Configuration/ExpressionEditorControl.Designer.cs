@@ -29,7 +29,7 @@ namespace WelraTro.Controls.Configuration
 		private void InitializeComponent()
 		{
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ExpressionEditorControl));
-			WelraTro.Controls.Report.ItemNodeDataObjectResolver itemNodeDataObjectResolver3 = new WelraTro.Controls.Report.ItemNodeDataObjectResolver();
+			WelraTro.Controls.ItemNodeDataObjectResolver itemNodeDataObjectResolver3 = new WelraTro.Controls.ItemNodeDataObjectResolver();
 			this.m_baseSplitContainer = new System.Windows.Forms.SplitContainer();
 			this.m_ExpressionGroupBox = new System.Windows.Forms.GroupBox();
 			this.m_FilterPanel = new System.Windows.Forms.Panel();
@@ -43,7 +43,7 @@ namespace WelraTro.Controls.Configuration
 			this.m_Name = new System.Windows.Forms.Label();
 			this.label3 = new System.Windows.Forms.Label();
 			this.m_expressionListControl = new WelraTro.Controls.Configuration.ExpressionListControl();
-			this.m_moduleTree = new WelraTro.Controls.Report.ModuleTreeControl();
+			this.m_moduleTree = new WelraTro.Controls.ModuleTreeControl();
 			this.m_filtersPanel = new WelraTro.Controls.Report.FiltersPanel();
 			((System.ComponentModel.ISupportInitialize)(this.m_baseSplitContainer)).BeginInit();
 			this.m_baseSplitContainer.Panel1.SuspendLayout();
@@ -152,7 +152,7 @@ namespace WelraTro.Controls.Configuration
 			this.m_expressionListControl.BackColor = System.Drawing.SystemColors.GradientActiveCaption;
 			resources.ApplyResources(this.m_expressionListControl, "m_expressionListControl");
 			this.m_expressionListControl.Name = "m_expressionListControl";
-			this.m_expressionListControl.SelectedNodeChanged += new WelraTro.Controls.Report.SelectedNodeChangedEventHandler(this.m_expressionListControl_SelectedNodeChanged);
+			this.m_expressionListControl.SelectedNodeChanged += new WelraTro.Controls.SelectedNodeChangedEventHandler(this.m_expressionListControl_SelectedNodeChanged);
 			// 
 			// m_moduleTree
 			// 
@@ -197,7 +197,7 @@ namespace WelraTro.Controls.Configuration
 		private System.Windows.Forms.SplitContainer m_baseSplitContainer;
 		private ExpressionListControl m_expressionListControl;
 		private System.Windows.Forms.SplitContainer m_filterSplitContainer;
-		private WelraTro.Controls.Report.ModuleTreeControl m_moduleTree;
+		private WelraTro.Controls.ModuleTreeControl m_moduleTree;
 		private WelraTro.Controls.Report.FiltersPanel m_filtersPanel;
 		private System.Windows.Forms.Panel panel1;
 		private System.Windows.Forms.TextBox m_description;

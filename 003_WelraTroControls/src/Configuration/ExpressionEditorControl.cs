@@ -2,14 +2,8 @@ using System;
 using System.Windows.Forms;
 using WelraTro.Reporting;
 using WelraTro.ReportDesigner.Shared.ViewModels.Windows;
-using WelraTro.Reporting.Prosperity.ViewModels;
-using WelraTro.Reporting.Prosperity.ViewModels.Core;
 using System.ComponentModel;
 using WelraTro.Controls.General;
-using WelraTro.Reporting.ViewModels;
-using WelraTro.ReportDesigner.Shared.ViewModels.Services.Communication;
-using WelraTro.ReportDesigner.Infrastructure;
-using WelraTro.Reporting.ViewModels.Dialog;
 using WelraTro.Controls.Report;
 
 namespace WelraTro.Controls.Configuration

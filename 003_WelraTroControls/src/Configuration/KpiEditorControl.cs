@@ -2,7 +2,6 @@ using ICSharpCode.AvalonEdit.Editing;
 using WelraTro.Controls.General;
 using WelraTro.Framework;
 using WelraTro.CALSARIX.MetaProcessing;
-using WelraTro.ReportDesigner.Edit;
 using WelraTro.ReportDesigner.Shared.ViewModels.Windows;
 using WelraTro.Toolkit;
 using WelraTro.Toolkit.Forms;
@@ -95,7 +94,7 @@ namespace WelraTro.Controls.Configuration
 
                 #region Expression keywords
 
-                if (this.KpiNode.KpiFormulaMode == WelraTro.Reporting.KpiFormulaMode.Expression)
+                if (this.KpiNode.KpiFormulaMode == WelraTro.Reporting.KpiFormulaMode.Expressions)
                 {
                     this._metainfo = this.Context.MetaInfoService.GetMetaInfo(this.Context.DataSource, MetaInfoTypes.Expressions | MetaInfoTypes.Functions);
 
@@ -307,7 +306,7 @@ namespace WelraTro.Controls.Configuration
                     m_moduleTree.SetExpressions(this._metainfo.Expressions);
                     m_moduleTree.SetFunctions(this._metainfo.Functions);
                 }
-                else if (this.KpiNode.KpiFormulaMode == WelraTro.Reporting.KpiFormulaMode.Use)
+                else if (this.KpiNode.KpiFormulaMode == WelraTro.Reporting.KpiFormulaMode.Measures)
                 {
                     // This mode works on measures from modules instead of expressions and
                     // functions. The tree shows only facts and measures.
@@ -364,7 +363,7 @@ namespace WelraTro.Controls.Configuration
                     {
                         m_formulaEditor.SyntaxKeywords.Add(allModuleKeywords);
                     }
-                    m_moduleTree.ModuleTreeFilter = (node) => node.Info.Type == ModuleInfoType.Fact || node.Info.IsMeasure;
+                    m_moduleTree.ModuleTreeFilter = (node) => node.Info.Type == WelraTro.Reporting.ModuleInfoType.FactSet || node.Info.IsMeasure;
                     m_moduleTree.SetMeta(this.Context.MetaInfoService.GetMetaInfo(this.Context.DataSource).GetSubset(MetaInfoTypes.Modules));
                 }
                 #endregion

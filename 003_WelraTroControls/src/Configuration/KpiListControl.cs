@@ -6,7 +6,6 @@ using WelraTro.Reporting;
 
 using WelraTro.Toolkit;
 using WelraTro.Toolkit.Forms;
-using WelraTro.Toolkit.Globals;
 using System.Collections.Generic;
 using System.Linq;
 using WelraTro.Framework;

@@ -214,16 +214,16 @@ namespace WelraTro.Controls.Configuration
 
 				// Undetermined is turned into Expression, so one of the two radio buttons is
 				// always checked for a shown node.
-				if (CurrentNode.KpiFormulaMode == KpiFormulaMode.Undetermined)
+				if (CurrentNode.KpiFormulaMode == KpiFormulaMode.Unknown)
 				{
-					CurrentNode.KpiFormulaMode = KpiFormulaMode.Expression;
+					CurrentNode.KpiFormulaMode = KpiFormulaMode.Expressions;
 				}
 
-				if (CurrentNode.KpiFormulaMode == KpiFormulaMode.Expression)
+				if (CurrentNode.KpiFormulaMode == KpiFormulaMode.Expressions)
 				{
 					m_FormulaExpressionBased.Checked = true;
 				}
-				else if (CurrentNode.KpiFormulaMode == KpiFormulaMode.Measure)
+				else if (CurrentNode.KpiFormulaMode == KpiFormulaMode.Measures)
 				{
 					m_FormulaMeasureBased.Checked = true;
 				}
@@ -234,7 +234,7 @@ namespace WelraTro.Controls.Configuration
 
 				// The formula editor opens once a measure is set, or whenever the node is
 				// measure-based.
-				EditFormulaButton.Enabled = !string.IsNullOrWhiteSpace(CurrentNode.Measure) || CurrentNode.KpiFormulaMode == KpiFormulaMode.Measure;
+				EditFormulaButton.Enabled = !string.IsNullOrWhiteSpace(CurrentNode.Measure) || CurrentNode.KpiFormulaMode == KpiFormulaMode.Measures;
 
 				m_DisplayName.Focus();
 			}
@@ -293,13 +293,13 @@ namespace WelraTro.Controls.Configuration
 			{
 				// Switching to expression mode drops the default factset. Switching to measure
 				// mode resets the expression set and clears the measure.
-				CurrentNode.KpiFormulaMode = KpiFormulaMode.Expression;
+				CurrentNode.KpiFormulaMode = KpiFormulaMode.Expressions;
 				CurrentNode.DefaultFactset = null;
 			}
 
 			if (m_FormulaMeasureBased.Checked)
 			{
-				CurrentNode.KpiFormulaMode = KpiFormulaMode.Measure;
+				CurrentNode.KpiFormulaMode = KpiFormulaMode.Measures;
 				CurrentNode.DefaultExpressionSet = new ExpressionSetReference();
 				CurrentNode.Measure = null;
 			}

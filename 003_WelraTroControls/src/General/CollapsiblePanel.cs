@@ -176,7 +176,7 @@ namespace WelraTro.Controls.General
 		private void InitializeComponent()
 		{
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(CollapsiblePanel));
-			this.m_divider = new WelraTro.Controls.General.DividerLabel();
+			this.m_divider = new WelraTro.Controls.DividerLabel();
 			this.m_panel = new System.Windows.Forms.Panel();
 			this.SuspendLayout();
 			// 

@@ -20,9 +20,9 @@ namespace WelraTro.Controls.General
             // WARNING: Do not modify the content of this method with the code editor.
 	
 					   System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(GradientButton));
-					   this.m_panel = new WelraTro.Controls.General.GradientPanel();
+					   this.m_panel = new WelraTro.Controls.GradientPanel();
 					   this.m_icon = new System.Windows.Forms.PictureBox();
-					   this.m_text = new WelraTro.Controls.General.LinkControl();
+					   this.m_text = new WelraTro.Controls.LinkControl();
 					   this.m_panel.SuspendLayout();
 					   ((System.ComponentModel.ISupportInitialize)(this.m_icon)).BeginInit();
 					   this.SuspendLayout();

@@ -183,7 +183,7 @@ namespace WelraTro.Controls.Report
             if (simple)
                 items = Localizer.LocalizeEnum(new Enum[] { RqlLogicalOperator.And, RqlLogicalOperator.Or });
             else
-                items = Localizer.LocalizeEnum(new Enum[] { RqlLogicalOperator.InAnd, RqlLogicalOperator.InOr, RqlLogicalOperator.NotInAnd, RqlLogicalOperator.NotInOr });
+                items = Localizer.LocalizeEnum(new Enum[] { RqlLogicalOperator.And, RqlLogicalOperator.Or, RqlLogicalOperator.AndNot, RqlLogicalOperator.OrNot });
 
             // The current operator is captured before DataSource is replaced. The swap changes the
             // selection, and the binding would write that change back.
@@ -199,7 +199,7 @@ namespace WelraTro.Controls.Report
 
         private void PopulateOperators()
         {
-            NameValueItem[] items = Localizer.LocalizeEnum(new Enum[] { RqlOperator.Equal, RqlOperator.NotEqual, RqlOperator.LessThan, RqlOperator.GreaterThan, RqlOperator.LessThanOrEqual, RqlOperator.GreaterThanOrEqual, RqlOperator.StartsWith, RqlOperator.NotStartsWith, RqlOperator.Contains, RqlOperator.NotContains });
+            NameValueItem[] items = Localizer.LocalizeEnum(new Enum[] { RqlOperator.Equal, RqlOperator.NotEqual, RqlOperator.LessThan, RqlOperator.GreaterThan, RqlOperator.LessThanOrEqual, RqlOperator.GreaterThanOrEqual, RqlOperator.BeginsWith, RqlOperator.NotBeginsWith, RqlOperator.Contains, RqlOperator.NotContains });
             this.OperatorDropDown.DataSource = items;
         }
 

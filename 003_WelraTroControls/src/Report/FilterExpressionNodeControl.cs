@@ -9,13 +9,9 @@ using WelraTro.ReportDesigner.Shared;
 using WelraTro.ReportDesigner.Shared.ViewModels.Windows;
 using WelraTro.Reporting.Expressions;
 using Infragistics.Shared;
-using WelraTro.Reporting.Persistence.Controllers;
 using WelraTro.Reporting.Report;
-using WelraTro.Reporting.Report.Expressions;
 using WelraTro.Controls.Configuration;
 using WelraTro.Framework;
-using WelraTro.Controls.Persistence;
-using WelraTro.Controls.Utils;
 using WelraTro.Toolkit;
 using WelraTro.Toolkit.Forms;
 
@@ -91,10 +87,10 @@ namespace WelraTro.Controls.Report
             {
                 // Containers cannot be edited here. The exception is caught below and shown to the
                 // user.
-                if (NodeReference.Type == NodeReferenceType.Container)
+                if (NodeReference.Type == NodeReferenceType.Trees)
                     throw new NotSupportedException();
 
-                if (NodeReference.Type == NodeReferenceType.Node && HasFilters)
+                if (NodeReference.Type == NodeReferenceType.Expressions && HasFilters)
                 {
                     // This assumes the expression node's parent is an ExpressionSetNode. Any other
                     // parent throws an invalid cast, which is handled like any other failure.

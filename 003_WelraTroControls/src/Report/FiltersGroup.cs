@@ -10,7 +10,6 @@ using WelraTro.Reporting.Report.Definition;
 using WelraTro.Reporting.Rql;
 using WelraTro.Toolkit;
 using WelraTro.Toolkit.Forms;
-using WelraTro.Toolkit.Localization;
 using U = WelraTro.Reporting.ExpressionInfoExtensions;
 
 namespace WelraTro.Controls.Report
@@ -183,7 +182,7 @@ namespace WelraTro.Controls.Report
 		internal void AddFilter(ExpressionInfo info)
 		{
 			if (MetaInfo.IsPeriodDimension(info) && this.Filters.Count > 0
-				&& this.Filters.First().Condition.GetPeriodFunction(out string period, out string function))
+				&& ExpressionTokens.GetPeriodFunction(this.Filters.First().Condition, out string period, out string function))
 			{
 				this.Filters.Clear();
 				this.RemoveAllControls();
@@ -216,7 +215,7 @@ namespace WelraTro.Controls.Report
 			// Both conditions must hold; a period attribute whose condition has no period function
 			// still gets a plain filter row.
 			if (MetaInfo.IsPeriodAttribute(info)
-				&& info.Condition.GetPeriodFunction(out string period, out string function))
+				&& ExpressionTokens.GetPeriodFunction(info.Condition, out string period, out string function))
 			{
 				fPeriodCtl = true;
 			}
@@ -417,7 +416,7 @@ namespace WelraTro.Controls.Report
 		{
 			this.components = new System.ComponentModel.Container();
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FiltersGroup));
-			this.m_contentPanel = new WelraTro.Controls.Report.TableLayoutPanelEx();
+			this.m_contentPanel = new WelraTro.Controls.TableLayoutPanelEx();
 			this.m_ultraGroup = new Infragistics.Win.Misc.UltraExpandableGroupBox();
 			this.m_toolTip = new System.Windows.Forms.ToolTip(this.components);
 			Infragistics.Win.Misc.UltraExpandableGroupBoxPanel ultraExpandableGroupBoxPanel1 = new Infragistics.Win.Misc.UltraExpandableGroupBoxPanel();

@@ -7,7 +7,6 @@ using WelraTro.CALSARIX.MetaProcessing;
 using WelraTro.Reporting;
 using WelraTro.Reporting.Rql;
 using WelraTro.Toolkit;
-using WelraTro.Toolkit.Localization;
 
 namespace WelraTro.Controls.Report
 {
@@ -112,11 +111,11 @@ namespace WelraTro.Controls.Report
 			{
 				// Only the first localized name is used; this cast assumes LocalizeEnum yields
 				// NameValueItem<object> items.
-				this.AddLabel(panel, ((NameValueItem<object>)Localizer.LocalizeEnum(info.LogicalOperator).First()).Name, foreColor);
+				this.AddLabel(panel, ((NameValueItem<object>)Localizer.LocalizeEnum(new System.Enum[] { info.LogicalOperator }).First()).Name, foreColor);
 			}
 
 			// Parenthesis is a flags value, so one filter can both open and close a group.
-			if (info.Parenthesis.HasFlag(RqlParenthesis.Begin))
+			if (info.Parenthesis.HasFlag(RqlParenthesis.Left))
 			{
 				this.AddLabel(panel, "(", foreColor);
 			}
@@ -128,11 +127,11 @@ namespace WelraTro.Controls.Report
 			// Set on the panel too so hovering between labels still shows the tooltip.
 			this.m_toolTip.SetToolTip(panel, toolTipText);
 
-			this.AddLabel(panel, ((NameValueItem<object>)Localizer.LocalizeEnum(info.Operator).First()).Name, foreColor);
+			this.AddLabel(panel, ((NameValueItem<object>)Localizer.LocalizeEnum(new System.Enum[] { info.Operator }).First()).Name, foreColor);
 
 			this.AddLabel(panel, info.Condition);
 
-			if (info.Parenthesis.HasFlag(RqlParenthesis.End))
+			if (info.Parenthesis.HasFlag(RqlParenthesis.Right))
 			{
 				this.AddLabel(panel, ")", foreColor);
 			}
@@ -179,7 +178,7 @@ namespace WelraTro.Controls.Report
 		{
 			this.components = new System.ComponentModel.Container();
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FiltersGroupView));
-			this.m_contentPanel = new WelraTro.Controls.Report.TableLayoutPanelEx();
+			this.m_contentPanel = new WelraTro.Controls.TableLayoutPanelEx();
 			this.m_ultraGroup = new Infragistics.Win.Misc.UltraExpandableGroupBox();
 			this.m_toolTip = new System.Windows.Forms.ToolTip(this.components);
 			Infragistics.Win.Misc.UltraExpandableGroupBoxPanel ultraExpandableGroupBoxPanel1 = new Infragistics.Win.Misc.UltraExpandableGroupBoxPanel();

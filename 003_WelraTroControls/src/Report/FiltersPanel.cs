@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Infragistics.Win.Misc;
 using WelraTro.Controls.Configuration;
-using WelraTro.ReportDesigner.Shared.Consumer;
 using WelraTro.Reporting;
 using WelraTro.Reporting.Expressions;
 using WelraTro.Reporting.Rql;
@@ -153,7 +152,7 @@ namespace WelraTro.Controls.Report
             m_contentPanel.SuspendLayout();
 
             var expressionNodeControl = AddExpressionNodeControl(node, nodeReference);
-            node.FilterGroups.ForEach(group =>
+            node.FilterGroups.ToList().ForEach(group =>
             {
                 var panel = AddControl(group, expressionNodeControl.TableLayoutPanel);
                 panel.ReadOnly = true;

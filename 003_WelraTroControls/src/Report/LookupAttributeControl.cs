@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using WelraTro.ReportDesigner.Shared.Consumer;
 using WelraTro.Reporting;
 using WelraTro.Reporting.Rql;
 using WelraTro.ReportDesigner.Shared.ViewModels.Windows;

@@ -186,7 +186,7 @@ namespace WelraTro.Controls.Report
                 return LookupDialogStyles.Parameters;
             }
 
-            if (_initialExpression.IsDrillSource())
+            if (ExpressionInfoExtensions.IsDrillSource(_initialExpression))
             {
                 return LookupDialogStyles.DrillTo;
             }

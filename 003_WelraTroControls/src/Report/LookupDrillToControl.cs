@@ -103,7 +103,7 @@ namespace WelraTro.Controls.Report
                 // Only filters whose conditions are drill sources are listed. A null condition is
                 // skipped.
                 items.AddRange(@group.Filters
-                    .Where(f => f.Condition != null && f.Condition.IsDrillSource())
+                    .Where(f => f.Condition != null && ExpressionInfoExtensions.IsDrillSource(f.Condition))
                     .Select(f => new NameValueItem("\t" + mi.GetModuleInfo(f.UniqueName).GetDisplayName(), f.Condition)));
             }
 

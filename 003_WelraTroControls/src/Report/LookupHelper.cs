@@ -23,7 +23,7 @@ namespace WelraTro.Controls.Report
                 // lookup array to its ParameterValueLookup.
                 switch (par.ParameterType)
                 {
-                    case ParameterType.CheckBoxList:
+                    case ParameterType.MultiList:
                     case ParameterType.MultiTree:
                     case ParameterType.Tree:
                     case ParameterType.DropDown:
@@ -37,7 +37,7 @@ namespace WelraTro.Controls.Report
                 {
                     value = par.Default;
                 }
-                else if (par.ParameterType == ParameterType.CheckBoxList && par.CheckAll)
+                else if (par.ParameterType == ParameterType.MultiList && par.CheckAll)
                 {
                     // CheckBoxList always fetched its lookups above, so here every lookup value
                     // starts selected.
@@ -77,10 +77,10 @@ namespace WelraTro.Controls.Report
             if (fTree)
             {
                 // Columns are located by their type, so the callback may return them in any order.
-                int treeCol = lookup.Columns.FindIndex(i => i.Type == LookupResultColumnType.Tree);
-                int idCol = lookup.Columns.FindIndex(i => i.Type == LookupResultColumnType.Id);
-                int descCol = lookup.Columns.FindIndex(i => i.Type == LookupResultColumnType.Description);
-                int indentCol = lookup.Columns.FindIndex(i => i.Type == LookupResultColumnType.Indent);
+                int treeCol = lookup.Columns.FindIndex(i => i.Type == LookupResultColumnType.TreeId);
+                int idCol = lookup.Columns.FindIndex(i => i.Type == LookupResultColumnType.TreeNodeId);
+                int descCol = lookup.Columns.FindIndex(i => i.Type == LookupResultColumnType.TreeNodeDescription);
+                int indentCol = lookup.Columns.FindIndex(i => i.Type == LookupResultColumnType.TreeNodeLevelNo);
                 oLookups = lookup.Rows.Select(row =>
                 {
                     int indent = System.Convert.ToInt32(row[indentCol]);

@@ -242,13 +242,13 @@ namespace WelraTro.Controls.Report
                 case ParameterType.Label:
                     ctrl = new ParameterLabel(info);
                     break;
-                case ParameterType.CheckAll:
+                case ParameterType.CheckBox:
                     ctrl = new ParameterCheckBox(info);
                     break;
-                case ParameterType.FreeText:
+                case ParameterType.Edit:
                     ctrl = new ParameterEdit(info);
                     break;
-                case ParameterType.Password:
+                case ParameterType.PasswordEdit:
                     ctrl = new ParameterPasswordEdit(info);
                     break;
                 case ParameterType.LookupEdit:
@@ -264,7 +264,7 @@ namespace WelraTro.Controls.Report
                 case ParameterType.DropDown:
                     ctrl = new ParameterDropDown(info);
                     break;
-                case ParameterType.CheckBoxList:
+                case ParameterType.MultiList:
                     ctrl = new ParameterMultiList(info);
                     break;
                 case ParameterType.Tree:
@@ -282,10 +282,10 @@ namespace WelraTro.Controls.Report
                 case ParameterType.DatePicker:
                     ctrl = new ParameterDatePicker(info);
                     break;
-                case ParameterType.DateRangePicker:
+                case ParameterType.DateRange:
                     ctrl = new ParameterDateRange(info);
                     break;
-                case ParameterType.PeriodRangePicker:
+                case ParameterType.PeriodSelection:
                     ctrl = new ParameterPeriodSelection(info);
                     break;
                 case ParameterType.Radio:

@@ -50,7 +50,7 @@ namespace WelraTro.Controls.Report
             {
                 // Selecting None loops back into the combo handler, which leaves the dates
                 // untouched and raises a postback.
-                m_cmbRange.SelectedValue = PeriodRangeNoFuture.None;
+                m_cmbRange.SelectedValue = PeriodRangeNoFuture.Custom;
             }
         }
 
@@ -67,7 +67,7 @@ namespace WelraTro.Controls.Report
             var range = GetRange();
             // None leaves the current dates as they are, so any custom range typed by the user
             // survives.
-            if (range != PeriodRange.None)
+            if (range != PeriodRange.Custom)
             {
                 var period = new PeriodCalculator().GetPeriod(range);
                 m_dtpStart.Value = period.StartDate;
@@ -89,7 +89,7 @@ namespace WelraTro.Controls.Report
                 // the two enums share underlying values.
                 return (PeriodRange)m_cmbRange.SelectedValue;
             }
-            return PeriodRange.None;
+            return PeriodRange.Custom;
         }
 
         public DateTime StartDate
@@ -102,6 +102,24 @@ namespace WelraTro.Controls.Report
         {
             get { return m_dtpEnd.Value; }
             set { m_dtpEnd.Value = value; }
+        }
+
+        public override ParameterValue Data
+        {
+            set
+            {
+                if (value.HasValue && value.Value is PeriodInterval interval)
+                {
+                    m_rangeEventLock = true;
+                    m_cmbRange.SelectedValue = (PeriodRangeNoFuture)(int)interval.Range;
+                    if (interval.StartDate > DateTimePicker.MinimumDateTime)
+                    {
+                        m_dtpStart.Value = interval.StartDate;
+                        m_dtpEnd.Value = interval.EndDate;
+                    }
+                    m_rangeEventLock = false;
+                }
+            }
         }
 
         override public object Value

@@ -37,7 +37,7 @@ namespace WelraTro.Controls.Report
                         {
                             // Only the first value of the lookup is used, since a single selection
                             // can hold one node.
-                            var item = lookup.Value.FirstOrDefault();
+                            var item = ((IEnumerable<object>)lookup.Value).FirstOrDefault();
                             // The match is by Tag equality over every depth of the tree, not just
                             // the top level, so the default can be a nested node.
                             m_treeView.SelectedNode = Descendants(m_treeView.Nodes).FirstOrDefault(n => Object.Equals(n.Tag, item));

@@ -7,7 +7,6 @@ using WelraTro.Toolkit;
 using MsgBox = WelraTro.Toolkit.Forms.MsgBox;
 using WelraTro.Toolkit.Data;
 using WelraTro.Toolkit.Forms;
-using Toolkit.Containers;
 using Resources = WelraTro.Framework.Resources;
 using WelraTro.Reporting;
 using WelraTro.Reporting.Report.Definition;
@@ -217,7 +216,7 @@ namespace WelraTro.Controls.Report
                             _parameterType.Selected = true;
                         else if (ModuleInfo.IsMeasure)
                             _typeEdit.Selected = true;
-                        else if (ModuleInfo.DataType == ModuleAttributeDataType.Temporal)
+                        else if (ModuleInfo.DataType == ModuleAttributeDataType.DateTime)
                         {
                             if (Parameter.ParameterType == ParameterType.PeriodSelection)
                                 _typeDateRange.Selected = true;
@@ -265,7 +264,7 @@ namespace WelraTro.Controls.Report
             switch (parameterType)
             {
                 case ParameterType.PeriodSelection:
-                case ParameterType.Number:
+                case ParameterType.DropDown:
                     _markAll.Checked = false;
                     _allowEmpty.Checked = false;
                     _allowMulti.Checked = false;
@@ -297,7 +296,7 @@ namespace WelraTro.Controls.Report
                     _hidden.Checked = false;
                     break;
 
-                case ParameterType.Text:
+                case ParameterType.Edit:
                     _defaultValue.Text = null;
                     _defaultValue.Enabled = false;
                     _defaultLookup.Enabled = false;
@@ -331,9 +330,9 @@ namespace WelraTro.Controls.Report
                 _allowEmpty.Enabled = false;
                 _allowEmpty.Checked = false;
                 _allowMulti.Enabled = false;
-                _allowMulti.Checked = parameterType != ParameterType.Text && parameterType != ParameterType.Tree;
-                _displayField.Enabled = parameterType != ParameterType.Text;
-                _displayFieldLookup.Enabled = parameterType != ParameterType.Text;
+                _allowMulti.Checked = parameterType != ParameterType.Edit && parameterType != ParameterType.Tree;
+                _displayField.Enabled = parameterType != ParameterType.Edit;
+                _displayFieldLookup.Enabled = parameterType != ParameterType.Edit;
             }
             else
             {
@@ -529,7 +528,7 @@ namespace WelraTro.Controls.Report
             // A null selection reads as the default value; None leaves the date pickers as they
             // are.
             var value = ((PeriodRange?)_dateRange.SelectedValue).GetValueOrDefault();
-            if (value == PeriodRange.None) return;
+            if (value == PeriodRange.Custom) return;
 
             var calculator = new PeriodCalculator();
             var period = calculator.GetPeriod(value);

@@ -1,6 +1,5 @@
 using WelraTro.Reporting;
 using WelraTro.Toolkit;
-using WelraTro.Reporting.ReportEngine;
 using WelraTro.Reporting.Report.Definition;
 
 namespace WelraTro.Controls.Report

@@ -34,5 +34,6 @@ namespace WelraTro.Reporting.Report.Definition
         URL,
         ConnectionString,
         Company,
+        Decorative,
     }
 }

@@ -87,6 +87,9 @@ namespace WelraTro.Reporting.Rql
 
 		[DisplayTerm("Not contains")]
 		NotContains = 0xC,
+
+		[DisplayTerm("Not begins with")]
+		NotBeginsWith = 0xD,
     }
 
 	/// <summary>
