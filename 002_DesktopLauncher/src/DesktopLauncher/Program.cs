@@ -1,5 +1,5 @@
 using DesktopLauncher.Exceptions;
-using DesktopLauncher.Forms;
+using WelraTro.Controls;
 using WelraTro.Toolkit.Forms;
 using System;
 using System.ComponentModel;

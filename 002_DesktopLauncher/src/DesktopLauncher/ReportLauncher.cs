@@ -36,7 +36,7 @@ namespace DesktopLauncher
 			_settingsPath = Path.Combine(MiscUtils.AppDataPath, "Settings");
 			_authenticationToken = paramCollection.Get("authenticationtoken");
 			_reportId = paramCollection.Get("id");
-			_readOnly = paramCollection.Get("runOnly") != null;
+			_readOnly = paramCollection.Get("runOnly") != null || Array.IndexOf(paramCollection.GetValues(null) ?? new string[0], "runOnly") >= 0;
 			TryEnsuringAddInIsNotDisabled();
 			TryEnsuringAddInIsLoadedAtStartup();
 		}
