@@ -25,6 +25,14 @@ namespace ExcelHost
             string addInPath = at >= 0 && at + 1 < list.Count ? list[at + 1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DesignerProgId + ".dll");
             if (at >= 0)
                 list.RemoveRange(at, Math.Min(2, list.Count - at));
+            // As VSTO does: the add-in's own .config is the configuration, and its folder is probed for its references.
+            if (File.Exists(addInPath + ".config"))
+                AppDomain.CurrentDomain.SetData("APP_CONFIG_FILE", Path.GetFullPath(addInPath + ".config"));
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+            {
+                string file = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(addInPath)), new AssemblyName(e.Name).Name + ".dll");
+                return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+            };
 
             var app = new Microsoft.Office.Interop.Excel.Application();
             var factory = new ApplicationFactory(app);

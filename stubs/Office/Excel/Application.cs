@@ -75,7 +75,7 @@ namespace Microsoft.Office.Interop.Excel
         public bool ScreenUpdating { get; set; } = true;
         public bool DisplayAlerts { get; set; } = true;
         public bool Visible { get; set; } = true;
-        public object CutCopyMode { get; set; } = 0;
+        public XlCutCopyMode CutCopyMode { get; set; } = 0;
         public XlMousePointer Cursor { get; set; } = XlMousePointer.xlDefault;
         public XlCalculation Calculation { get; set; } = XlCalculation.xlCalculationAutomatic;
         public XlCommentDisplayMode DisplayCommentIndicator { get; set; } = XlCommentDisplayMode.xlCommentIndicatorOnly;

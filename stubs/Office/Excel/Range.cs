@@ -427,7 +427,7 @@ namespace Microsoft.Office.Interop.Excel
             var target = Destination as Range;
             if (target == null)
             {
-                Application.CutCopyMode = 1;
+                Application.CutCopyMode = XlCutCopyMode.xlCopy;
                 return true;
             }
             var a = First;

@@ -10,6 +10,7 @@ namespace Microsoft.Office.Interop.Excel
 {
     public enum XlSheetVisibility { xlSheetVisible = -1, xlSheetHidden = 0, xlSheetVeryHidden = 2 }
     public enum XlListObjectSourceType { xlSrcExternal = 0, xlSrcRange = 1 }
+    public enum XlCutCopyMode { xlCopy = 1, xlCut = 2 }
     public enum XlYesNoGuess { xlGuess = 0, xlYes = 1, xlNo = 2 }
     public enum XlPivotTableSourceType { xlDatabase = 1, xlExternal = 2 }
     public enum XlPivotTableVersionList { xlPivotTableVersion12 = 3, xlPivotTableVersion14 = 4 }
@@ -275,7 +276,7 @@ namespace Microsoft.Office.Interop.Excel
 
     public class ListObject
     {
-        public string Name { get; internal set; }
+        public string Name { get; set; }
         public Range Range { get; internal set; }
     }
 
