@@ -10,14 +10,12 @@ using WelraTro.Reporting;
 using WelraTro.Reporting.Execute;
 using WelraTro.Reporting.Report;
 using WelraTro.Reporting.Report.Instance;
-using WelraTro.Reporting.Report.Shared;
 using WelraTro.ReportDesigner.Shared.Mappers;
 using WelraTro.ReportDesigner.Shared.Services;
 using WelraTro.ReportDesigner.Shared.ViewModels.Api;
 using WelraTro.ReportDesigner.Shared.ViewModels.Windows;
 using RestSharp;
 using ConnectionState = Microsoft.AspNet.SignalR.Client.ConnectionState;
-using DataColumn = WelraTro.Reporting.Report.Shared.DataColumn;
 using ParameterValue = WelraTro.Reporting.ParameterValue;
 using ParameterValueCollection = WelraTro.Reporting.ParameterValueCollection;
 
@@ -428,7 +426,7 @@ namespace WelraTro.WebAdapter
 			// Status updates are only received if this handler is registered before the job is
 			// posted, which is why this runs ahead of the request. _hubProxy is set only after a
 			// successful sign-in.
-			_reportExecutionStatusHandler = _hubProxy.On<ExecuteReportStatusResult>("ReportDesignerStatusUpdate", x => showExecuteResult?.Invoke(x, callback, cancelToken));
+			_reportExecutionStatusHandler = _hubProxy?.On<ExecuteReportStatusResult>("ReportDesignerStatusUpdate", x => showExecuteResult?.Invoke(x, callback, cancelToken));
 		}
 
 		#endregion ExecuteReport
@@ -488,7 +486,7 @@ namespace WelraTro.WebAdapter
 		{
 			// Same single-subscription rule as execution status, but on the storage update event.
 			_storageStatusHandler?.Dispose();
-			_storageStatusHandler = _hubProxy.On<StorageStatusResult>("ReportDesignerStorageUpdate", x => showStorageResult?.Invoke(x, callback));
+			_storageStatusHandler = _hubProxy?.On<StorageStatusResult>("ReportDesignerStorageUpdate", x => showStorageResult?.Invoke(x, callback));
 		}
 
 		#endregion StoreData

@@ -99,11 +99,11 @@ namespace WelraTro.WebAdapter
 		/// <param name="arguments">Requests' arguments.</param>
 		/// <returns>Valid response, if any; default(<typeparamref name="TResult" />) otherwise.</returns>
 		public TResult ExecuteGet<TResult>(
-			string resourcePath, IEnumerable<KeyValuePair<string, string>> arguments, bool wantXmlResponse = false)
+			string resourcePath, IEnumerable<KeyValuePair<string, string>> arguments, bool wantXmlResponse = false, bool skipLogin = false)
 			where TResult : new()
 		{
 			IRestRequest request = CreateRequest(resourcePath, arguments);
-			return ExecuteGetRequest<TResult>(request, wantXmlResponse);
+			return ExecuteGetRequest<TResult>(request, wantXmlResponse, skipLogin);
 		}
 
 		/// <summary>
@@ -150,10 +150,10 @@ namespace WelraTro.WebAdapter
 		/// <returns>Valid response, if any; default(<typeparamref name="T" />) otherwise.</returns>
 		public Task<T> ExecuteGetAsync<T>(
 			string resourcePath, IEnumerable<KeyValuePair<string, string>> queryArguments,
-			CancellationToken cancelToken = new CancellationToken(), bool contentExptected = true)
+			CancellationToken cancelToken = new CancellationToken(), bool contentExptected = true, bool skipLogin = true)
 		{
 			IRestRequest request = CreateRequest(resourcePath, queryArguments);
-			return ExecuteGetAsync<T>(request, cancelToken: cancelToken, contentExpected: contentExptected);
+			return ExecuteGetAsync<T>(request, cancelToken: cancelToken, contentExpected: contentExptected, skipLogin: skipLogin);
 		}
 
 		public Task<T> ExecuteGetXmlAsync<T>(string resourcePath, IEnumerable<KeyValuePair<string, string>> queryArguments,
@@ -174,15 +174,17 @@ namespace WelraTro.WebAdapter
 		/// <param name="contentExpected"></param>
 		/// <returns>Valid response, if any; default(<typeparamref name="T" />) otherwise.</returns>
 		public async Task<T> ExecuteGetAsync<T>(IRestRequest request, bool wantXmlResult = false,
-			CancellationToken cancelToken = new CancellationToken(), bool contentExpected = true)
+			CancellationToken cancelToken = new CancellationToken(), bool contentExpected = true, bool skipLogin = true, bool skipExceptionPopup = false)
 		{
-			// This path never calls GetAuthenticationCookie, so a cookie set on this reply is not
-			// kept.
+			// Unless skipLogin is false this path does not call GetAuthenticationCookie, so a
+			// cookie set on this reply is not kept.
 			RestClient client = CreateClient(wantXmlResult);
 			IRestResponse<T> response = await client.ExecuteGetAsync<T>(request, cancelToken);
 			// With contentExpected false, only 204 No Content counts as success and a null Data is
 			// allowed.
-			ValidateResponse(response, contentExpected);
+			ValidateResponse(response, contentExpected, !skipExceptionPopup);
+			if (!skipLogin)
+				GetAuthenticationCookie(response);
 			return response.Data;
 		}
 
@@ -386,13 +388,14 @@ namespace WelraTro.WebAdapter
 		/// <param name="request">The request to be executed.</param>
 		/// <param name="wantXmlResponse">Whether request expects to get XML file (Default=false, meaning Json).</param>
 		/// <returns>Valid response, if any; default(<typeparamref name="TResult" />) otherwise.</returns>
-		public TResult ExecuteRequest<TResult>(IRestRequest request, bool wantXmlResponse = false)
+		public TResult ExecuteRequest<TResult>(IRestRequest request, bool wantXmlResponse = false, bool skipLogin = false)
 			where TResult : new()
 		{
 			RestClient client = CreateClient(wantXmlResponse);
 			IRestResponse<TResult> response = client.Execute<TResult>(request);
 			ValidateResponse(response);
-			GetAuthenticationCookie(response);
+			if (!skipLogin)
+				GetAuthenticationCookie(response);
 			return response.Data;
 		}
 
@@ -404,11 +407,11 @@ namespace WelraTro.WebAdapter
 		/// <param name="request">The request to be executed.</param>
 		/// <param name="wantXmlResponse">Whether request expects to get XML file (Default=false, meaning Json).</param>
 		/// <returns>Valid response, if any; default(<typeparamref name="Tresult" />) otherwise.</returns>
-		public Tresult ExecuteGetRequest<Tresult>(IRestRequest request, bool wantXmlResponse = false)
+		public Tresult ExecuteGetRequest<Tresult>(IRestRequest request, bool wantXmlResponse = false, bool skipLogin = false)
 			where Tresult : new()
 		{
 			request.Method = Method.GET;
-			return ExecuteRequest<Tresult>(request, wantXmlResponse);
+			return ExecuteRequest<Tresult>(request, wantXmlResponse, skipLogin);
 		}
 
 		/// <summary>
@@ -643,15 +646,16 @@ namespace WelraTro.WebAdapter
 		/// <param name="response">Response.</param>
 		/// <param name="contentExpected">FInd more precise description from caller whether response content is expected, 
 		/// it might cause different response <see cref="HttpStatusCode"/></param>
-		private static void ValidateResponse<T>(IRestResponse<T> response, bool contentExpected = true)
+		private static void ValidateResponse<T>(IRestResponse<T> response, bool contentExpected = true, bool logError = true)
 		{
-			Exception ex = ValidateResponse(response, contentExpected: contentExpected);
+			Exception ex = ValidateResponse((IRestResponse)response, contentExpected, logError);
 
 			// A successful status with null Data is an error only when content was expected.
 			if (ex == null && response.Data == null && contentExpected)
 			{
 				ex = new WebResponseException("Response was OK, but no data was received.", response.StatusCode);
-				Logger.Global.LogError(ex);
+				if (logError)
+					Logger.Global.LogError(ex);
 			}
 
 			if (ex != null)
@@ -664,7 +668,7 @@ namespace WelraTro.WebAdapter
 		/// <param name="response">Response.</param>
 		/// <param name="contentExpected">FInd more precise description from caller whether response content is expected, 
 		/// it might cause different response <see cref="HttpStatusCode"/></param>
-		private static Exception ValidateResponse(IRestResponse response, bool contentExpected = true)
+		private static Exception ValidateResponse(IRestResponse response, bool contentExpected = true, bool logError = true)
 		{
 			Exception ex = null;
 
@@ -724,7 +728,7 @@ namespace WelraTro.WebAdapter
 				}
 			}
 
-			if (ex != null)
+			if (ex != null && logError)
 			{
 				Logger.Global.LogError(ex);
 				// Content is escaped because it is passed as a format argument-bearing message and
