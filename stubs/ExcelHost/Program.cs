@@ -1,5 +1,6 @@
 // Stand-in for Excel's host process: creates the stand-in Application, loads the add-ins as VSTO and COM would, opens the workbook named on the command line.
 using System;
+using System.Configuration;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -25,9 +26,7 @@ namespace ExcelHost
             string addInPath = at >= 0 && at + 1 < list.Count ? list[at + 1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DesignerProgId + ".dll");
             if (at >= 0)
                 list.RemoveRange(at, Math.Min(2, list.Count - at));
-            // As VSTO does: the add-in's own .config is the configuration, and its folder is probed for its references.
-            if (File.Exists(addInPath + ".config"))
-                AppDomain.CurrentDomain.SetData("APP_CONFIG_FILE", Path.GetFullPath(addInPath + ".config"));
+            // As VSTO does, the add-in's folder is probed for its references.
             AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
             {
                 string file = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(addInPath)), new AssemblyName(e.Name).Name + ".dll");
@@ -39,8 +38,8 @@ namespace ExcelHost
             var form = new HostForm(app, factory);
             form.Load += (s, e) =>
             {
-                var addIn = File.Exists(addInPath) ? LoadAddIn(app, factory, addInPath, form) : null;
                 AddInRegistry.Register(GalsaTro.ProgId, typeof(GalsaTro));
+                var addIn = File.Exists(addInPath) ? LoadAddIn(app, factory, addInPath, form) : null;
                 app.AddIns.Add(GalsaTro.ProgId).Installed = true;
                 form.AddIn = addIn;
                 if (list.Count > 0)
@@ -58,7 +57,12 @@ namespace ExcelHost
         {
             try
             {
-                var type = Assembly.LoadFrom(path).GetType(DesignerProgId + ".ThisAddIn", true);
+                var assembly = Assembly.LoadFrom(path);
+                // As VSTO does, the add-in's own .config is its configuration (Mono ignores APP_CONFIG_FILE, so it is handed in).
+                if (File.Exists(path + ".config"))
+                    assembly.GetType("WelraTro.ReportPlayer.Settings")?.GetProperty("Configuration")?.SetValue(null,
+                        ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = path + ".config" }, ConfigurationUserLevel.None));
+                var type = assembly.GetType(DesignerProgId + ".ThisAddIn", true);
                 var addIn = Activator.CreateInstance(type, factory, factory);
                 Call(addIn, "Initialize");
                 Call(addIn, "InitializeDataBindings");

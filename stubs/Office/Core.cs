@@ -148,6 +148,8 @@ namespace Microsoft.Office.Core
             ? Items.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new ArgumentException("Property " + name + " not found.")
             : Items[Convert.ToInt32(Index) - 1];
 
+        public DocumentProperty Add(string Name, bool LinkToContent, object Type, object Value) => Add(Name, LinkToContent, Type, Value, null);
+
         public DocumentProperty Add(string Name, bool LinkToContent, object Type = null, object Value = null, object LinkSource = null)
         {
             if (Items.Any(p => string.Equals(p.Name, Name, StringComparison.OrdinalIgnoreCase)))

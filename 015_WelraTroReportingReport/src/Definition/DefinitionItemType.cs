@@ -21,5 +21,9 @@ namespace WelraTro.Reporting.Report.Definition
         /// The cell
         /// </summary>
         Cell,
+        Storage,
+        Table,
+        Formula,
+        Elements,
     };
 }

@@ -13,5 +13,6 @@ namespace WelraTro.Reporting.Report.Definition
         Row = 1,
         Column = 2,
         Both = 3,
+        CellValue = 4,
     }
 }
