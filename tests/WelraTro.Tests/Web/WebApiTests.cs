@@ -46,9 +46,16 @@ namespace WelraTro.Tests.Web
 {
     public class WebApiTests
     {
+        // Controllers are looked up in this assembly only: other loaded assemblies hold WPF types Mono cannot load.
+        class TestAssemblies : System.Web.Http.Dispatcher.IAssembliesResolver
+        {
+            public ICollection<System.Reflection.Assembly> GetAssemblies() => new[] { typeof(WebApiTests).Assembly };
+        }
+
         private static async Task<HttpResponseMessage> Send(HttpMethod method, string path, string token = null)
         {
             var config = new HttpConfiguration();
+            config.Services.Replace(typeof(System.Web.Http.Dispatcher.IAssembliesResolver), new TestAssemblies());
             NamespaceHttpControllerSelector.Configure(config);
             WebApiDeveloperHelper.Configure(config);
             using (var client = new HttpClient(new HttpServer(config)))
