@@ -15,18 +15,18 @@ namespace WelraTro.Controls.Report
         private readonly TextBox m_name = new TextBox { Dock = DockStyle.Top };
         private readonly ListBox m_fields = new ListBox { Dock = DockStyle.Top, Height = 120, AllowDrop = true };
         private readonly FiltersPanel m_filtersPanel = new FiltersPanel { Dock = DockStyle.Fill };
+        private readonly SplitContainer m_split = new SplitContainer { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel1 };
         private DrillToContext m_context;
 
         public DrillToBuilderControl()
         {
-            var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 220 };
-            split.Panel1.Controls.Add(m_moduleTree);
-            split.Panel2.Controls.Add(m_filtersPanel);
-            split.Panel2.Controls.Add(m_fields);
-            split.Panel2.Controls.Add(new Label { Text = "Fields (double-click a field in the tree to add it, Del removes):", Dock = DockStyle.Top, Height = 20 });
-            split.Panel2.Controls.Add(m_name);
-            split.Panel2.Controls.Add(new Label { Text = "Name:", Dock = DockStyle.Top, Height = 20 });
-            Controls.Add(split);
+            m_split.Panel1.Controls.Add(m_moduleTree);
+            m_split.Panel2.Controls.Add(m_filtersPanel);
+            m_split.Panel2.Controls.Add(m_fields);
+            m_split.Panel2.Controls.Add(new Label { Text = "Fields (double-click a field in the tree to add it, Del removes):", Dock = DockStyle.Top, Height = 20 });
+            m_split.Panel2.Controls.Add(m_name);
+            m_split.Panel2.Controls.Add(new Label { Text = "Name:", Dock = DockStyle.Top, Height = 20 });
+            Controls.Add(m_split);
             m_moduleTree.NodeDoubleClicked += (s, e) => AddField(e.Node as ModuleNode);
             m_fields.KeyDown += (s, e) => { if (e.KeyCode == Keys.Delete && m_fields.SelectedIndex >= 0) m_fields.Items.RemoveAt(m_fields.SelectedIndex); };
             m_fields.DragOver += (s, e) => e.Effect = e.Data.GetDataPresent(ModuleNode.DataFormat) ? DragDropEffects.Copy : DragDropEffects.None;
@@ -42,6 +42,7 @@ namespace WelraTro.Controls.Report
         public void Init(DrillToContext context)
         {
             m_context = context;
+            m_split.SplitterDistance = Math.Min(260, Width / 3);
             m_name.Text = context.Name;
             m_fields.Items.Clear();
             if (context.Fields != null)
