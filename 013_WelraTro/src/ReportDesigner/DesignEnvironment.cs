@@ -274,7 +274,7 @@ namespace WelraTro.ReportDesigner
                         }
 
                         curDef.Items.Validate();
-                        Worksheet ws = wb.FindWorksheetByKey(excelMap.Sheet, true);
+                        Worksheet ws = ExcelSheetWriter.FindWorksheetByKey(wb, excelMap.Sheet, true);
                         // sheet doesn't exist based on key... use the index as a last resort
                         if (ws == null)
                         {
@@ -433,19 +433,19 @@ namespace WelraTro.ReportDesigner
                 string function = null;
                 if (element is SelectionElement)
                 {
-                    function = ExcelFunctions.Invariant.GetFormula(ExcelFunctionType.RqlExcelSelection,
+                    function = ExcelFunctions.Invariant.GetFormula(ExcelFunctionType.Get,
                         ((SelectionElement)element).Columns[0].DimensionName,
                         ((SelectionElement)element).Columns[0].Name);
                 }
                 else if (element is ReferenceElement)
                 {
-                    function = ExcelFunctions.Invariant.GetFormula(ExcelFunctionType.RqlExcelReference,
+                    function = ExcelFunctions.Invariant.GetFormula(ExcelFunctionType.Reference,
                         ((ReferenceElement)element).Range,
-                        ((ReferenceElement)element).Type == ReferenceType.None ? null : ((int)((ReferenceElement)element).Type).ToString());
+                        ((ReferenceElement)element).Type == ReferenceType.Auto ? null : ((int)((ReferenceElement)element).Type).ToString());
                 }
                 else if (element is ParameterElement)
                 {
-                    function = ExcelFunctions.Invariant.GetFormula(ExcelFunctionType.RqlExcelParameter,
+                    function = ExcelFunctions.Invariant.GetFormula(ExcelFunctionType.Parameter,
                         ((ParameterElement)element).Parameter);
                 }
                 item.Formula = function;
@@ -544,7 +544,7 @@ namespace WelraTro.ReportDesigner
                 // The list is assigned only after every sheet has been processed, so a failed
                 // build leaves the old mappings in place.
                 Definition.Excel = mapList;
-                Logger.ReportingApp.LogVerbose(() => Definition.SerializeToString());
+                Logger.ReportingApp.LogVerbose(() => XmlUtils.SerializeToString(Definition));
             }
             catch (Exception ex)
             {
@@ -677,7 +677,7 @@ namespace WelraTro.ReportDesigner
                     Workbook.CustomXMLParts.SelectByID(ReportXmlId)?.Delete();
                 }
 
-                string xml = Definition.SerializeToString();
+                string xml = XmlUtils.SerializeToString(Definition);
 
                 SetEmbeddedReport(xml, newFileName, DesignerApp.DesignerSettings.Excel2003Compatibility);
 
@@ -766,7 +766,7 @@ namespace WelraTro.ReportDesigner
                 {
                     Logger.ReportingApp.LogInfo("Auto creating Parameter on " + info.UniqueName);
                     var paramTitle = info.GetDisplayName();
-                    var newParam = new Parameter(Parameter.GetValidName(paramTitle), string.Format(Resources.ParameterDefaultPrompt, paramTitle), info.GetDataType(), ParameterType.FilterValue);
+                    var newParam = new Parameter(Parameter.GetValidName(paramTitle), string.Format(Resources.ParameterDefaultPrompt, paramTitle), info.GetDataType(), ParameterType.LookupEdit);
                     var isPeriod = meta.IsPeriodDimension(info);
                     // Period parameters require a single non-blank value. All other parameters
                     // allow blank and multiple selection.
@@ -1288,7 +1288,7 @@ namespace WelraTro.ReportDesigner
         {
             if (SheetSelectionChange != null)
             {
-                var selectedRange = new ExcelRange(target.Address());
+                var selectedRange = new ExcelRange(ExcelHelper.Address(target));
                 DefinitionItemCollection itemCol = ActiveSheetMapping.LayoutDefinition.Items;
                 DefinitionItem item = null;
                 // A lookup failure is treated as inconsistent mapping. The items are repaired, and

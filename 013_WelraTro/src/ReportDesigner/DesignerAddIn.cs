@@ -15,7 +15,7 @@ using WelraTro.ReportDesigner.Shared;
 using WelraTro.ReportDesigner.Shared.ViewModels.Windows;
 using WelraTro.ReportPlayer;
 using WelraTro.ReportPlayer.Forms;
-using WelraTro.ReportPlayer.Logger;
+using static WelraTro.ReportPlayer.Logger;
 using WelraTro.Toolkit;
 using WelraTro.Toolkit.Forms;
 using WelraTro.Toolkit.IO;
@@ -126,7 +126,7 @@ namespace WelraTro.ReportDesigner
             DesignerTaskPane.DockPositionRestrict = MsoCTPDockPositionRestrict.msoCTPDockPositionRestrictNoHorizontal;
             // The first check reads DesignDockStyle but the second reads DockStyle. Any other
             // value docks the pane floating.
-            DesignerTaskPane.DockPosition = DesignerApp.HistorySettings.DesignDockStyle == DockingStyle.Left ? MsoCTPDockPosition.msoCTPDockPositionLeft
+            DesignerTaskPane.DockPosition = DesignerApp.HistorySettings.DockStyle == DockingStyle.Left ? MsoCTPDockPosition.msoCTPDockPositionLeft
                 : DesignerApp.HistorySettings.DockStyle == DockingStyle.Right ? MsoCTPDockPosition.msoCTPDockPositionRight : MsoCTPDockPosition.msoCTPDockPositionFloating;
 
             var width = 250 + SystemInformation.SizingBorderWidth * 2 + 10;
@@ -716,12 +716,12 @@ namespace WelraTro.ReportDesigner
                 // paste does nothing.
                 var data = XmlUtils.DeserializeFromString<ReportingData>((string)doData.GetData("SOLRODORReport"));
 
-                var wb = data.WorkbookName.FindWorkbook();
+                var wb = ExcelHelper.FindWorkbook(data.WorkbookName);
                 if (wb == null)
                 {
                     return;
                 }
-                var sheet = wb.FindWorksheet(data.WorksheetName);
+                var sheet = ExcelHelper.FindWorksheet(wb, data.WorksheetName);
 
                 if (sheet != null)
                 {
@@ -999,7 +999,7 @@ namespace WelraTro.ReportDesigner
             else
             {
                 var name = Path.GetFileNameWithoutExtension(workbook.FullName);
-                var data = workbook.FullName.ReadAllBytes();
+                var data = File.ReadAllBytes(workbook.FullName);
                 // With a manifest, the bytes are sent as a draft of that report id. Without one,
                 // they are imported as a new report.
                 var result = manager.Manifest != null ? SaveReportDraft(Guid.Parse(manager.Manifest.ReportId), data) :  UploadReportCore(name, data);

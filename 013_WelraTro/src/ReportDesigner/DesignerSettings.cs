@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using Infragistics.Win.UltraWinTabControl;
 using Microsoft.Office.Interop.Excel;
 using WelraTro.Reporting;
-using WelraTro.Reporting.Models;
 using WelraTro.ReportDesigner.Forms;
 using WelraTro.ReportDesigner.Shared.ViewModels.Windows;
 using WelraTro.ReportPlayer;

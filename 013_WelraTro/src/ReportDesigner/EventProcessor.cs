@@ -2,13 +2,11 @@ using System;
 using Microsoft.Office.Interop.Excel;
 using System.Windows.Forms;
 
-using Constants = WelraTro.GalsaTro.Constants;
 using WelraTro.Toolkit;
 using WelraTro.Reporting.Report.Render;
 using WelraTro.ReportPlayer;
 
 using SheetMapping = WelraTro.ReportDesigner.Mapping.SheetMapping;
-using SheetMappingEx = WelraTro.ReportDesigner.Mapping.SheetMappingEx;
 
 namespace WelraTro.ReportDesigner
 {

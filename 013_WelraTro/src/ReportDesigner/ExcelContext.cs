@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Excel = Microsoft.Office.Interop.Excel;
-using Core = Microsoft.Office.Core;
 
 using WelraTro.Toolkit;
 using WelraTro.Reporting.Report;
@@ -15,6 +14,8 @@ using WelraTro.Reporting.Report.Render;
 
 namespace WelraTro.ReportDesigner
 {
+    using Core = Microsoft.Office.Core;
+
     #region Context
 
     /// <summary>

@@ -36,10 +36,10 @@ namespace WelraTro.ReportDesigner
             AbsColumn = absColumn;
             switch (type)
             {
-                case DefinitionItemType.Rows:
+                case DefinitionItemType.Row:
                     m_range = ExcelHelper.Default.GetRows(row, size);
                     break;
-                case DefinitionItemType.Columns:
+                case DefinitionItemType.Column:
                     m_range = ExcelHelper.Default.GetColumns(column, size);
                     break;
                 case DefinitionItemType.Cell:
@@ -66,7 +66,7 @@ namespace WelraTro.ReportDesigner
             {
                 switch (Type)
                 {
-                    case DefinitionItemType.Columns:
+                    case DefinitionItemType.Column:
                     case DefinitionItemType.Cell:
                         // Types without that axis report 0 rather than reading the range.
                         return m_range.Column;
@@ -84,7 +84,7 @@ namespace WelraTro.ReportDesigner
             {
                 switch (Type)
                 {
-                    case DefinitionItemType.Rows:
+                    case DefinitionItemType.Row:
                     case DefinitionItemType.Cell:
                         return m_range.Row;
                     default:
@@ -100,9 +100,9 @@ namespace WelraTro.ReportDesigner
             {
                 switch (Type)
                 {
-                    case DefinitionItemType.Rows:
+                    case DefinitionItemType.Row:
                         return m_range.Rows.Count;
-                    case DefinitionItemType.Columns:
+                    case DefinitionItemType.Column:
                         return m_range.Columns.Count;
                     case DefinitionItemType.Cell:
                         // A single cell always spans one.
@@ -120,10 +120,10 @@ namespace WelraTro.ReportDesigner
         {
             switch (Type)
             {
-                case DefinitionItemType.Columns:
+                case DefinitionItemType.Column:
                     m_range = ExcelHelper.Default.GetColumns(from, size);
                     break;
-                case DefinitionItemType.Rows:
+                case DefinitionItemType.Row:
                     m_range = ExcelHelper.Default.GetRows(from, size);
                     break;
             }

@@ -33,7 +33,7 @@ namespace WelraTro.ReportDesigner
                     {
                         DimensionName = ra.DimensionName,
                         Name = ra.Name,
-                        Operator = RqlOperator.EqualTo,
+                        Operator = RqlOperator.Equal,
                         Condition = "{DrillSource." + ra.UniqueName + "}",
                     }
                 };

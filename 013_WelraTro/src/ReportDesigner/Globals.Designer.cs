@@ -33,6 +33,10 @@ namespace WelraTro.ReportDesigner
             }
         }
         
+        private static ThisAddIn _ThisAddIn;
+
+        private static ThisRibbonCollection _ThisRibbonCollection;
+
         private static Microsoft.Office.Tools.Excel.ApplicationFactory _factory;
         
         internal static Microsoft.Office.Tools.Excel.ApplicationFactory Factory

@@ -1,10 +1,8 @@
 using Microsoft.Office.Interop.Excel;
 using Microsoft.Office.Tools.Ribbon;
 using WelraTro.Framework;
-using WelraTro.Framework.Resources;
-using WelraTro.Reporting.Extension;
 using WelraTro.ReportPlayer;
-using WelraTro.ReportPlayer.Logger;
+using static WelraTro.ReportPlayer.Logger;
 using System;
 using System.Diagnostics;
 using System.Windows.Forms;
@@ -220,7 +218,7 @@ namespace WelraTro.ReportDesigner
                 {
                     // Marking the workbook unsaved makes Excel prompt to save the changed header;
                     // Cancel leaves the saved state as it was.
-                    designerAddIn.DesignerApp.CurrentManager.ExcelContext.Workbook.Saved = false;
+                    ((Workbook)designerAddIn.DesignerApp.CurrentManager.ExcelContext.Workbook).Saved = false;
                 }
             });
         }
@@ -270,7 +268,7 @@ namespace WelraTro.ReportDesigner
         private void ToggleAutoParameter_Click(object sender, RibbonControlEventArgs e)
         {
             Logger.ReportingApp.LogEnter();
-            DesignerApp designerApp = Globals.GetDesignerApp(Globals.ThisAddIn.Application.Hwnd);
+            ReportDesignerApplication designerApp = Globals.GetDesignerApp(Globals.ThisAddIn.Application.Hwnd);
             // Unlike the other handlers this runs without FailSafeMethod, so an exception here
             // reaches the ribbon.
             designerApp.DesignerSettings.AutoParameters = ToggleAutoParameter.Checked;

@@ -96,7 +96,7 @@ namespace WelraTro.ReportDesigner
                     elm.ReferenceCell = match.Result("${Range}");
                     string type = match.Result("${Type}");
                     // An unrecognised reference type falls back to Cell.
-                    elm.ReferenceType = type.EnumParse(ReferenceType.Cell);
+                    elm.ReferenceType = type.EnumParse(ReferenceType.Auto);
                     elm.Type = ExcelFunctionType.Reference;
                 }
                 else if (match.Result("${Function}") == "SOLRODORFunc")
@@ -108,7 +108,7 @@ namespace WelraTro.ReportDesigner
                     elm.ModuleInfo = meta.GetPeriodInfo();
                     elm.GroupName = meta.GetGroupName(elm.ModuleInfo);
                     elm.Name = name;
-                    elm.Type = ExcelFunctionType.Report;
+                    elm.Type = ExcelFunctionType.Function;
                 }
                 else
                 {
@@ -118,7 +118,7 @@ namespace WelraTro.ReportDesigner
                     elm.GroupName = meta.GetGroupName(attr);
                     elm.DimensionName = attr.DimensionName;
                     elm.Name = attr.Name;
-                    elm.Type = ExcelFunctionType.Dimension;
+                    elm.Type = ExcelFunctionType.Get;
                 }
                 m_elements.Add(elm);
             }
@@ -130,7 +130,7 @@ namespace WelraTro.ReportDesigner
         /// <summary>
         /// True when any element of any cell maps to a pattern KPI module.
         /// </summary>
-        public bool HasMeasure => this.SelectMany(i => i.Elements).Any(i => i.ModuleInfo != null && i.ModuleInfo.AttributeType == ModuleAttributeType.PatternKpi);
+        public bool HasMeasure => this.SelectMany(i => i.Elements).Any(i => i.ModuleInfo != null && i.ModuleInfo.AttributeType == ModuleAttributeType.Measure);
 
         public override string ToString()
         {

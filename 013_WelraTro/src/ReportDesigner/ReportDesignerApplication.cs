@@ -2,10 +2,10 @@ using System;
 using System.Threading.Tasks;
 using Microsoft.Office.Interop.Excel;
 using WelraTro.Reporting.Report.Excel;
-using WelraTro.Reporting.Models;
 using WelraTro.ReportDesigner.Forms;
 using WelraTro.ReportDesigner.Shared.ViewModels.Windows;
 using WelraTro.ReportPlayer;
+using Logger = WelraTro.ReportPlayer.Logger;
 using WelraTro.Toolkit;
 
 namespace WelraTro.ReportDesigner

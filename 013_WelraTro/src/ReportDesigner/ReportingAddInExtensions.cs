@@ -1,6 +1,7 @@
 namespace WelraTro.ReportDesigner
 {
     using WelraTro.ReportPlayer;
+    using Logger = WelraTro.ReportPlayer.Logger;
     using WelraTro.Toolkit;
     using WelraTro.Toolkit.Forms;
     using System;

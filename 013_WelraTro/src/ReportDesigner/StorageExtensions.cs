@@ -1,6 +1,5 @@
 using WelraTro.Reporting;
 using WelraTro.Reporting.Report.Definition;
-using WelraTro.Reporting.Report.Dimension.Ast;
 using WelraTro.Reporting.Rql;
 using WelraTro.Toolkit;
 using System;
@@ -44,7 +43,7 @@ namespace WelraTro.ReportDesigner
 
         private static IEnumerable<ModuleNode> GetHidden(this ModuleNode node)
         {
-            return node.GetChildren().Where(c => c.Type == ModuleInfoType.HiddenAttribute);
+            return node.GetChildren().Where(c => c.Type == ModuleInfoType.HiddenItems);
         }
 
         /// <summary>
@@ -61,7 +60,7 @@ namespace WelraTro.ReportDesigner
         public static IEnumerable<ModuleInfo> GetValueInfos(this IEnumerable<ModuleNode> nodes)
         {
             return from n in nodes
-                   where n.StorageType == ModuleStorageType.StoredAttribute
+                   where n.StorageType == ModuleStorageType.Value
                    select n.Value as ModuleInfo;
         }
 

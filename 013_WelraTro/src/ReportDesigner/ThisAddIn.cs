@@ -466,7 +466,7 @@ namespace WelraTro.ReportDesigner
             addIn.FailSafeEvent(() =>
             {
                 // Only sheets produced by rendering a report are passed on to the designer.
-                if (sw.Type == Reporting.Report.Render.WrapperType.RenderedSheet)
+                if (sw.Type == Reporting.Report.Render.WrapperType.Sheet)
                     addIn.SheetActivate(sheet);
             });
 
@@ -628,8 +628,8 @@ namespace WelraTro.ReportDesigner
                 return;
             if (show)
             {
-                Settings.SetSetting("LogRql", showRql);
-                Settings.SetSetting("LogSql", showSql);
+                Settings.TraceShowRql = showRql;
+                Settings.TraceShowSql = showSql;
                 _traceWindow.ShowWindow();
             }
             else

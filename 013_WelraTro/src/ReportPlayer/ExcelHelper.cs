@@ -187,7 +187,7 @@ namespace WelraTro.ReportPlayer {
             object prop = GetProperty(propsType, props, name);
             if (prop != null) {
                 object[] valueParams = { value };
-                propsType.InvokeMember("Value", BindingFlags.SetProperty, null, prop, valueParams);
+                prop.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, prop, valueParams);
             }
             else {
                 object[] addParams = { name, false, type, value };
@@ -227,7 +227,7 @@ namespace WelraTro.ReportPlayer {
             if (prop != null) {
                 // Returns the stored value, which may itself be null; HasProperty would then
                 // report the property as absent.
-                return propsType.InvokeMember("Value", BindingFlags.GetProperty, null, prop, null);
+                return prop.GetType().InvokeMember("Value", BindingFlags.GetProperty, null, prop, null);
             }
             return null;
         }

@@ -12,7 +12,7 @@ namespace WelraTro.ReportPlayer
 
         public override object SheetObject => throw new NotSupportedException("Must be implemented in derived class.");
 
-        public override WrapperType Type => WrapperType.Generic;
+        public override WrapperType Type => WrapperType.Sheet;
 
         public override bool IsProtected => throw new NotSupportedException("Must be implemented in derived class.");
 
@@ -62,7 +62,7 @@ namespace WelraTro.ReportPlayer
             ws.Name = sheetName;
 
             if (visible)
-                ws.Visible = SheetVisibility.xlSheetVisible;
+                ws.Visible = SheetVisibility.Visible;
             else
                 ws.Hide();
 
@@ -81,7 +81,7 @@ namespace WelraTro.ReportPlayer
             var visibility = this.Visible;
             // Excel cannot copy a hidden sheet reliably, so the source is shown first and its
             // prior visibility is restored after the copy.
-            this.Visible = SheetVisibility.xlSheetVisible;
+            this.Visible = SheetVisibility.Visible;
 
             // The source is unprotected before copying so the copy starts unprotected; protection
             // is put back on both sheets only if it was removed here.
@@ -170,7 +170,7 @@ namespace WelraTro.ReportPlayer
                 {
                     // Any value other than visible, very hidden included, is stored as plain
                     // hidden.
-                    Worksheet.Visible = value == SheetVisibility.xlSheetVisible ? Excel.XlSheetVisibility.xlSheetVisible : Excel.XlSheetVisibility.xlSheetHidden;
+                    Worksheet.Visible = value == SheetVisibility.Visible ? Excel.XlSheetVisibility.xlSheetVisible : Excel.XlSheetVisibility.xlSheetHidden;
                 }
                 catch (System.Runtime.InteropServices.COMException)
                 {
@@ -330,7 +330,7 @@ namespace WelraTro.ReportPlayer
             get => (SheetVisibility)Chart.Visible;
             // Any value other than visible becomes hidden, as for worksheets, but here it is not
             // retried.
-            set => Chart.Visible = value == SheetVisibility.xlSheetVisible? Excel.XlSheetVisibility.xlSheetVisible : Excel.XlSheetVisibility.xlSheetHidden;
+            set => Chart.Visible = value == SheetVisibility.Visible? Excel.XlSheetVisibility.xlSheetVisible : Excel.XlSheetVisibility.xlSheetHidden;
         }
 
         public override IEnumerable<string> Formulas => throw new NotSupportedException("Not supported for Chart.");

@@ -1,6 +1,5 @@
 using System;
 using WelraTro.Toolkit;
-using WelraTro.Toolkit.Drawing;
 using WelraTro.Toolkit.Forms;
 
 namespace WelraTro.ReportPlayer

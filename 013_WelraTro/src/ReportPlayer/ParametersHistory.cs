@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using WelraTro.Reporting;
 using WelraTro.Reporting.Report.Definition;
-using WelraTro.Reporting.Serialization;
 using WelraTro.Toolkit;
 
 namespace WelraTro.ReportPlayer

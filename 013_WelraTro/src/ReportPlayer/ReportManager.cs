@@ -22,7 +22,6 @@ using WelraTro.Reporting;
 using WelraTro.Reporting.Execute;
 using WelraTro.Reporting.Report.Definition;
 using WelraTro.Reporting.Report.Instance;
-using WelraTro.ReportDesigner.Shared.BudgetWriteBack;
 using WelraTro.Toolkit;
 
 namespace WelraTro.ReportPlayer
@@ -312,7 +311,7 @@ namespace WelraTro.ReportPlayer
                 {
                     // Failures in starting the job reach the caller through the callback rather
                     // than as an exception, because nothing observes the task started here.
-                    CallExecuteCallback(callback, null, cancellationTokenSource.IsCancellationRequested, ex);
+                    CallExecuteCallback(callback, default, cancellationTokenSource.IsCancellationRequested, ex);
                 }
                 finally
                 {
@@ -364,18 +363,18 @@ namespace WelraTro.ReportPlayer
                     }
                     catch (Exception ex)
                     {
-                        CallExecuteCallback(callback, null, tokenSource.IsCancellationRequested, ex);
+                        CallExecuteCallback(callback, default, tokenSource.IsCancellationRequested, ex);
                     }
                 }, tokenSource);
             }
             else if (viewModel.Status == "cancelled")
             {
-                CallExecuteCallback(callback, null, true);
+                CallExecuteCallback(callback, default, true);
             }
             else if (viewModel.Status == "failed")
             {
                 var exception = new Exception(Resources.ExecuteError, new Exception(viewModel.Details));                
-                CallExecuteCallback(callback, null, false, exception);
+                CallExecuteCallback(callback, default, false, exception);
             }
         }
 
@@ -481,7 +480,7 @@ namespace WelraTro.ReportPlayer
             switch (viewModel.Status)
             {
                 case StorageStatus.Finished:
-                case StorageStatus.Failed:
+                case StorageStatus.Error:
                     Task.Run(async () =>
                     {
                         try
@@ -498,8 +497,6 @@ namespace WelraTro.ReportPlayer
                             CallStoreDataCallback(callback, new StoreDataResultSlim { Success = false, Message = ex.Message}, false, ex);
                         }
                     });
-                    break;
-                case StorageStatus.Details:
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -564,11 +561,11 @@ namespace WelraTro.ReportPlayer
 
                 ReportInfo.Parameters = new ParameterCollection(Definition.Header.Parameters.Select(p => new Parameter(p)));
                 ReportInfo.ParameterValues = await GetParameterValues(parameterValues);               
-                callback?.Invoke(new AsyncResult<GetReportInfoResult>(ReportInfo));
+                callback?.Invoke(new AsyncResult<GetReportInfoResult>(ReportInfo, null, false));
             }
             catch (Exception ex)
             {
-                callback?.Invoke(new AsyncResult<GetReportInfoResult>(null, ex));
+                callback?.Invoke(new AsyncResult<GetReportInfoResult>(null, ex, false));
             }
         }
         
@@ -796,7 +793,7 @@ namespace WelraTro.ReportPlayer
                                 message = "Message: " + data.Message + Environment.NewLine;
                             }
                             message += "Note: ";
-                            if (query.Notes.HasFlag(DrillDownNotes.FilterOverlap))
+                            if (query.Notes.HasFlag(DrillDownNotes.FiltersIgnored))
                             {
                                 message += Resources.DrilldownNoteFilters;
                             }

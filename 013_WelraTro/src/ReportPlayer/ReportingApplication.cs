@@ -3,7 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
-using WelraTro.Framework.Resources;
+using static WelraTro.Framework.Resources;
 using WelraTro.Controls;
 using WelraTro.Controls.Configuration;
 using WelraTro.Reporting;
@@ -330,7 +330,7 @@ namespace WelraTro.ReportPlayer
             // showing as connected.
             IsConnected = false;
             
-            int compatibilityVersion = Settings.CompatibilityVersion;
+            var compatibilityVersion = Settings.CompatibilityVersion;
             GetServiceInfoResult serviceInfo;
             GetServiceInfoRequest request = new GetServiceInfoRequest()
             {

@@ -2,9 +2,7 @@ using System;
 using WelraTro.Controls;
 using WelraTro.Reporting;
 using WelraTro.ReportDesigner.Shared;
-using WelraTro.ReportDesigner.Shared.UI;
 using WelraTro.Toolkit;
-using WelraTro.Toolkit.Drawing;
 using WelraTro.Toolkit.Forms;
 using System.Windows.Forms;
 

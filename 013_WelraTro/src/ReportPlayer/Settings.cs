@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
-using WelraTro.Reporting.Report.Shared;
 
 namespace WelraTro.ReportPlayer
 {
@@ -636,7 +635,7 @@ namespace WelraTro.ReportPlayer
                 // The key is upper-cased with the current culture and prefixed, for example
                 // "RqlTimeout" becomes "WELRATRO_RQLTIMEOUT". Any failure, including a null key,
                 // reads as unset.
-                return Environment.GetEnvironmentVariable("WELRATRO_" + key.ToUpper(), EnvironmentVariableTarget.User);
+                return Environment.GetEnvironmentVariable("WELRATRO_" + key.ToUpper(), EnvironmentVariableTarget.User) ?? Environment.GetEnvironmentVariable("WELRATRO_" + key.ToUpper());
             }
             catch
             {

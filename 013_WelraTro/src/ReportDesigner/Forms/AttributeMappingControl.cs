@@ -102,7 +102,7 @@ namespace WelraTro.ReportDesigner.Forms
         
         private ExcelItemBounds CreateCell(ExcelRange range)
         {
-            return new ExcelItemBounds(DefinitionItemType.TemplateCell, range.Row, range.Column, 0)
+            return new ExcelItemBounds(DefinitionItemType.Cell, range.Row, range.Column, 0)
             {
                 AbsColumn = range.AbsColumn,
                 AbsRow = range.AbsRow

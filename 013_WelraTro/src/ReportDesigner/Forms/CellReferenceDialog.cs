@@ -62,7 +62,7 @@ namespace WelraTro.ReportDesigner.Forms
             var exRange = new ExcelRange(this.CellAddress);
             if (exRange.IsValid)
             {
-                this.CellAddress = exRange.ToString(absolute: chkAbsolute.Checked);
+                this.CellAddress = exRange.ToString(absoluteCoords: chkAbsolute.Checked);
             }
         }
     }

@@ -11,10 +11,10 @@ using WelraTro.Reporting.Rql;
 using WelraTro.ReportDesigner.Mapping;
 using WelraTro.ReportDesigner.Shared.ViewModels.Windows;
 using WelraTro.ReportPlayer;
-using WelraTro.ReportPlayer.Logger;
+using static WelraTro.ReportPlayer.Logger;
 using WelraTro.Toolkit;
 using WelraTro.Toolkit.Forms;
-using WelraTro.Toolkit.Logger;
+using static WelraTro.Toolkit.Logger;
 using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinTabControl;
 using System;
@@ -444,7 +444,7 @@ namespace WelraTro.ReportDesigner.Forms
 						_storagePane.Attach(GetInheritedAttributes, _env.Definition.Parameters, _currentItem.SelectionElement.Columns.Count > 0);
 						break;
 
-					case DefinitionItemType.Sheet:
+					case DefinitionItemType.Report:
 						_sheet.Checked = true;
 						_rows.SelectedGroup = null;
 						_columns.SelectedGroup = null;
@@ -557,7 +557,7 @@ namespace WelraTro.ReportDesigner.Forms
 				if (item.Type == DefinitionItemType.Storage)
 					break;
 
-				if (item.Type == DefinitionItemType.Sheet || item.Bounds.Contains(bounds, true))
+				if (item.Type == DefinitionItemType.Report || item.Bounds.Contains(bounds, true))
 					{
 					inherited.AddRange(item.Attributes);
 					inherited.AddRange(item.FilterAttributes);
@@ -696,7 +696,7 @@ namespace WelraTro.ReportDesigner.Forms
 			{
 			ReportingApp.LogEnter();
 
-			if (_currentItem == null || _currentItem.Type != DefinitionItemType.Sheet)
+			if (_currentItem == null || _currentItem.Type != DefinitionItemType.Report)
 				{
 				// Selecting all cells raises a selection change. The lock keeps that event from
 				// overwriting the sheet item that is set below. If UpdateUI throws, the lock stays
@@ -728,7 +728,7 @@ namespace WelraTro.ReportDesigner.Forms
 					                            ? _rows.Items.Find(_currentItem.Id)
 					                            : _columns.Items.Find(_currentItem.Id);
 				groupingItem.Expand = _currentItem.Expand;
-				if (_currentItem.Type != DefinitionItemType.Sheet)
+				if (_currentItem.Type != DefinitionItemType.Report)
 					_fieldsPane.RefreshList(_currentItem);
 
 				_env.SetModified(true);
@@ -831,7 +831,7 @@ namespace WelraTro.ReportDesigner.Forms
 
 		private void _filtersPanel_FiltersChanged(object sender, FiltersChangedEventArgs e)
 			{
-			if (e.ChangeType == ChangeType.Add)
+			if (e.ChangeType == ChangeType.Added)
 			{
 					var module = Meta.GetModuleInfo(e.Info.UniqueName);
 					// The parameter count is recorded first so parameters are refreshed only when

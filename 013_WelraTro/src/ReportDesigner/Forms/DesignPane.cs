@@ -9,6 +9,7 @@ using WelraTro.Reporting;
 using WelraTro.Reporting.Report.Definition;
 using WelraTro.ReportDesigner.Shared.ViewModels.Windows;
 using WelraTro.ReportPlayer;
+using Logger = WelraTro.ReportPlayer.Logger;
 using WelraTro.Toolkit;
 using WelraTro.Toolkit.Forms;
 using WelraTro.Reporting.Rql;

@@ -13,7 +13,7 @@ namespace WelraTro.ReportDesigner.Forms
 {
     public class DrillToPane : DropPane
     {
-        public DrillToPane()
+        public DrillToPane() : base(null)
         {
             InitializeComponent();
             _create.Appearance.Image = Resources.Img_add_16;

@@ -23,14 +23,14 @@ namespace WelraTro.ReportDesigner.Forms
 			Name = uniqueName;
 
 			EditButton.Appearance.Image = Img_sort_none_16;
-			var aggs = Toolkit.Localizer.LocalizeEnum(
+			var aggs = Toolkit.Localizer.LocalizeEnum(new Enum[] {
 				RqlAggregation.None,
 				RqlAggregation.Sum,
-				RqlAggregation.Avg,
+				RqlAggregation.Average,
 				RqlAggregation.Min,
 				RqlAggregation.Max,
 				RqlAggregation.Count,
-				RqlAggregation.CountDistinct);
+				RqlAggregation.CountDistinct });
 			// The "Value" member is what the SelectedValue binding in FieldsPane writes into the
 			// aggregation.
 			Aggregation.DataSource = aggs;

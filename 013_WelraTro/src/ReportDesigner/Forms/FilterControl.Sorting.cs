@@ -92,12 +92,12 @@ namespace WelraTro.ReportDesigner.Forms
                 case RqlSorting.Descending:
                     EditButton.Appearance.Image = Resources.Img_sort_descending_16;
                     break;
-                case RqlSorting.Unsorted:
+                case RqlSorting.None:
                     EditButton.Appearance.Image = Resources.Img_sort_none_16;
                     break;
             }
             // Any value other than Unsorted or Ascending gets the descending tooltip.
-            this.m_toolTip.SetToolTip(this.EditButton, Sorting == RqlSorting.Unsorted ? Resources.SortNone :
+            this.m_toolTip.SetToolTip(this.EditButton, Sorting == RqlSorting.None ? Resources.SortNone :
                 Sorting == RqlSorting.Ascending ? Resources.SortAscending : Resources.SortDescending);
         }
     }

@@ -10,7 +10,6 @@ using WelraTro.Framework;
 using System.ComponentModel;
 using System.Drawing;
 using System.Threading.Tasks;
-using WelraTro.Reporting.Report.Shared;
 
 namespace WelraTro.ReportDesigner.Forms
 {

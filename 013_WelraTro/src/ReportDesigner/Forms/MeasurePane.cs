@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Infragistics.Win;
 using WelraTro.Framework;
 using WelraTro.Reporting;
-using WelraTro.Reporting.Report.Shared;
 using WelraTro.ReportPlayer;
 using WelraTro.Reporting.Rql;
 using WelraTro.ReportDesigner.Shared;
@@ -18,7 +17,7 @@ namespace WelraTro.ReportDesigner.Forms
 	/// </summary>
 	public class MeasurePane : DropPane
 	{
-		public MeasurePane()
+		public MeasurePane() : base(null)
 		{
 			InitializeComponent();
 		}
@@ -82,7 +81,7 @@ namespace WelraTro.ReportDesigner.Forms
 			}
 
 			ModuleInfo dimInfo = Env.GetMeta().GetModuleInfo(info.DimensionName);
-			Control ctl = new AttributeFilterControl(info.UniqueName)
+			var ctl = new AttributeFilterControl(info.UniqueName)
 			{
 				Label = (dimInfo == null ? "" : dimInfo.GetDisplayName() + " ") + info.GetDisplayName(),
 				ToolTip = info.UniqueName,

@@ -12,7 +12,7 @@ using WelraTro.Reporting.Rql;
 using WelraTro.Reporting.Report.Definition;
 using WelraTro.Reporting.Shared;
 using WelraTro.ReportPlayer;
-using WelraTro.ReportPlayer.Logger;
+using static WelraTro.ReportPlayer.Logger;
 using Infragistics.Win.UltraWinToolTip;
 
 namespace WelraTro.ReportDesigner.Forms

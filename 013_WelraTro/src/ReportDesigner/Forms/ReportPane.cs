@@ -14,7 +14,7 @@ using WelraTro.ReportPlayer.Forms;
 using WelraTro.Toolkit;
 using WelraTro.Toolkit.Forms;
 using WelraTro.WebAdapter;
-using WelraTro.ReportPlayer.Logger;
+using static WelraTro.ReportPlayer.Logger;
 
 namespace WelraTro.ReportDesigner.Forms
 {

@@ -7,7 +7,7 @@ using WelraTro.Framework;
 using WelraTro.Reporting;
 using WelraTro.Reporting.Report.Instance;
 using WelraTro.ReportPlayer;
-using WelraTro.ReportPlayer.Logger;
+using static WelraTro.ReportPlayer.Logger;
 using System.Threading;
 using System.Diagnostics;
 using System.ComponentModel;
@@ -253,7 +253,7 @@ namespace WelraTro.ReportDesigner.Forms
                     try
                     {
                         // generate excel reports/components
-                        await _manager.RenderReport(e.Result, _publishItem.Checked ? PublishType.Publish : PublishType.Run);
+                        await _manager.RenderReport(e.Result, _publishItem.Checked ? PublishType.Publish : PublishType.Run, null);
                         _manager.ExcelContext.SetModified(false);
                         // Lets pending window messages run so the rendered sheet is painted before
                         // the controls are re-enabled.
@@ -391,7 +391,7 @@ namespace WelraTro.ReportDesigner.Forms
                                                      where invalidParams.Contains(p.Name)
                                                      select p.Prompt;
                             MsgBox.WarningBox(this, Resources.ParametersAreNotValid + "\n\n" +
-                                invalidParamPrompt.ToArray().ToString('\n'));
+                                string.Join("\n", invalidParamPrompt));
                             return;
                         }
                         UI_ExecuteReport();

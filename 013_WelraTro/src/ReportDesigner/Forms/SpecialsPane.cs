@@ -6,7 +6,6 @@ using Infragistics.Win;
 using WelraTro.Reporting;
 using WelraTro.ReportDesigner.Shared;
 using WelraTro.Reporting.Report.Definition;
-using WelraTro.Reporting.Report.Shared;
 
 namespace WelraTro.ReportDesigner.Forms
 {

@@ -9,7 +9,6 @@ using WelraTro.Reporting.Report.Excel;
 using WelraTro.Reporting.Rql;
 using WelraTro.ReportDesigner.Shared.ViewModels.Windows;
 using WelraTro.ReportPlayer;
-using WelraTro.Shared;
 using WelraTro.Toolkit.Collections.Generic;
 using WelraTro.Toolkit.Forms;
 using System;
@@ -314,7 +313,7 @@ namespace WelraTro.ReportDesigner.Forms
 			// Attributes already mapped come first, in their stored order, followed by every other
 			// storage key attribute. Duplicates are dropped by UniqueName, so a mapped attribute
 			// appears only once.
-			return mappedInfos.Union(alphabeticalSorted, (a, b) => a.UniqueName == b.UniqueName);
+			return mappedInfos.Union(alphabeticalSorted, new PredicateEqualityComparer<ModuleInfo>((a, b) => a.UniqueName == b.UniqueName));
 		}
 
 		private AttributeMappingControl CreateMappingControl(bool optional, ModuleInfo attr)
@@ -331,7 +330,7 @@ namespace WelraTro.ReportDesigner.Forms
 				// An invalid range leaves the bounds unchanged. The callback still returns true
 				// and the text is refreshed.
 				if (range.IsValid)
-					map.Bounds = new ExcelItemBounds(DefinitionItemType.Text, range.Row, range.Column, 0, range.AbsRow, range.AbsColumn);
+					map.Bounds = new ExcelItemBounds(DefinitionItemType.Cell, range.Row, range.Column, 0, range.AbsRow, range.AbsColumn);
 				ctl.RefreshDisplayText();
 
 				return true;
@@ -367,7 +366,7 @@ namespace WelraTro.ReportDesigner.Forms
 			var info = Meta.GetModuleInfo(key);
 			if (info != null)
 			{
-				if (info.DataType == ModuleAttributeDataType.DateTimeDimension)
+				if (info.DataType == ModuleAttributeDataType.DateTime)
 					return DateTime.Now; // return a date if dimension is datetime
 				if (info.IsMeasure)
 					return null; // Don't do anything for facts

@@ -5,7 +5,6 @@ using WelraTro.Reporting.Report.Excel;
 using WelraTro.ReportDesigner.Forms;
 using WelraTro.Reporting.Rql;
 using WelraTro.Toolkit;
-using WelraTro.Reporting.Validation;
 using Toolkit = WelraTro.Toolkit;
 using WelraTro.ReportPlayer;
 using WelraTro.ReportDesigner.Shared.ViewModels.Windows;
@@ -22,10 +21,10 @@ using System.Xml;
 namespace WelraTro.ReportDesigner.Mapping {
     internal class SheetMapping : INamedObject, IDisposable {
         private static readonly TreeAttributeType[] RequiredTreeGroupings = {
-            TreeAttributeType.Code,
-            TreeAttributeType.ParentCode,
-            TreeAttributeType.Element,
-            TreeAttributeType.OrderingIndex
+            TreeAttributeType.Id,
+            TreeAttributeType.ParentId,
+            TreeAttributeType.Description,
+            TreeAttributeType.SequenceNo
         };
 
         private DesignEnvironment _environment;
@@ -97,7 +96,7 @@ namespace WelraTro.ReportDesigner.Mapping {
 
             // The sheet item already exists in the collection and CreateItem returns that
             // instance, so it is not added a second time.
-            if (type != DefinitionItemType.Sheet) {
+            if (type != DefinitionItemType.Report) {
                 LayoutDefinition.Add(item);
             }
 
@@ -109,7 +108,7 @@ namespace WelraTro.ReportDesigner.Mapping {
         /// column of an empty selection gets Lookup on; otherwise Lookup follows the selection's
         /// LookupDriven flag.
         /// </summary>
-        public ResultAttribute AddResult(SelectionElement element, ModuleInfo info, bool isCell, RqlAggregation aggregation = RqlAggregation.Default, RqlSorting sorting = RqlSorting.Ascending) {
+        public ResultAttribute AddResult(SelectionElement element, ModuleInfo info, bool isCell, RqlAggregation aggregation = RqlAggregation.Group, RqlSorting sorting = RqlSorting.Ascending) {
             var attribute = new ResultAttribute(info.DimensionName, info.Name, RqlAggregation.None, false);
 
             if (info.IsMeasure) {
@@ -151,7 +150,7 @@ namespace WelraTro.ReportDesigner.Mapping {
             for (int i = LayoutDefinition.Items.Count - 1; i >= 0; i--) {
                 var item = LayoutDefinition.Items[i];
 
-                if (item.Type != DefinitionItemType.Sheet) {
+                if (item.Type != DefinitionItemType.Report) {
                     var bounds = (ExcelItemBounds)item.Bounds;
                     // validate sheet address
                     if (!bounds.IsValid) {
@@ -254,7 +253,7 @@ namespace WelraTro.ReportDesigner.Mapping {
                 Microsoft.Office.Interop.Excel.Range anchor;
 
                 // Comments for the sheet item go on cell A1.
-                if (item.Type == DefinitionItemType.Sheet) {
+                if (item.Type == DefinitionItemType.Report) {
                     anchor = ExcelHelper.GetCell(GetWorksheet(), 1, 1);
                 } else {
                     anchor = bounds.Range.Cells[1];
@@ -267,7 +266,7 @@ namespace WelraTro.ReportDesigner.Mapping {
 
                 buf.Clear();
 
-                if (item.Type == DefinitionItemType.Sheet) {
+                if (item.Type == DefinitionItemType.Report) {
                     if (select.FilterGroups.Count > 0) {
                         buf.Append("Sheet ");
                     }
@@ -408,7 +407,7 @@ namespace WelraTro.ReportDesigner.Mapping {
             DefinitionItem item = null;
 
             switch (type) {
-                case DefinitionItemType.Sheet:
+                case DefinitionItemType.Report:
                     item = LayoutDefinition.Items.SheetItem;
                     break;
                 case DefinitionItemType.Column:
@@ -481,7 +480,7 @@ namespace WelraTro.ReportDesigner.Mapping {
 
             var attribute = new ResultAttribute("KPI", cellInfo.Name, RqlAggregation.None, false);
             var meta = _environment.GetMeta();
-            attribute.Aggregation = RqlAggregation.Default;
+            attribute.Aggregation = RqlAggregation.Group;
             attribute.Sorting = RqlSorting.Ascending;
             // Columns is always empty at this point on a new selection, so Lookup is always true
             // here.
@@ -687,7 +686,7 @@ namespace WelraTro.ReportDesigner.Mapping {
         private ExcelItemBounds ExcelWrapBounds(DefinitionItem item) {
             ExcelItemBounds bounds = null;
 
-            if (item.Type != DefinitionItemType.Sheet) {
+            if (item.Type != DefinitionItemType.Report) {
                 bounds = new ExcelItemBounds(item.Bounds);
                 item.Bounds = bounds;
                 foreach (var reference in item.References) {
@@ -745,7 +744,7 @@ namespace WelraTro.ReportDesigner.Mapping {
                 foreach (var info in cell.Elements) {
                     MappingElementBlock element = null;
                     switch (info.Type) {
-                        case ExcelFunctionType.Period:
+                        case ExcelFunctionType.Function:
                             if (info.FunctionNode != null) {
                                 var group = LayoutDefinition.Items.FindColumn(cell.Column);
                                 if (group != null) {
@@ -768,7 +767,7 @@ namespace WelraTro.ReportDesigner.Mapping {
                             block.ExpandGroup = false;
                             addItem = false;
                             break;
-                        case ExcelFunctionType.Input:
+                        case ExcelFunctionType.Parameter:
                             var parameter = new ParameterElement(info.Name);
 
                             processItem.Elements.Add(parameter);
@@ -886,7 +885,7 @@ namespace WelraTro.ReportDesigner.Mapping {
                             // Only the first tree attribute is sorted ascending; the rest keep
                             // their tree order.
                             foreach (var att in GetTreeAttributes(gi.DimensionName, RequiredTreeGroupings)) {
-                                AddResult(group.SelectionElement, att, false, RqlAggregation.Default, i++ == 0 ? RqlSorting.Ascending : RqlSorting.None);
+                                AddResult(group.SelectionElement, att, false, RqlAggregation.Group, i++ == 0 ? RqlSorting.Ascending : RqlSorting.None);
                             }
 
                             // This holds a row or a column index, depending on the group
@@ -905,7 +904,7 @@ namespace WelraTro.ReportDesigner.Mapping {
 
                 foreach (var mb in block.Elements) {
                     if (mb.AutoParameter != null) {
-                        var param = _environment.AutoCreateParameter(mb.AutoParameter);
+                        var param = _environment.AutoCreateParameter(mb.AutoParameter, false, true);
                         if (param != null) {
                             parameters.Add(param);
                         }
@@ -1004,7 +1003,7 @@ namespace WelraTro.ReportDesigner.Mapping {
                     continue;
                 }
 
-                AddResult(item.SelectionElement, module, false, item.Expand ? RqlAggregation.Default : RqlAggregation.None, RqlSorting.Ascending);
+                AddResult(item.SelectionElement, module, false, item.Expand ? RqlAggregation.Group : RqlAggregation.None, RqlSorting.Ascending);
             }
         }
 
@@ -1024,7 +1023,7 @@ namespace WelraTro.ReportDesigner.Mapping {
                         }
                     }
 
-                    if (info.Type == ExcelFunctionType.Period) {
+                    if (info.Type == ExcelFunctionType.Function) {
                         filterValue = ExpressionTokens.GetPeriodFunctionToken(info.FunctionNode.Name, param?.Name);
 
                         if (param != null) {

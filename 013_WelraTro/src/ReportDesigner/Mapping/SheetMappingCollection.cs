@@ -7,7 +7,7 @@ namespace WelraTro.ReportDesigner.Mapping
 {
     using WelraTro.Reporting.Report.Render;
     using WelraTro.ReportPlayer;
-    using WelraTro.ReportPlayer.Logger;
+    using static WelraTro.ReportPlayer.Logger;
 
     internal class SheetMappingCollection : NamedList<SheetMapping>
     {
