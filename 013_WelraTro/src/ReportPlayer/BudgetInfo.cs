@@ -215,7 +215,7 @@ namespace WelraTro.ReportPlayer
 
         bool HasReferenceChanged(StorageEntry entry)
         {
-            return entry.Properties.OfType<Coordinate>()
+            return entry.Properties.Select(p => p.Value).OfType<Coordinate>()
                 .Any(c => !object.Equals(GetCellValue(entry.Sheet, c)
                                        , GetInitialValue(entry.Sheet, c)));
         }
