@@ -391,7 +391,10 @@ namespace Microsoft.Office.Interop.Excel
 
         public object Insert(object Shift = null, object CopyOrigin = null)
         {
-            Move(this.Shift(Shift, true), true);
+            bool down = this.Shift(Shift, true);
+            Move(down, true);
+            var a = First;
+            Areas[0] = down ? new Area(a.R1 + a.Rows, a.C1, a.R2 + a.Rows, a.C2) : new Area(a.R1, a.C1 + a.Columns, a.R2, a.C2 + a.Columns);
             return true;
         }
 

@@ -80,7 +80,7 @@ namespace WelraTro.ReportServer
         {
             Task.Run(async () =>
             {
-                await Task.Delay(200);
+                await Task.Delay(1000);
                 try { job.Result = work(); }
                 catch (Exception ex) { job.Error = ex.Message; }
                 job.Finished = true;
