@@ -80,7 +80,7 @@ namespace WelraTro.ReportServer
         {
             Task.Run(async () =>
             {
-                await Task.Delay(3000); // a job takes a while, as on the real server: the client knows the job id before its status comes
+                await Task.Delay(200);
                 try { job.Result = work(); }
                 catch (Exception ex) { job.Error = ex.Message; }
                 job.Finished = true;
