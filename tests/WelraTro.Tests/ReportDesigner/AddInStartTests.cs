@@ -124,7 +124,8 @@ namespace WelraTro.Tests.ReportDesigner
                 return Globals.GetDesignerApp(hwnd);
             });
 
-            Assert.True(m_host.WaitFor(() => app.CurrentEnvironment?.Definition != null && app.CurrentEnvironment.IsConnected && app.CurrentEnvironment.ActiveSheetMapping != null));
+            // The add-in keeps Excel's events off until a workbook's start is done; a workbook opened before then gets no events.
+            Assert.True(m_host.WaitFor(() => m_host.App.EnableEvents && app.CurrentEnvironment?.Definition != null && app.CurrentEnvironment.IsConnected && app.CurrentEnvironment.ActiveSheetMapping != null));
             m_host.Run(() =>
             {
                 Assert.True(m_host.AddIn.IsConnected && m_host.AddIn.IsStarted);

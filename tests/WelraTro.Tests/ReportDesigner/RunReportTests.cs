@@ -36,7 +36,7 @@ namespace WelraTro.Tests.ReportDesigner
                 m_host.App.Workbooks.Open(file).TryGetWindowHandle(out int hwnd);
                 return Globals.GetDesignerApp(hwnd);
             });
-            Assert.True(m_host.WaitFor(() => app.CurrentEnvironment?.Definition != null && app.CurrentEnvironment.IsConnected && app.CurrentEnvironment.ActiveSheetMapping != null));
+            Assert.True(m_host.WaitFor(() => m_host.App.EnableEvents && app.CurrentEnvironment?.Definition != null && app.CurrentEnvironment.IsConnected && app.CurrentEnvironment.ActiveSheetMapping != null));
             var env = m_host.Run(() => app.CurrentEnvironment);
             AsyncResult<ExecuteResult> done = null;
             m_host.Run(() =>
@@ -52,7 +52,7 @@ namespace WelraTro.Tests.ReportDesigner
 
         static object Cell(Excel.Worksheet sheet, int row, int column) => ((Excel.Range)sheet.Cells[row, column]).Value2;
 
-        [Fact(Skip = "The first report run in a test process gets no result (issue 17, open): its status over SignalR does not arrive.")]
+        [Fact]
         public void RunWritesTheServersSumsIntoTheSheet()
         {
             RunSampleReport("Run report.xlsx");
@@ -73,7 +73,7 @@ namespace WelraTro.Tests.ReportDesigner
             });
         }
 
-        [Fact(Skip = "The first report run in a test process gets no result (issue 17, open): its status over SignalR does not arrive.")]
+        [Fact]
         public void DrillDownOnAResultCellListsItsLedgerRows()
         {
             var env = RunSampleReport("Drill report.xlsx");
