@@ -65,6 +65,26 @@ namespace WelraTro.Tests.ReportDesigner
 
         object Call(string method) => typeof(ThisAddIn).GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(AddIn, null);
 
+        // Opens a copy of the sample report (with its manifest) for the given company as the launcher hands it over, and waits until it is connected.
+        internal ReportDesignerApplication OpenReport(string name, string company = null)
+        {
+            var store = Server.Store;
+            var report = store.Reports.Values.First();
+            store.Configurations[report.Id.ToString()] = (store.ConnectionId, company ?? store.Companies.Keys.First());
+            var file = Path.Combine(Dir, name);
+            File.WriteAllBytes(file, report.Data);
+            using (var writer = File.CreateText(file + ".manifest"))
+                new System.Xml.Serialization.XmlSerializer(typeof(ReportManifest)).Serialize(writer, new ReportManifest { ReportId = report.Id.ToString(), Url = Server.BaseUrl, AuthenticationToken = report.Token });
+            var app = Run(() =>
+            {
+                App.Workbooks.Open(file).TryGetWindowHandle(out int hwnd);
+                return Globals.GetDesignerApp(hwnd);
+            });
+            // The add-in keeps Excel's events off until a workbook's start is done; a workbook opened before then gets no events.
+            Assert.True(WaitFor(() => App.EnableEvents && app.CurrentEnvironment?.Definition != null && app.CurrentEnvironment.IsConnected && app.CurrentEnvironment.ActiveSheetMapping != null));
+            return app;
+        }
+
         public T Run<T>(Func<T> func) => (T)m_ui.Invoke(func);
 
         public void Run(Action action) => m_ui.Invoke(action);
@@ -110,27 +130,13 @@ namespace WelraTro.Tests.ReportDesigner
         [Fact]
         public void ReportWorkbookStartsItsContextAndReceivesTheMetaInfo()
         {
-            var store = m_host.Server.Store;
-            var report = store.Reports.Values.First();
-            store.Configurations[report.Id.ToString()] = (store.ConnectionId, store.Companies.Keys.First());
-            var file = Path.Combine(m_host.Dir, report.FileName);
-            File.WriteAllBytes(file, report.Data);
-            using (var writer = File.CreateText(file + ".manifest"))
-                new System.Xml.Serialization.XmlSerializer(typeof(ReportManifest)).Serialize(writer, new ReportManifest { ReportId = report.Id.ToString(), Url = m_host.Server.BaseUrl, AuthenticationToken = report.Token });
+            var app = m_host.OpenReport(m_host.Server.Store.Reports.Values.First().FileName);
 
-            var app = m_host.Run(() =>
-            {
-                m_host.App.Workbooks.Open(file).TryGetWindowHandle(out int hwnd);
-                return Globals.GetDesignerApp(hwnd);
-            });
-
-            // The add-in keeps Excel's events off until a workbook's start is done; a workbook opened before then gets no events.
-            Assert.True(m_host.WaitFor(() => m_host.App.EnableEvents && app.CurrentEnvironment?.Definition != null && app.CurrentEnvironment.IsConnected && app.CurrentEnvironment.ActiveSheetMapping != null));
             m_host.Run(() =>
             {
                 Assert.True(m_host.AddIn.IsConnected && m_host.AddIn.IsStarted);
                 Assert.Single(app.ExcelContexts);
-                Assert.Equal(report.Id, app.CurrentEnvironment.ReportId);
+                Assert.Equal(m_host.Server.Store.Reports.Values.First().Id, app.CurrentEnvironment.ReportId);
                 Assert.Equal("Account code", app.CurrentEnvironment.GetMeta().GetModuleInfo(new WelraTro.Reporting.Rql.AttributeInfo("Account", "Code").UniqueName).GetDisplayName());
             });
         }

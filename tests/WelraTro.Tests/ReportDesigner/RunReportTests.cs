@@ -24,19 +24,7 @@ namespace WelraTro.Tests.ReportDesigner
         // Opens its own copy of the sample report, runs it for period 2024-02 as the run pane does and renders the result.
         DesignEnvironment RunSampleReport(string name)
         {
-            var store = m_host.Server.Store;
-            var report = store.Reports.Values.First();
-            store.Configurations[report.Id.ToString()] = (store.ConnectionId, "C01");
-            var file = Path.Combine(m_host.Dir, name);
-            File.WriteAllBytes(file, report.Data);
-            using (var writer = File.CreateText(file + ".manifest"))
-                new System.Xml.Serialization.XmlSerializer(typeof(ReportManifest)).Serialize(writer, new ReportManifest { ReportId = report.Id.ToString(), Url = m_host.Server.BaseUrl, AuthenticationToken = report.Token });
-            var app = m_host.Run(() =>
-            {
-                m_host.App.Workbooks.Open(file).TryGetWindowHandle(out int hwnd);
-                return Globals.GetDesignerApp(hwnd);
-            });
-            Assert.True(m_host.WaitFor(() => m_host.App.EnableEvents && app.CurrentEnvironment?.Definition != null && app.CurrentEnvironment.IsConnected && app.CurrentEnvironment.ActiveSheetMapping != null));
+            var app = m_host.OpenReport(name, "C01");
             var env = m_host.Run(() => app.CurrentEnvironment);
             AsyncResult<ExecuteResult> done = null;
             m_host.Run(() =>
