@@ -1,0 +1,68 @@
+// Designing a report in the add-in: tree drops into cells, the definition built from them, and copying a sheet's definition.
+using System.Linq;
+using System.Windows.Forms;
+using WelraTro.Controls;
+using WelraTro.Controls.Report;
+using WelraTro.ReportDesigner;
+using WelraTro.Reporting;
+using WelraTro.Reporting.Report.Definition;
+using WelraTro.Reporting.Rql;
+using Xunit;
+using Excel = Microsoft.Office.Interop.Excel;
+
+namespace WelraTro.Tests.ReportDesigner
+{
+    [Collection("AddIn")]
+    public class DesignTests
+    {
+        readonly AddInHost m_host;
+
+        public DesignTests(AddInHost host)
+        {
+            m_host = host;
+        }
+
+        // Clicks the named button of every open dialog of type T while the UI thread waits in that dialog's modal loop.
+        static Timer ClickWhileOpen<T>(string button) where T : Form
+        {
+            var timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (var form in Application.OpenForms.OfType<T>().ToList())
+                    (form.Controls.Find(button, true).FirstOrDefault() as Button)?.PerformClick();
+            };
+            timer.Start();
+            return timer;
+        }
+
+        [Fact]
+        public void AttributeDroppedFromTheMetaTreeIsMappedAndBuiltIntoTheDefinition()
+        {
+            var app = m_host.OpenReport("Design drop.xlsx", "C01");
+            var env = m_host.Run(() => app.CurrentEnvironment);
+            DefinitionItem selected = null;
+            m_host.Run(() =>
+            {
+                var sheet = (Excel.Worksheet)m_host.App.ActiveWorkbook.Worksheets["Report"];
+                sheet.Activate();
+                // The text the meta tree hands to Excel when its Account type node is dragged; Excel writes it into the cell it is dropped on.
+                var node = env.GetMeta().Modules.FindNode(new AttributeInfo("Account", "Type").UniqueName);
+                var text = (string)new ItemNodeDataObjectResolver().GetDataObject(node).GetData(DataFormats.Text);
+                env.SheetSelectionChange += (s, e) => selected = e.Item;
+                // Account has a tree, so the drop asks for the new parameter in the wizard: take its proposals.
+                using (ClickWhileOpen<ParameterWizard>("m_next"))
+                    ((Excel.Range)sheet.Cells[5, 5]).Formula = text;
+
+                Assert.Equal("=SOLRODORGet(\"Account\",\"Type\")", ((Excel.Range)sheet.Cells[5, 5]).Formula);
+                Assert.Equal("[Account type]", ((Excel.Range)sheet.Cells[5, 5]).Value2);
+                Assert.Equal(5, selected?.Row);
+                Assert.True(env.BuildDefinition());
+                var items = env.Definition.Excel.Single().Mappings.Single().LayoutDefinition.Items;
+                var cell = items.FindCell(5, 5);
+                Assert.Equal("Account.Type", cell.SelectionElement.Columns.Single().UniqueName);
+                Assert.Contains(items.FindRow(5).SelectionElement.Columns, c => c.UniqueName == "Account.Type");
+                Assert.Equal("Account.Type", env.Definition.Parameters["Account type"].Source.Attribute);
+            });
+        }
+    }
+}
