@@ -554,7 +554,8 @@ namespace WelraTro.ReportDesigner
                     originalInnerData = Clipboard.GetDataObject();
                 });
 
-                _inner = originalInnerData;
+                // Mono gives null for an empty clipboard where Windows gives an empty data object.
+                _inner = originalInnerData ?? new DataObject();
                 #endregion
             }
 

@@ -189,8 +189,7 @@ namespace Microsoft.Office.Interop.Excel
             var ws = new Worksheet(wb, name) { Visible = Visible, EnableOutlining = EnableOutlining };
             foreach (var c in CellStore)
                 ws.CellStore[c.Key] = c.Value.Clone();
-            foreach (CustomProperty p in CustomProperties)
-                ws.CustomProperties.Add(p.Name, p.Value);
+            // Excel does not copy a sheet's custom properties with the sheet.
             foreach (var n in Names.Items)
                 ws.Names.Add(n.Key, Convert.ToString(n.RefersTo).Replace(m_name + "!", name + "!"));
             return ws;

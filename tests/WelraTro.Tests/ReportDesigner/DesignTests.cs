@@ -1,6 +1,7 @@
 // Designing a report in the add-in: tree drops into cells, the definition built from them, and copying a sheet's definition.
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Office.Core;
 using WelraTro.Controls;
 using WelraTro.Controls.Report;
 using WelraTro.ReportDesigner;
@@ -62,6 +63,31 @@ namespace WelraTro.Tests.ReportDesigner
                 Assert.Equal("Account.Type", cell.SelectionElement.Columns.Single().UniqueName);
                 Assert.Contains(items.FindRow(5).SelectionElement.Columns, c => c.UniqueName == "Account.Type");
                 Assert.Equal("Account.Type", env.Definition.Parameters["Account type"].Source.Attribute);
+            });
+        }
+
+        [Fact]
+        public void DefinitionCopiedFromTheSheetTabMenuIsPastedAsANewSheet()
+        {
+            var app = m_host.OpenReport("Design copy.xlsx", "C01");
+            var env = m_host.Run(() => app.CurrentEnvironment);
+            m_host.Run(() =>
+            {
+                var wb = m_host.App.ActiveWorkbook;
+                ((Excel.Worksheet)wb.Worksheets["Report"]).Activate();
+                var menu = Globals.ThisAddIn.SheetPopupMenu.Controls.Cast<CommandBarButton>().ToList();
+                menu.Single(c => c.Tag == "CopyDefinition").Execute();
+                var target = (Excel.Worksheet)wb.Worksheets.Add();
+                menu.Single(c => c.Tag == "PasteDefinition").Execute();
+
+                var pasted = (Excel.Worksheet)wb.ActiveSheet;
+                Assert.NotEqual("Report", pasted.Name);
+                Assert.Equal("=SOLRODORGet(\"Account\",\"Code\")", ((Excel.Range)pasted.Cells[5, 1]).Formula);
+                var items = env.SheetMappings[pasted].LayoutDefinition.Items;
+                Assert.Equal(new[] { "Account.Code", "Account.Name", "Ledger.Amount", "Ledger.Budget" }, items.FindRow(5).SelectionElement.Columns.Select(c => c.UniqueName));
+                Assert.Equal("{@Period}", items.SheetItem.SelectionElement.FilterGroups["Period"].Filters.Single().Condition);
+                Assert.True(env.BuildDefinition());
+                Assert.Equal(new[] { "Report", pasted.Name }, env.Definition.Excel.Select(m => m.Sheet).OrderBy(n => n != "Report"));
             });
         }
     }
