@@ -62,6 +62,10 @@ namespace ExcelHost
             m_grid.SelectionChanged += (s, e) => Guard(SelectionChanged);
             m_grid.CellMouseDown += (s, e) => Guard(() => CellMouseDown(e));
             m_grid.CellDoubleClick += (s, e) => m_formulaBox.Focus();
+            // Excel writes text dropped on a cell into that cell, as if typed there.
+            m_grid.AllowDrop = true;
+            m_grid.DragOver += (s, e) => e.Effect = e.Data.GetDataPresent(DataFormats.Text) ? DragDropEffects.Copy : DragDropEffects.None;
+            m_grid.DragDrop += (s, e) => Guard(() => DropText(e));
             m_sheetTabs.SelectedIndexChanged += (s, e) => Guard(() => { if (!m_syncing && m_sheetTabs.SelectedTab?.Tag is Worksheet ws) ws.Activate(); RefreshView(); });
             m_sheetTabs.MouseUp += (s, e) => { if (e.Button == MouseButtons.Right) ShowMenu(m_sheetTabs, e.Location, "Ply"); };
             m_timer.Tick += (s, e) => RefreshView();
@@ -148,12 +152,29 @@ namespace ExcelHost
                 return;
             var cells = m_grid.SelectedCells.Cast<DataGridViewCell>().ToList();
             var address = Cell(cells.Min(c => c.RowIndex), cells.Min(c => c.ColumnIndex)) + ":" + Cell(cells.Max(c => c.RowIndex), cells.Max(c => c.ColumnIndex));
+            // A click on a row header selects whole rows, as in Excel.
+            if (m_grid.SelectedRows.Count > 0)
+                address = (cells.Min(c => c.RowIndex) + 1) + ":" + (cells.Max(c => c.RowIndex) + 1);
             var current = m_grid.CurrentCell;
             ws.Range[address].Select();
-            if (current != null)
+            if (current != null && current.Selected)
                 ws.Range[Cell(current.RowIndex, current.ColumnIndex)].Activate();
             m_nameBox.Text = ws.ActiveCell.Address[false, false];
             m_formulaBox.Text = Convert.ToString(ws.ActiveCell.Formula);
+        }
+
+        void DropText(DragEventArgs e)
+        {
+            var at = m_grid.PointToClient(new Point(e.X, e.Y));
+            var hit = m_grid.HitTest(at.X, at.Y);
+            var ws = Sheet;
+            if (ws == null || hit.RowIndex < 0 || hit.ColumnIndex < 0)
+                return;
+            m_grid.ClearSelection();
+            m_grid.CurrentCell = m_grid[hit.ColumnIndex, hit.RowIndex];
+            ws.ActiveCell.Formula = (string)e.Data.GetData(DataFormats.Text);
+            m_formulaBox.Text = Convert.ToString(ws.ActiveCell.Formula);
+            m_grid.Invalidate();
         }
 
         void CellMouseDown(DataGridViewCellMouseEventArgs e)

@@ -306,7 +306,7 @@ namespace WelraTro.ReportDesigner
                                         element.Columns.Clear();
                                     }
                                     break;
-                                case DefinitionItemType.Formula:
+                                case DefinitionItemType.Cell:
 
                                     // When formulas are not being restored, the workbook is the
                                     // source of truth. The item takes the cell's current formula

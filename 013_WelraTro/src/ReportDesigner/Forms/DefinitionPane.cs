@@ -51,6 +51,9 @@ namespace WelraTro.ReportDesigner.Forms
 		public DefinitionPane(int hwnd)
 			{
 			InitializeComponent();
+			// The designer keeps these row styles in the resources as layout settings, which Mono cannot apply.
+			_functionsPanel.RowStyles.Add(new RowStyle(SizeType.Percent, 100));
+			_functionsPanel.RowStyles.Add(new RowStyle(SizeType.Absolute, 0));
 
 			ExcelWindow = new WindowWrapper(new IntPtr(hwnd));
 			InitPaneWindowHandles();
@@ -411,7 +414,7 @@ namespace WelraTro.ReportDesigner.Forms
 						_specialsPane.RefreshList(_currentItem.SelectionElement.Function);
 						break;
 
-					case DefinitionItemType.Storage:
+					case DefinitionItemType.Cell:
 						_sheet.Checked = false;
 						_rows.SelectedGroup = null;
 						_columns.SelectedGroup = null;
@@ -549,12 +552,12 @@ namespace WelraTro.ReportDesigner.Forms
 			_currentItem.RemoveAttributes(inherited.InvalidAttributes);
 
 			var bounds = _currentItem.Bounds;
-			// Walks the layout items in order and stops at the first storage item. The storage
+			// Walks the layout items in order and stops at the first cell item. The storage
 			// cell therefore inherits only from the sheet item and from items placed before any
-			// storage entry whose bounds contain its own.
+			// cell item whose bounds contain its own.
 			foreach (var item in LayoutDefinition.Items)
 				{
-				if (item.Type == DefinitionItemType.Storage)
+				if (item.Type == DefinitionItemType.Cell)
 					break;
 
 				if (item.Type == DefinitionItemType.Report || item.Bounds.Contains(bounds, true))
@@ -719,7 +722,7 @@ namespace WelraTro.ReportDesigner.Forms
 			if (_currentItem == null)
 				return;
 
-			if (_currentItem.Type != DefinitionItemType.Storage)
+			if (_currentItem.Type != DefinitionItemType.Cell)
 				{
 				_currentItem.Expand = _expand.Checked;
 				// Any item that is not a row is looked up in the column grid. For a sheet item the
@@ -739,7 +742,7 @@ namespace WelraTro.ReportDesigner.Forms
 			{
 			ReportingApp.LogEnter();
 
-			if (_currentItem != null && _currentItem.Type != DefinitionItemType.Storage)
+			if (_currentItem != null && _currentItem.Type != DefinitionItemType.Cell)
 				_limitLabel.Visible = _limit.Visible = _expand.Checked;
 			}
 
@@ -868,7 +871,7 @@ namespace WelraTro.ReportDesigner.Forms
 			var range = new ExcelRange(ExcelHelper.Address(ExcelHelper.Default.Selection));
 
 			// A storage item always covers one cell: the first cell of the selection.
-			var item = _env.ActiveSheetMapping.AddItem(DefinitionItemType.Storage, range.Row, range.Column, 1, 0);
+			var item = _env.ActiveSheetMapping.AddItem(DefinitionItemType.Cell, range.Row, range.Column, 1, 0);
 			_env.OnDefinitionChanged();
 			_currentItem = item;
 			_storagePane.CurrentItem = item;

@@ -560,6 +560,8 @@ namespace WelraTro.ReportDesigner.Forms
 				}
 
 				_environment.ValidateReport();
+				// The restored mappings are new to the layout pane, as after a switch to design mode.
+				_environment.OnDefinitionChanged();
 
 				if (OpenInRunMode)
 				{
