@@ -66,7 +66,8 @@ namespace ExcelHost
             m_grid.AllowDrop = true;
             m_grid.DragOver += (s, e) => e.Effect = e.Data.GetDataPresent(DataFormats.Text) ? DragDropEffects.Copy : DragDropEffects.None;
             m_grid.DragDrop += (s, e) => Guard(() => DropText(e));
-            m_sheetTabs.SelectedIndexChanged += (s, e) => Guard(() => { if (!m_syncing && m_sheetTabs.SelectedTab?.Tag is Worksheet ws) ws.Activate(); RefreshView(); });
+            // Tabs rebuilt by RefreshView itself raise this too: those are skipped, or the view refreshes itself without end.
+            m_sheetTabs.SelectedIndexChanged += (s, e) => { if (!m_syncing) Guard(() => { if (m_sheetTabs.SelectedTab?.Tag is Worksheet ws) ws.Activate(); }); };
             m_sheetTabs.MouseUp += (s, e) => { if (e.Button == MouseButtons.Right) ShowMenu(m_sheetTabs, e.Location, "Ply"); };
             m_timer.Tick += (s, e) => RefreshView();
             m_timer.Start();

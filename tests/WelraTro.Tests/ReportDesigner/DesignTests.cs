@@ -57,6 +57,8 @@ namespace WelraTro.Tests.ReportDesigner
                 Assert.Equal("=SOLRODORGet(\"Account\",\"Type\")", ((Excel.Range)sheet.Cells[5, 5]).Formula);
                 Assert.Equal("[Account type]", ((Excel.Range)sheet.Cells[5, 5]).Value2);
                 Assert.Equal(5, selected?.Row);
+                // The layout editor follows the selection onto the new cell.
+                Assert.Equal("Cell E5", app.LayoutPane.Controls.Find("_groupLabel", true).Single().Text);
                 Assert.True(env.BuildDefinition());
                 var items = env.Definition.Excel.Single().Mappings.Single().LayoutDefinition.Items;
                 var cell = items.FindCell(5, 5);

@@ -170,6 +170,8 @@ namespace WelraTro.ReportDesigner.Forms
 		private void DefinitionPane_Load(object sender, EventArgs e)
 			{
 			ScaleToWindowsZoomLevel();
+			// Mono raises the split container's SizeChanged before it lays out its panels.
+			hSplitContainer_SizeChanged(this, EventArgs.Empty);
 			}
 
 		void ScaleToWindowsZoomLevel()
@@ -468,9 +470,10 @@ namespace WelraTro.ReportDesigner.Forms
 						_specialsPane.RefreshList(_currentItem.SelectionElement.Function);
 						break;
 					}
+				// Shown first: under Mono a filter row's drop-downs bind only when it loads inside a shown panel.
+				_tabControl.Visible = true;
 				_filtersPanel.FilterGroups = _currentItem.SelectionElement.FilterGroups;
 				_filtersPanel.Populate();
-				_tabControl.Visible = true;
 				}
 			else
 				{
