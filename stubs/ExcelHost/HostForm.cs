@@ -62,7 +62,7 @@ namespace ExcelHost
             m_grid.SelectionChanged += (s, e) => Guard(SelectionChanged);
             m_grid.CellMouseDown += (s, e) => Guard(() => CellMouseDown(e));
             m_grid.CellDoubleClick += (s, e) => m_formulaBox.Focus();
-            m_sheetTabs.SelectedIndexChanged += (s, e) => Guard(() => { if (!m_syncing && m_sheetTabs.SelectedTab?.Tag is Worksheet ws) ws.Activate(); RefreshView(); });
+            m_sheetTabs.SelectedIndexChanged += (s, e) => { if (!m_syncing) Guard(() => { if (m_sheetTabs.SelectedTab?.Tag is Worksheet ws) ws.Activate(); }); };
             m_sheetTabs.MouseUp += (s, e) => { if (e.Button == MouseButtons.Right) ShowMenu(m_sheetTabs, e.Location, "Ply"); };
             m_timer.Tick += (s, e) => RefreshView();
             m_timer.Start();

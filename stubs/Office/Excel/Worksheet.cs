@@ -252,7 +252,11 @@ namespace Microsoft.Office.Interop.Excel
         internal CustomProperties Owner;
 
         public string Name { get; internal set; }
-        public object Value { get; set; }
+
+        object m_value;
+
+        // Excel keeps a sheet's custom property values as text.
+        public object Value { get => m_value; set => m_value = value == null ? null : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture); }
 
         public void Delete() => Owner.Items.Remove(this);
     }
