@@ -306,6 +306,16 @@ namespace Microsoft.Office.Interop.Excel
             get => Get(c => c.NumberFormat);
             set
             {
+                // Whole columns keep their format for the cells they get later, as Excel does, rather than in every row.
+                if (Areas.All(a => a.EntireColumns))
+                {
+                    foreach (var a in Areas)
+                        for (int c = a.C1; c <= a.C2; c++)
+                            Sheet.ColumnFormats[c] = Convert.ToString(value);
+                    foreach (var e in StoredCells())
+                        e.Value.NumberFormat = Convert.ToString(value);
+                    return;
+                }
                 foreach (var p in Positions().Take(2000000))
                     At(p.Row, p.Column, true).NumberFormat = Convert.ToString(value);
             }

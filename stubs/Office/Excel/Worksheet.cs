@@ -66,6 +66,7 @@ namespace Microsoft.Office.Interop.Excel
         internal const int MaxRows = 1048576, MaxColumns = 16384;
         internal readonly SortedDictionary<long, Cell> CellStore = new SortedDictionary<long, Cell>();
         internal readonly HashSet<int> HiddenRows = new HashSet<int>(), HiddenColumns = new HashSet<int>();
+        internal readonly Dictionary<int, string> ColumnFormats = new Dictionary<int, string>();
         string m_name, m_password;
 
         internal Worksheet(Workbook wb, string name)
@@ -138,7 +139,11 @@ namespace Microsoft.Office.Interop.Excel
         {
             Cell cell;
             if (!CellStore.TryGetValue(Key(row, column), out cell) && create)
+            {
                 CellStore[Key(row, column)] = cell = new Cell();
+                if (ColumnFormats.TryGetValue(column, out var format))
+                    cell.NumberFormat = format;
+            }
             return cell;
         }
 

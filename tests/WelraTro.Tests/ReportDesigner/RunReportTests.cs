@@ -1,6 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Office.Core;
+using WelraTro.Controls.Report;
+using WelraTro.ReportDesigner.Forms;
 using WelraTro.ReportDesigner;
 using WelraTro.ReportDesigner.Shared.ViewModels.Api;
 using WelraTro.ReportPlayer;
@@ -21,20 +26,25 @@ namespace WelraTro.Tests.ReportDesigner
             m_host = host;
         }
 
-        // Opens its own copy of the sample report, runs it for period 2024-02 as the run pane does and renders the result.
-        DesignEnvironment RunSampleReport(string name)
+        static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+
+        // Opens its own copy of the sample report, switches the report pane to run mode and runs it from the run pane once per period given.
+        DesignEnvironment RunSampleReport(string name, params string[] periods)
         {
             var app = m_host.OpenReport(name, "C01");
             var env = m_host.Run(() => app.CurrentEnvironment);
-            AsyncResult<ExecuteResult> done = null;
-            m_host.Run(() =>
+            var switched = m_host.Run(() => env.ReportPane.ChangeMode(true));
+            Assert.True(m_host.WaitFor(() => switched.IsCompleted && Field<Button>(env.RunPane, "_runSplitButton").Enabled));
+            foreach (var period in periods)
             {
-                env.ExecuteReport(new ParameterValueCollection(new ParameterValue("Period", "2024-02")), r => done = r);
-                env.RestoreReport();
-            });
-            Assert.True(m_host.WaitFor(() => done != null));
-            Assert.Null(done.Error);
-            Assert.True(m_host.Run(() => env.RenderReport(done.Result, PublishType.Run, null)).Wait(60000));
+                m_host.Run(() =>
+                {
+                    Field<ParameterContainer>(env.RunPane, "_paramsPane").SetValue(new ParameterValue("Period", period));
+                    typeof(RunPane).GetMethod("Run_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(env.RunPane, new object[] { null, EventArgs.Empty });
+                });
+                Assert.True(m_host.Run(() => env.RunPane.IsExecuting));
+                Assert.True(m_host.WaitFor(() => !env.RunPane.IsExecuting));
+            }
             return env;
         }
 
@@ -43,7 +53,8 @@ namespace WelraTro.Tests.ReportDesigner
         [Fact]
         public void RunWritesTheServersSumsIntoTheSheet()
         {
-            RunSampleReport("Run report.xlsx");
+            // The second run restores the first one's sheets before it renders again.
+            RunSampleReport("Run report.xlsx", "2024-01", "2024-02");
 
             var expected = m_host.Server.Store.Facts.Where(f => (string)f["Company"] == "C01" && (string)f["Period"] == "2024-02")
                 .GroupBy(f => (string)f["Account"]).OrderBy(g => g.Key).ToList();
@@ -64,13 +75,16 @@ namespace WelraTro.Tests.ReportDesigner
         [Fact]
         public void DrillDownOnAResultCellListsItsLedgerRows()
         {
-            var env = RunSampleReport("Drill report.xlsx");
+            RunSampleReport("Drill report.xlsx", "2024-02");
 
+            // Right-click on the actual amount of account 4000 and pick the drill-down item the add-in puts in the cell menu.
             var sheet = m_host.Run(() =>
             {
                 var wb = m_host.App.ActiveWorkbook;
-                ((Excel.Worksheet)wb.Worksheets["Report"]).Activate();
-                env.DrillDown(DrillDownType.Normal, Globals.ThisAddIn.GetDrillDownId(), 5, 3, 0);
+                var report = (Excel.Worksheet)wb.Worksheets["Report"];
+                m_host.App.OnSheetBeforeRightClick(report, (Excel.Range)report.Cells[5, 3]);
+                var item = Globals.ThisAddIn.CellPopupMenus.SelectMany(m => m.Controls.OfType<CommandBarButton>()).First(b => b.Tag.EndsWith("|Normal|0"));
+                item.Execute();
                 return (Excel.Worksheet)wb.ActiveSheet;
             });
 
