@@ -66,6 +66,7 @@ namespace Microsoft.Office.Interop.Excel
         internal const int MaxRows = 1048576, MaxColumns = 16384;
         internal readonly SortedDictionary<long, Cell> CellStore = new SortedDictionary<long, Cell>();
         internal readonly HashSet<int> HiddenRows = new HashSet<int>(), HiddenColumns = new HashSet<int>();
+        internal readonly Dictionary<int, string> ColumnFormats = new Dictionary<int, string>();
         string m_name, m_password;
 
         internal Worksheet(Workbook wb, string name)
@@ -138,7 +139,11 @@ namespace Microsoft.Office.Interop.Excel
         {
             Cell cell;
             if (!CellStore.TryGetValue(Key(row, column), out cell) && create)
+            {
                 CellStore[Key(row, column)] = cell = new Cell();
+                if (ColumnFormats.TryGetValue(column, out var format))
+                    cell.NumberFormat = format;
+            }
             return cell;
         }
 
@@ -251,7 +256,11 @@ namespace Microsoft.Office.Interop.Excel
         internal CustomProperties Owner;
 
         public string Name { get; internal set; }
-        public object Value { get; set; }
+
+        object m_value;
+
+        // Excel keeps a sheet's custom property values as text.
+        public object Value { get => m_value; set => m_value = value == null ? null : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture); }
 
         public void Delete() => Owner.Items.Remove(this);
     }
