@@ -216,11 +216,12 @@ namespace ExcelHost
                 foreach (var group in tab.Groups)
                 {
                     var box = new GroupBox { Text = group.Label ?? group.Name, AutoSize = true, Height = 80 };
-                    var items = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoSize = true, WrapContents = false };
+                    var items = new FlowLayoutPanel { Location = new Point(3, 16), AutoSize = true, WrapContents = false };
                     box.Controls.Add(items);
                     foreach (var control in group.Items)
                         items.Controls.Add(RibbonControl(control));
                     group.Changed += (s, e) => box.Visible = group.Visible;
+                    box.Visible = group.Visible;
                     flow.Controls.Add(box);
                 }
                 m_ribbon.TabPages.Add(page);
@@ -305,6 +306,13 @@ namespace ExcelHost
                     m_grid.Invalidate();
                 }
                 LayoutPanes(wb?.Windows[1]);
+                // A workbook window's handle belongs to this form, so what the add-in shows over Excel's window is shown over this one.
+                foreach (Workbook book in m_app.Workbooks)
+                    if (Control.FromHandle(new IntPtr(book.Windows[1].Hwnd)) is Control window && window.Parent == null)
+                    {
+                        window.Visible = false;
+                        Controls.Add(window);
+                    }
             }
             finally
             {
@@ -330,7 +338,8 @@ namespace ExcelHost
                     continue;
                 if (host == null)
                 {
-                    host = floating ? (Control)new Form { Text = pane.Title, FormBorderStyle = FormBorderStyle.SizableToolWindow, ClientSize = new Size(pane.Width, pane.Height), ShowInTaskbar = false, Owner = this }
+                    host = floating ? (Control)new Form { Text = pane.Title, FormBorderStyle = FormBorderStyle.SizableToolWindow, ClientSize = new Size(pane.Width, pane.Height), ShowInTaskbar = false, Owner = this,
+                        StartPosition = FormStartPosition.Manual, Location = new Point(Left + Math.Max(0, (Width - pane.Width) / 2), Top + 150) }
                         : new GroupBox { Text = pane.Title, Width = pane.Width };
                     pane.Control.Dock = DockStyle.Fill;
                     host.Controls.Add(pane.Control);

@@ -23,6 +23,7 @@ namespace WelraTro.ReportDesigner
 
     public enum CreateGroupOption
     {
+        Always,
         Conditionally,
         OnDemand
     }

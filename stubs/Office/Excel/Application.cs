@@ -41,10 +41,10 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Application : AppEvents_Event
     {
-        static int s_nextHwnd = 0x1000;
         readonly int m_hwnd = NextHwnd();
 
-        internal static int NextHwnd() => System.Threading.Interlocked.Increment(ref s_nextHwnd);
+        // Each window handle is a real (hidden, unparented) window of this process, as Excel's are, so dialogs and message boxes can take it as their owner.
+        internal static int NextHwnd() => new Control().Handle.ToInt32();
 
         public Application()
         {

@@ -34,7 +34,7 @@ namespace WelraTro.ReportPlayer.Forms
             _buttons.Controls.Add(button);
             if (result == DialogResult.Cancel)
                 CancelButton = button;
-            else if (AcceptButton == null)
+            else if (AcceptButton == null || result == DialogResult.Yes)
                 AcceptButton = button;
         }
     }
