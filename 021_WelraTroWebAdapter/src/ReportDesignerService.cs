@@ -668,7 +668,7 @@ namespace WelraTro.WebAdapter
 					new KeyValuePair<string, string>("setId", setId.ToString())
 				};
 
-			return WebClient.ExecuteGet<ExpressionSetInfo>("expressionset", parameters, skipLogin: true);
+			return WebClient.ExecuteGet<ExpressionSetInfo>("expressionset", parameters, wantXmlResponse: true, skipLogin: true);
 		}
 
 		public void SaveExpressionSet(ExpressionSetInfo expressionSet)
@@ -702,7 +702,7 @@ namespace WelraTro.WebAdapter
 					new KeyValuePair<string, string>("setId", setId.ToString())
 				};
 
-			return WebClient.ExecuteGet<KpiSetInfo>("kpiset", parameters, skipLogin: true);
+			return WebClient.ExecuteGet<KpiSetInfo>("kpiset", parameters, wantXmlResponse: true, skipLogin: true);
 		}
 
 		public void SaveKpiSet(KpiSetInfo kpiSet)
