@@ -56,7 +56,7 @@ namespace WelraTro.ReportPlayer.Forms
             : base(Resources.StoreEntriesDialogCaption, Resources.StoreEntriesDialogMessage)
         {
             AddButton(Resources.Cancel, DialogResult.Cancel);
-            AddButton(Resources.DiscardChanges, DialogResult.No);
+            AddButton("&Discard", DialogResult.No);
             AddButton("&Save", DialogResult.Yes);
         }
 
