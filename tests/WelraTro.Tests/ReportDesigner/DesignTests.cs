@@ -92,5 +92,30 @@ namespace WelraTro.Tests.ReportDesigner
                 Assert.Equal(new[] { "Report", pasted.Name }, env.Definition.Excel.Select(m => m.Sheet).OrderBy(n => n != "Report"));
             });
         }
+
+        [Fact]
+        public void RestoreDropsACellItemWhoseFormulaWasCleared()
+        {
+            var app = m_host.OpenReport("Design restore.xlsx", "C01");
+            var env = m_host.Run(() => app.CurrentEnvironment);
+            m_host.Run(() =>
+            {
+                var sheet = (Excel.Worksheet)m_host.App.ActiveWorkbook.Worksheets["Report"];
+                sheet.Activate();
+                ((Excel.Range)sheet.Cells[7, 5]).Formula = "=SOLRODORGet(\"Ledger\",\"Quantity\")";
+                ((Excel.Range)sheet.Cells[8, 5]).Formula = "=SOLRODORGet(\"Ledger\",\"Amount\")";
+                Assert.True(env.BuildDefinition());
+                // Cleared while the add-in hears no events, as when the workbook is edited elsewhere.
+                m_host.App.EnableEvents = false;
+                ((Excel.Range)sheet.Cells[7, 5]).Formula = string.Empty;
+                m_host.App.EnableEvents = true;
+
+                Assert.True(env.RestoreDefinition(false));
+                var items = env.SheetMappings[sheet].LayoutDefinition.Items;
+                Assert.Null(items.FindCell(7, 5));
+                Assert.Equal("Ledger.Amount", items.FindCell(8, 5).SelectionElement.Columns.Single().UniqueName);
+                Assert.NotNull(items.FindRow(5));
+            });
+        }
     }
 }
