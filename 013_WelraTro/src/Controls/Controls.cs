@@ -21,23 +21,25 @@ namespace WelraTro.Controls
 
         public string Company { get; set; }
 
-        protected override void OnLoad(System.EventArgs e)
+        private readonly Label _info = new Label { Dock = DockStyle.Fill, Padding = new Padding(12) };
+
+        public AboutDialog()
         {
-            Text = Title;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MinimizeBox = MaximizeBox = ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(380, 170);
-            var version = UseCustomVersionFormat ? AssemblyUtils.AssemblyVersion.ToString(3) : AssemblyUtils.AssemblyVersion.ToString();
-            Controls.Add(new Label
-            {
-                Dock = DockStyle.Fill,
-                Padding = new Padding(12),
-                Text = string.Join("\n", Title, AssemblyUtils.AssemblyProduct + " " + version, AssemblyUtils.AssemblyCopyright, string.Empty, LicensedTo, Company)
-            });
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+            Controls.Add(_info);
             Controls.Add(ok);
             AcceptButton = CancelButton = ok;
+        }
+
+        protected override void OnLoad(System.EventArgs e)
+        {
+            Text = Title;
+            var version = UseCustomVersionFormat ? AssemblyUtils.AssemblyVersion.ToString(3) : AssemblyUtils.AssemblyVersion.ToString();
+            _info.Text = string.Join("\n", Title, AssemblyUtils.AssemblyProduct + " " + version, AssemblyUtils.AssemblyCopyright, string.Empty, LicensedTo, Company);
             base.OnLoad(e);
         }
     }

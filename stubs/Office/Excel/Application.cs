@@ -41,10 +41,11 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Application : AppEvents_Event
     {
+        static int s_nextHwnd = 0x1000;
         readonly int m_hwnd = NextHwnd();
 
-        // Each window handle is a real (hidden, unparented) window of this process, as Excel's are, so dialogs and message boxes can take it as their owner.
-        internal static int NextHwnd() => new Control().Handle.ToInt32();
+        // On a thread that runs a message loop a window handle is a real (hidden, unparented) window, as Excel's are, so dialogs and message boxes can take it as their owner; elsewhere it is a number.
+        internal static int NextHwnd() => System.Windows.Forms.Application.MessageLoop ? new Control().Handle.ToInt32() : System.Threading.Interlocked.Increment(ref s_nextHwnd);
 
         public Application()
         {
