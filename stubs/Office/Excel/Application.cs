@@ -44,8 +44,8 @@ namespace Microsoft.Office.Interop.Excel
         static int s_nextHwnd = 0x1000;
         readonly int m_hwnd = NextHwnd();
 
-        // On a thread that runs a message loop a window handle is a real (hidden, unparented) window, as Excel's are, so dialogs and message boxes can take it as their owner; elsewhere it is a number.
-        internal static int NextHwnd() => System.Windows.Forms.Application.MessageLoop ? new Control().Handle.ToInt32() : System.Threading.Interlocked.Increment(ref s_nextHwnd);
+        // On a WinForms UI thread a window handle is a real (hidden, unparented) window, as Excel's are, so dialogs and message boxes can take it as their owner; elsewhere it is a number.
+        internal static int NextHwnd() => System.Threading.SynchronizationContext.Current is WindowsFormsSynchronizationContext ? new Control().Handle.ToInt32() : System.Threading.Interlocked.Increment(ref s_nextHwnd);
 
         public Application()
         {
