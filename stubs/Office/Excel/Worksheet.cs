@@ -61,7 +61,7 @@ namespace Microsoft.Office.Interop.Excel
             object AllowSorting = null, object AllowFiltering = null, object AllowUsingPivotTables = null);
     }
 
-    public class Worksheet : _Worksheet
+    public class Worksheet : System.Dynamic.DynamicObject, _Worksheet
     {
         internal const int MaxRows = 1048576, MaxColumns = 16384;
         internal readonly SortedDictionary<long, Cell> CellStore = new SortedDictionary<long, Cell>();
@@ -111,6 +111,13 @@ namespace Microsoft.Office.Interop.Excel
         public Range Rows => new Range(this, 1, 1, MaxRows, MaxColumns, RangeKind.Rows);
         public Range Columns => new Range(this, 1, 1, MaxRows, MaxColumns, RangeKind.Columns);
         public IndexedProperty<Range> Range => new IndexedProperty<Range>(a => this[a[0], a[1]]);
+
+        // A late-bound call such as ActiveSheet.Range("A1"), which Excel answers as a property with arguments.
+        public override bool TryInvokeMember(System.Dynamic.InvokeMemberBinder binder, object[] args, out object result)
+        {
+            result = binder.Name == "Range" ? this[args.ElementAtOrDefault(0), args.ElementAtOrDefault(1)] : null;
+            return result != null;
+        }
 
         public Range this[object Cell1, object Cell2 = null]
         {

@@ -35,6 +35,7 @@ namespace WelraTro.Tests.ReportDesigner
             var env = m_host.Run(() => app.CurrentEnvironment);
             var switched = m_host.Run(() => env.ReportPane.ChangeMode(true));
             Assert.True(m_host.WaitFor(() => switched.IsCompleted && Field<Button>(env.RunPane, "_runSplitButton").Enabled));
+            Assert.True(switched.Result);
             foreach (var period in periods)
             {
                 m_host.Run(() =>
@@ -54,7 +55,7 @@ namespace WelraTro.Tests.ReportDesigner
         public void RunWritesTheServersSumsIntoTheSheet()
         {
             // The second run restores the first one's sheets before it renders again.
-            RunSampleReport("Run report.xlsx", "2024-01", "2024-02");
+            var env = RunSampleReport("Run report.xlsx", "2024-01", "2024-02");
 
             var expected = m_host.Server.Store.Facts.Where(f => (string)f["Company"] == "C01" && (string)f["Period"] == "2024-02")
                 .GroupBy(f => (string)f["Account"]).OrderBy(g => g.Key).ToList();
@@ -70,6 +71,12 @@ namespace WelraTro.Tests.ReportDesigner
                 }
                 Assert.Null(Cell(sheet, 5 + expected.Count, 1));
             });
+
+            // Clicking the design page switches back and brings the template back.
+            var tabs = m_host.Run(() => Field<TabControl>(env.ReportPane, "_mainTab"));
+            m_host.Run(() => tabs.SelectedIndex = 0);
+            Assert.True(m_host.WaitFor(() => !env.ReportPane.IsRunMode && tabs.SelectedIndex == 0));
+            Assert.Equal("[Account code]", m_host.Run(() => Cell((Excel.Worksheet)m_host.App.ActiveWorkbook.Worksheets["Report"], 5, 1)));
         }
 
         [Fact]
