@@ -61,7 +61,7 @@ namespace Microsoft.Office.Interop.Excel
             object AllowSorting = null, object AllowFiltering = null, object AllowUsingPivotTables = null);
     }
 
-    public class Worksheet : _Worksheet
+    public class Worksheet : System.Dynamic.DynamicObject, _Worksheet
     {
         internal const int MaxRows = 1048576, MaxColumns = 16384;
         internal readonly SortedDictionary<long, Cell> CellStore = new SortedDictionary<long, Cell>();
@@ -110,6 +110,13 @@ namespace Microsoft.Office.Interop.Excel
         public Range Rows => new Range(this, 1, 1, MaxRows, MaxColumns, RangeKind.Rows);
         public Range Columns => new Range(this, 1, 1, MaxRows, MaxColumns, RangeKind.Columns);
         public IndexedProperty<Range> Range => new IndexedProperty<Range>(a => this[a[0], a[1]]);
+
+        // A late-bound sheet.Range("A1") (Excel's parameterized property, called through IDispatch) lands here.
+        public override bool TryInvokeMember(System.Dynamic.InvokeMemberBinder binder, object[] args, out object result)
+        {
+            result = binder.Name == "Range" && args.Length > 0 ? this[args[0], args.Length > 1 ? args[1] : null] : null;
+            return result != null;
+        }
 
         public Range this[object Cell1, object Cell2 = null]
         {
