@@ -36,6 +36,13 @@ namespace ExcelHost
             var app = new Microsoft.Office.Interop.Excel.Application();
             var factory = new ApplicationFactory(app);
             var form = new HostForm(app, factory);
+            // Each workbook window's handle is a real (hidden) window of the host, as Excel's are, so that Mono's message boxes can be owned by it.
+            Microsoft.Office.Interop.Excel.Application.WindowHandles = () =>
+            {
+                var window = new System.Windows.Forms.Control { Visible = false };
+                form.Controls.Add(window);
+                return window.Handle.ToInt32();
+            };
             form.Load += (s, e) =>
             {
                 AddInRegistry.Register(GalsaTro.ProgId, typeof(GalsaTro));

@@ -44,7 +44,10 @@ namespace Microsoft.Office.Interop.Excel
         static int s_nextHwnd = 0x1000;
         readonly int m_hwnd = NextHwnd();
 
-        internal static int NextHwnd() => System.Threading.Interlocked.Increment(ref s_nextHwnd);
+        // A host with real windows hands out their handles, so that dialogs owned by a workbook's window find that window.
+        public static Func<int> WindowHandles;
+
+        internal static int NextHwnd() => WindowHandles?.Invoke() ?? System.Threading.Interlocked.Increment(ref s_nextHwnd);
 
         public Application()
         {
