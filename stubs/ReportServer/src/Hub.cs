@@ -25,6 +25,8 @@ namespace WelraTro.ReportServer
             public Session Session;
             public readonly BlockingCollection<JObject> Queue = new BlockingCollection<JObject>();
             public volatile bool Closed;
+            // Bumped by each connect or reconnect: a transport the client gave up on (e.g. server-sent events that were not up in time) stops and takes no more messages.
+            public volatile int Transport;
         }
 
         public Hub(Store store)
@@ -70,6 +72,7 @@ namespace WelraTro.ReportServer
                 case "connect":
                 case "reconnect":
                     CheckHub(ctx);
+                    c.Transport++;
                     var init = action == "connect" ? new JObject(new JProperty("C", "d-" + Interlocked.Increment(ref m_messageId)), new JProperty("S", 1), new JProperty("M", new JArray())).ToString(Formatting.None) : null;
                     if (transport == "serverSentEvents")
                         Stream(ctx, c, init);
@@ -134,23 +137,34 @@ namespace WelraTro.ReportServer
                 output.Write(bytes, 0, bytes.Length);
                 output.Flush();
             }
+            var transport = c.Transport;
             try
             {
                 Event("initialized");
                 if (init != null)
                     Event(init);
-                while (!c.Closed)
+                while (!c.Closed && transport == c.Transport)
                 {
                     if (c.Queue.TryTake(out var message, KeepAlive))
+                    {
+                        if (transport != c.Transport)
+                        {
+                            c.Queue.Add(message);
+                            break;
+                        }
                         Event(Frame(new[] { message }.Concat(Drain(c)).ToArray()));
+                    }
                     else if (!c.Closed)
                         Event("{}");
                 }
             }
-            catch (Exception)
+            catch (Exception) when (transport == c.Transport)
             {
                 c.Closed = true;
                 m_connections.TryRemove(c.Id, out _);
+            }
+            catch (Exception)
+            {
             }
             finally
             {
