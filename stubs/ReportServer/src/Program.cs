@@ -67,6 +67,8 @@ namespace WelraTro.ReportServer
 
         private void Handle(HttpListenerContext ctx)
         {
+            // Each answer closes its connection: Mono's HttpWebRequest otherwise reuses a kept-alive connection the listener has dropped (ReceiveFailure).
+            ctx.Response.KeepAlive = false;
             var path = ctx.Request.Url.AbsolutePath.Trim('/');
             try
             {

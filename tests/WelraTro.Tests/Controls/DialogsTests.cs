@@ -62,12 +62,13 @@ namespace WelraTro.Tests.Controls
             Assert.Equal(new[] { "Half way" }, captions);
 
             var cancelled = false;
+            var completed = new ManualResetEventSlim();
             var extended = new ExtendedBackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
             extended.DoWork += (s, e) => { extended.ReportProgress(30, "Working"); Thread.Sleep(10000); };
             Ui.Run(() =>
             {
                 var dialog = new WorkerDialog(extended, true);
-                extended.RunWorkerCompleted += (s, e) => cancelled = e.Cancelled;
+                extended.RunWorkerCompleted += (s, e) => { cancelled = e.Cancelled; completed.Set(); };
                 dialog.Load += (s, e) => extended.RunWorkerAsync();
                 dialog.ShowDialog();
             }, form =>
@@ -77,7 +78,8 @@ namespace WelraTro.Tests.Controls
                 Ui.Shot(form, "worker");
                 Ui.Click(form, "Abort");
             });
-            Assert.True(cancelled);
+            // The completion is posted to the UI thread and may arrive after the dialog has closed.
+            Assert.True(completed.Wait(15000) && cancelled);
         }
     }
 }

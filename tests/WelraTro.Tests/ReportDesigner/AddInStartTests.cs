@@ -81,7 +81,9 @@ namespace WelraTro.Tests.ReportDesigner
                 return Globals.GetDesignerApp(hwnd);
             });
             // The add-in keeps Excel's events off until a workbook's start is done; a workbook opened before then gets no events.
-            Assert.True(WaitFor(() => App.EnableEvents && app.CurrentEnvironment?.Definition != null && app.CurrentEnvironment.IsConnected && app.CurrentEnvironment.ActiveSheetMapping != null));
+            Assert.True(WaitFor(() => App.EnableEvents && app.CurrentEnvironment?.Definition != null && app.CurrentEnvironment.IsConnected && app.CurrentEnvironment.ActiveSheetMapping != null),
+                Run(() => "Not started; open forms: " + string.Join(", ", System.Windows.Forms.Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " '" + f.Text + "' " + string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text))))
+                    + "; events " + App.EnableEvents + ", interactive " + App.Interactive + ", environment " + (app.CurrentEnvironment == null ? "none" : app.CurrentEnvironment.IsConnected + " " + (app.CurrentEnvironment.Definition != null))));
             return app;
         }
 
