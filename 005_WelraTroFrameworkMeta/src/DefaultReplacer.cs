@@ -59,11 +59,23 @@ namespace WelraTro.Framework.Meta
             return result.ToString();
         }
 
+        /// <summary>
+        /// Each "{name}" that Replace(text) leaves in place is filled by the extra parser.
+        /// </summary>
         public string Replace(string text, Func<string, string> additionalValuesParser)
         {
-            throw new NotSupportedException();
+            return new ParserReplacer(additionalValuesParser).Replace(Replace(text));
         }
 
         #endregion
+
+        private class ParserReplacer : DefaultReplacer
+        {
+            readonly Func<string, string> _parser;
+
+            public ParserReplacer(Func<string, string> parser) { _parser = parser; }
+
+            protected override string GetValue(string replace) => _parser(replace);
+        }
     }
 }

@@ -277,9 +277,7 @@ namespace WelraTro.Tenants
                                 {
                                     if (!filter.ExcludeSelf || seenIds == null || !seenIds.Contains(parentRow.Id))
                                     {
-                                        // Add throws on a duplicate key, so two starting rows with
-                                        // the same parent make this throw.
-                                        ancestors.Add(parentRow.Id, parentRow);
+                                        ancestors[parentRow.Id] = parentRow;
                                     }
                                 }
                             }

@@ -58,6 +58,10 @@ namespace WelraTro.Reporting.Rql
 			}
 			if (Operator != RqlOperator.None)
 			{
+				if (Operator == RqlOperator.NotContains || Operator == RqlOperator.NotBeginsWith)
+				{
+					buf.Append("NOT ");
+				}
 				base.ToString(buf);
 				switch (Operator)
 				{
@@ -83,12 +87,14 @@ namespace WelraTro.Reporting.Rql
 						buf.Append(" >= ");
 						break;
 					case RqlOperator.BeginsWith:
+					case RqlOperator.NotBeginsWith:
 						buf.Append(" BEGINS WITH ");
 						break;
 					case RqlOperator.EndsWith:
 						buf.Append(" ENDS WITH ");
 						break;
 					case RqlOperator.Contains:
+					case RqlOperator.NotContains:
 						buf.Append(" CONTAINS ");
 						break;
 					case RqlOperator.Like:

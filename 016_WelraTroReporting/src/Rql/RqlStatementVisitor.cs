@@ -196,6 +196,7 @@ namespace WelraTro.Reporting.Rql
                 // logical word and the parenthesis are written.
                 if (item.Operator == RqlOperator.None) return;
 
+                if (item.Operator == RqlOperator.NotContains || item.Operator == RqlOperator.NotBeginsWith) _buf.Append("NOT ");
                 if (item.Aggregate != RqlAggregation.None) _buf.Append(item.Aggregate.ToString().ToUpper() + ".");
                 _buf.Append(GenerateRqlAttribute(item));
                 if (!string.IsNullOrEmpty(item.Function))
@@ -226,12 +227,14 @@ namespace WelraTro.Reporting.Rql
                         _buf.Append(" >= ");
                         break;
                     case RqlOperator.BeginsWith:
+                    case RqlOperator.NotBeginsWith:
                         _buf.Append(" BEGINS WITH ");
                         break;
                     case RqlOperator.EndsWith:
                         _buf.Append(" ENDS WITH ");
                         break;
                     case RqlOperator.Contains:
+                    case RqlOperator.NotContains:
                         _buf.Append(" CONTAINS ");
                         break;
                     case RqlOperator.Like:

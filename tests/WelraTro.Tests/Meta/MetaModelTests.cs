@@ -171,5 +171,11 @@ namespace WelraTro.Tests.Meta
         {
             Assert.Equal(expected, new NameValueItemReplacer(new[] { new NameValueItem("a", "A") }).Replace(text));
         }
+
+        [Fact]
+        public void ReplacerHandsTokensItCannotResolveToTheExtraParser()
+        {
+            Assert.Equal("1-<b>", new NameValueItemReplacer(new[] { new NameValueItem("a", "1") }).Replace("{a}-{b}", token => "<" + token + ">"));
+        }
     }
 }

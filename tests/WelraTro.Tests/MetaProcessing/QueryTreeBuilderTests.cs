@@ -49,7 +49,7 @@ namespace WelraTro.Tests.MetaProcessing
 
             var partition = Assert.Single(query.Partitions);
             Assert.Contains("[M]: +( Sum([Sales].[Amount]) / Sum([Sales].[Quantity]))", Flat(partition.RetrieveList));
-            Assert.Equal("( ( [Period].[Year] = 2020 AND ( [CustomerTree].[Level] = 'Top' AND CustomerTree.DescendantLevelBETWEEN2AND99 ) ) AND [Customer].[Name] IN('X', 'Y') )",
+            Assert.Equal("( ( [Period].[Year] = 2020 AND ( [CustomerTree].[Level] = 'Top' AND CustomerTree.DescendantLevel BETWEEN 2 AND 99 ) ) AND [Customer].[Name] IN('X', 'Y') )",
                 Flat(partition.ConditionPart));
             var group = Assert.Single(partition.FactsetGroups);
             Assert.Equal(new[] { "Sales>Customer", "Sales>Period", "Sales>CustomerTree" }, group.Links.Select(l => l.FromDimensionName + ">" + l.ToDimensionName));

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using WelraTro.CALSARIX.Rql;
+using WelraTro.CALSARIX.Rql.Parser;
 using WelraTro.Reporting;
 using WelraTro.Reporting.Rql;
 using Xunit;
@@ -35,6 +38,20 @@ namespace WelraTro.Tests.Reporting
             var statement = BuildStatement();
             var visited = new RqlStatementVisitor(true).DoVisit(statement);
             Assert.Equal(statement.ToString().Replace("LINK\r\n  ALL [Period]\r\n", "").Replace("LINK\n  ALL [Period]\n", ""), visited);
+        }
+
+        [Fact]
+        public void NegatedStringFiltersParseBackWithTheirNegation()
+        {
+            var statement = new RqlStatement();
+            statement.AddGrouping("Account", "Code", RqlSorting.None);
+            statement.AddCondition("Account", "Name", "'X'", RqlOperator.NotContains);
+            statement.AddCondition("Account", "Code", "'4'", RqlOperator.NotBeginsWith);
+            var text = new RqlStatementVisitor(true).DoVisit(statement);
+            Assert.Equal(statement.ToString(), text);
+            var rql = Regex.Replace(new RqlParser().GetQueryTree(text).Root.ToRql(), @"\s+", " ");
+            Assert.Contains("NOT [Account].[Name] CONTAINS 'X'", rql);
+            Assert.Contains("NOT [Account].[Code] BEGINS WITH '4'", rql);
         }
 
         [Fact]

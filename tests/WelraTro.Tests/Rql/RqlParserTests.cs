@@ -98,6 +98,18 @@ namespace WelraTro.Tests.Rql
         }
 
         [Fact]
+        public void ToRql_BetweenNotAndTop_ParsesBackToTheSameText()
+        {
+            var rql = Flat(Parse("RETRIEVE TOP 10 DISTINCT [W].[Name] CONDITION [D].[Year] BETWEEN 2023 AND 2025 AND [D].[Month] NOT BETWEEN 1 AND 3 AND NOT [W].[Name] LIKE 'x%'").Root);
+
+            Assert.Equal(rql, Flat(Parse(rql).Root));
+            Assert.Contains("[D].[Year] BETWEEN 2023 AND 2025", rql);
+            Assert.Contains("[D].[Month] NOT BETWEEN 1 AND 3", rql);
+            Assert.Contains("NOT [W].[Name] LIKE 'x%'", rql);
+            Assert.Contains("TOP 10", rql);
+        }
+
+        [Fact]
         public void FromRql_StoresParsedQuery()
         {
             var query = new MetaQuery();

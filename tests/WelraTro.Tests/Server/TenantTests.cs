@@ -44,6 +44,13 @@ namespace WelraTro.Tests.Server
         }
 
         [Fact]
+        public void DirectParentOfTwoSiblingsIsReturnedOnce()
+        {
+            var filter = new OrganizationTreeLookup.Filter { OnlyReturnDirectParent = true };
+            Assert.Equal(new[] { Customer.Id }, Lookup().GetAncestorIdsFromOrganizationItemIds(new[] { Linked.Id, Other.Id }, filter));
+        }
+
+        [Fact]
         public void AncestorWalkEndsAtMissingParent()
         {
             var filter = new OrganizationTreeLookup.Filter { ExcludeSelf = true };

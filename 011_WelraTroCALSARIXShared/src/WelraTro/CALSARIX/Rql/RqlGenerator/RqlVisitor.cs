@@ -118,16 +118,14 @@ namespace WelraTro.CALSARIX.Rql.RqlGenerator
             return null;
         }
 
-        /// <summary>
-        /// No separators are written here, so spacing around BETWEEN and AND comes only from
-        /// whatever the child nodes write.
-        /// </summary>
         public override QueryNode VisitBetweenExpression(QueryNodeBetweenExpression item)
         {
             item.InnerExpression.Accept(this);
-            _sb.Append(RqlKeywords.Between);
+            if (item.Not)
+                _sb.Append(_Separator + RqlKeywords.Not);
+            _sb.Append(_Separator + RqlKeywords.Between + _Separator);
             item.Lower.Accept(this);
-            _sb.Append(RqlKeywords.And);
+            _sb.Append(_Separator + RqlKeywords.And + _Separator);
             item.Upper.Accept(this);
             return null;
         }
@@ -531,6 +529,7 @@ namespace WelraTro.CALSARIX.Rql.RqlGenerator
             {
                 _sb.Append(_Separator);
                 _sb.Append(RqlKeywords.Not);
+                _sb.Append(_Separator);
                 if (item.InnerExpression is QueryNodeAndOrExpression)
                 {
                     _sb.Append(RqlKeywords.Lparen);
@@ -741,6 +740,8 @@ namespace WelraTro.CALSARIX.Rql.RqlGenerator
             // A negative Top is treated as absent and is not written.
             if (item.Top != null && item.Top.IntValue >= 0)
             {
+                _sb.Append(_Separator);
+                _sb.Append(RqlKeywords.Top);
                 _sb.Append(_Separator);
                 _sb.Append(item.Top.IntValue);
             }
