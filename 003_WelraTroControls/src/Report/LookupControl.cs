@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
+using WelraTro.Reporting;
 using WelraTro.Reporting.Rql;
 
 namespace WelraTro.Controls.Report
@@ -69,7 +70,7 @@ namespace WelraTro.Controls.Report
                 m_list.CheckBoxes = MultiSelection && !IsPeriod;
                 m_list.MultiSelect = false;
                 object lookup = DataManager == null ? null : DataManager.GetLookup(LookupContext, useCache);
-                var table = lookup as DataTable;
+                var table = lookup as DataTable ?? (lookup as ParameterValueLookup)?.LookupTable;
                 if (lookup is DateTime)
                 {
                     m_list.Columns.Add("Value", 200);

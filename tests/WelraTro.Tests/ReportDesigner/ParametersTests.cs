@@ -1,10 +1,12 @@
-// Parameters pane: a dropped attribute becomes a report parameter through the parameter wizard, and the run pane offers its lookup values.
+// Parameters pane: a dropped attribute becomes a report parameter through the parameter wizard, and the run pane offers its lookup values (drop-down and lookup dialog).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using WelraTro.Controls;
 using WelraTro.Controls.Report;
+using WelraTro.ReportDesigner;
 using WelraTro.ReportDesigner.Forms;
 using WelraTro.Reporting;
 using WelraTro.Reporting.Rql;
@@ -28,14 +30,13 @@ namespace WelraTro.Tests.ReportDesigner
 
         static void Click(Form form, string text) => WelraTro.Tests.Controls.Ui.Click(form, text);
 
-        [Fact]
-        public void DroppedAccountBecomesADropDownParameterListingTheAccountsInTheRunPane()
+        List<string> Accounts => m_host.Server.Store.Facts.Select(f => (string)f["Account"]).Distinct().OrderBy(a => a).ToList();
+
+        // Drops Account code on the parameters pane and walks the wizard (choosing the given type panel, or keeping the wizard's own), then switches to run mode.
+        (Parameter, Control) AddAccountParameterAndSwitchToRun(ReportDesignerApplication app, string typePanel)
         {
-            var app = m_host.OpenReport("Parameters report.xlsx", "C01");
             var env = m_host.Run(() => app.CurrentEnvironment);
             var info = m_host.Run(() => env.GetMeta().GetModuleInfo(new AttributeInfo("Account", "Code").UniqueName));
-
-            // Drop Account code on the parameters pane and walk the wizard: drop-down list, then finish.
             m_host.Run(() =>
             {
                 var timer = new Timer { Interval = 300 };
@@ -46,7 +47,8 @@ namespace WelraTro.Tests.ReportDesigner
                         return;
                     timer.Dispose();
                     Click(wizard, "Next >");
-                    ((GradientPanel)Find(wizard, "_typeDropDown")).Selected = true;
+                    if (typePanel != null)
+                        ((GradientPanel)Find(wizard, typePanel)).Selected = true;
                     Click(wizard, "Next >");
                     Click(wizard, "Finish");
                 };
@@ -57,14 +59,51 @@ namespace WelraTro.Tests.ReportDesigner
             });
 
             var parameter = m_host.Run(() => env.Definition.Parameters.Last());
-            Assert.Equal((ParameterType.DropDown, "Account"), (parameter.ParameterType, AttributeInfo.Parse(parameter.Source.Attribute, false).DimensionName));
-            Assert.Equal(2, m_host.Run(() => env.Definition.Parameters.Count));
-
-            // In run mode the new parameter lists the server's accounts.
             var switched = m_host.Run(() => env.ReportPane.ChangeMode(true));
             Assert.True(m_host.WaitFor(() => switched.IsCompleted && env.RunPane.Controls.Find(parameter.Name, true).Any()));
-            var accounts = m_host.Server.Store.Facts.Select(f => (string)f["Account"]).Distinct().OrderBy(a => a).ToList();
-            Assert.Equal(accounts, m_host.Run(() => WelraTro.Tests.Controls.Ui.All(Find(env.RunPane, parameter.Name)).OfType<ComboBox>().Single().Items.Cast<NameValueItem>().Select(i => (string)i.Value).OrderBy(a => a).ToList()));
+            return (parameter, m_host.Run(() => Find(env.RunPane, parameter.Name)));
+        }
+
+        [Fact]
+        public void DroppedAccountBecomesADropDownParameterListingTheAccountsInTheRunPane()
+        {
+            var app = m_host.OpenReport("Parameters report.xlsx", "C01");
+            var (parameter, control) = AddAccountParameterAndSwitchToRun(app, "_typeDropDown");
+
+            Assert.Equal((ParameterType.DropDown, "Account"), (parameter.ParameterType, AttributeInfo.Parse(parameter.Source.Attribute, false).DimensionName));
+            Assert.Equal(2, m_host.Run(() => app.CurrentEnvironment.Definition.Parameters.Count));
+            // In run mode the new parameter lists the server's accounts.
+            Assert.Equal(Accounts, m_host.Run(() => WelraTro.Tests.Controls.Ui.All(control).OfType<ComboBox>().Single().Items.Cast<NameValueItem>().Select(i => (string)i.Value).OrderBy(a => a).ToList()));
+        }
+
+        [Fact]
+        public void RunPageLookupListsTheServersAccountsAndFillsThePickedOne()
+        {
+            var app = m_host.OpenReport("Parameter lookup.xlsx", "C01");
+            var (parameter, control) = AddAccountParameterAndSwitchToRun(app, null);
+            Assert.Equal(ParameterType.LookupEdit, parameter.ParameterType);
+
+            List<string> listed = null;
+            m_host.Run(() =>
+            {
+                var timer = new Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    var dialog = Application.OpenForms.OfType<LookupDialog>().FirstOrDefault();
+                    if (dialog == null)
+                        return;
+                    timer.Dispose();
+                    var rows = WelraTro.Tests.Controls.Ui.All(dialog).OfType<ListView>().Single().Items.Cast<ListViewItem>().ToList();
+                    listed = rows.Select(r => r.Text).ToList();
+                    rows.ForEach(r => r.Checked = r.Index == rows.Count - 1);
+                    Click(dialog, "OK");
+                };
+                timer.Start();
+                WelraTro.Tests.Controls.Ui.All(control).OfType<Button>().Single().PerformClick();
+            });
+
+            Assert.Equal(Accounts, listed);
+            Assert.Equal("'" + Accounts.Last() + "'", m_host.Run(() => WelraTro.Tests.Controls.Ui.All(control).OfType<TextBox>().Single().Text));
         }
     }
 }
