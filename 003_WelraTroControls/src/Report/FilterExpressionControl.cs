@@ -199,7 +199,7 @@ namespace WelraTro.Controls.Report
 
         private void PopulateOperators()
         {
-            NameValueItem[] items = Localizer.LocalizeEnum(new Enum[] { RqlOperator.Equal, RqlOperator.NotEqual, RqlOperator.LessThan, RqlOperator.GreaterThan, RqlOperator.LessThanOrEqual, RqlOperator.GreaterThanOrEqual, RqlOperator.BeginsWith, RqlOperator.NotBeginsWith, RqlOperator.Contains, RqlOperator.NotContains });
+            NameValueItem[] items = Localizer.LocalizeEnum(new Enum[] { RqlOperator.Equal, RqlOperator.NotEqual, RqlOperator.LessThan, RqlOperator.GreaterThan, RqlOperator.LessThanOrEqual, RqlOperator.GreaterThanOrEqual, RqlOperator.BeginsWith, RqlOperator.NotBeginsWith, RqlOperator.Contains, RqlOperator.NotContains, RqlOperator.In });
             this.OperatorDropDown.DataSource = items;
         }
 

@@ -49,5 +49,22 @@ namespace WelraTro.Tests.Controls
                 form.Close();
             });
         }
+
+        [Fact]
+        public void ParameterFilterMadeForAParameterShowsItsInOperator()
+        {
+            Ui.Run(() =>
+            {
+                var panel = new FiltersPanel { Context = new ConfigurationContext { MetaInfoService = new FakeMetaInfoService() } };
+                // The filter the add-in makes when a parameter is dropped on the parameters editor.
+                panel.FilterGroups.Add("Date", new AttributeInfo("Date", "Year"), ExpressionTokens.GetParameterToken("Year", false));
+                var form = Ui.Host(panel, 520, 300);
+                panel.Populate();
+                Application.DoEvents();
+                var row = Ui.All(panel).OfType<FilterExpressionControl>().Single();
+                Assert.Equal(RqlOperator.In, Ui.Find<ComboBox>(row, "OperatorDropDown").SelectedValue);
+                form.Close();
+            });
+        }
     }
 }
