@@ -691,6 +691,7 @@ namespace WelraTro.ReportDesigner
 
         internal void SetModified(bool value = true)
         {
+            Workbook.Saved = !value;
         }
 
         #endregion

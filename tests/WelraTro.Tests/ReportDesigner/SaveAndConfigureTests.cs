@@ -8,6 +8,9 @@ using WelraTro.ReportDesigner;
 using WelraTro.ReportDesigner.Forms;
 using WelraTro.ReportPlayer;
 using WelraTro.Controls;
+using WelraTro.Reporting;
+using WelraTro.Reporting.Report.Definition;
+using WelraTro.Reporting.Rql;
 using Xunit;
 
 namespace WelraTro.Tests.ReportDesigner
@@ -77,6 +80,33 @@ namespace WelraTro.Tests.ReportDesigner
                 Assert.NotSame(original, uploaded);
                 Assert.Equal("Saved by the test", uploaded.Definition.Header.Description);
                 Assert.Equal(File.ReadAllBytes(Path.Combine(m_host.Dir, "Save and upload.xlsx")), uploaded.Data);
+            }
+            finally
+            {
+                store.Reports[id] = original;
+            }
+        }
+
+        [Fact]
+        public void UploadAfterADefinitionOnlyChangeSavesAndUploadsTheChange()
+        {
+            var app = m_host.OpenReport("Definition change.xlsx");
+            var store = m_host.Server.Store;
+            var id = m_host.Run(() => app.CurrentEnvironment.ReportId);
+            var original = store.Reports[id];
+            try
+            {
+                // A drill-to added as the drill-to pane adds it: the definition changes, no cell does.
+                m_host.Run(() =>
+                {
+                    app.CurrentEnvironment.ModifyDrillTo(null, new DrillToDefinition("Ledger rows", new AttributeInfoCollection { new AttributeInfo("Account", "Code") }, new ExpressionInfoGroupCollection()));
+                    app.CurrentEnvironment.RefreshDrillTos();
+                });
+                // Upload asks to save the changes first ("Changes not saved"), then reports the upload.
+                Answer(Close(DialogResult.Yes), Close(DialogResult.OK));
+                m_host.Run(() => Globals.MainRibbon.UploadReport.PerformClick());
+
+                Assert.Equal("Ledger rows", store.Reports[id].Definition.Header.DrillToDefinitions.Cast<DrillToDefinition>().Single().Name);
             }
             finally
             {
