@@ -12,6 +12,7 @@ using WelraTro.Reporting.Report.Definition;
 using WelraTro.Reporting.Rql;
 using Xunit;
 using Res = WelraTro.Framework.Resources;
+using Excel = Microsoft.Office.Interop.Excel;
 
 namespace WelraTro.Tests.ReportDesigner
 {
@@ -203,6 +204,35 @@ namespace WelraTro.Tests.ReportDesigner
             AddInDialogs.Run(m_host, () => Select("Account ledger", Res.Delete), question => AddInDialogs.Find<Button>(question, b => b.Text.Replace("&", "") == "Yes").PerformClick());
             Assert.Empty(m_host.Run(() => env.Definition.Header.DrillToDefinitions));
             Assert.Null(m_host.Run(() => AddInDialogs.TreeNode(env.DesignPane, "Account ledger")));
+        }
+
+        // Create on the Drill-to tab of the layout editor, for the selected cell.
+        [Fact]
+        public void ADrillToCreatedInTheLayoutEditorsDrillToPaneIsStoredForTheCellAndListed()
+        {
+            var app = m_host.OpenReport("Design drill-to pane.xlsx");
+            var env = m_host.Run(() => app.CurrentEnvironment);
+            var pane = m_host.Run(() =>
+            {
+                var sheet = (Excel.Worksheet)m_host.App.ActiveWorkbook.Worksheets["Report"];
+                sheet.Activate();
+                ((Excel.Range)sheet.Cells[8, 5]).Formula = "=SOLRODORGet(\"Ledger\",\"Amount\")";
+                return app.LayoutPane.Controls.Find("_drillToPane", true).Single();
+            });
+
+            AddInDialogs.Run(m_host, () =>
+            {
+                AddInDialogs.Click(AddInDialogs.Find<Control>(pane, c => c.Name == "_create"));
+                return Task.CompletedTask;
+            }, builder =>
+            {
+                AddInDialogs.Find<TextBox>(builder, t => t.Parent is SplitterPanel).Text = "Account detail";
+                AddInDialogs.Find<ListBox>(builder, l => true).Items.Add(new AttributeInfo("Account", "Code"));
+                AddInDialogs.Press(builder, "m_ok");
+            });
+            Assert.Equal("Account.Code", m_host.Run(() => env.Definition.Header.DrillToDefinitions["Account detail"].Columns.Single().UniqueName));
+            Assert.True(m_host.Run(() => env.BuildDefinition() && env.Definition.Excel.Single().Mappings.Single().LayoutDefinition.Items.FindCell(8, 5).DrillTos.Contains("Account detail")));
+            Assert.NotNull(m_host.Run(() => AddInDialogs.TreeNode(env.DesignPane, "Account detail")));
         }
     }
 }

@@ -114,11 +114,18 @@ namespace WelraTro.ReportDesigner.Forms
             DesignerAddIn.FailSafeMethod(() =>
                                              {
                                                  string drillToName = null;
+                                                 // Kept across the dialog: under Mono closing it
+                                                 // re-enables the layout pane, whose refresh clears
+                                                 // _item.
+                                                 var item = _item;
                                                  // A null name opens the builder for a new
                                                  // drill-through; it is attached to the item only if
                                                  // the dialog ends with OK.
                                                  if (EditDrillTo(ref drillToName))
+                                                 {
+                                                     _item = item;
                                                      Drop(new DrillToDefinitionNode(drillToName));
+                                                 }
                                              });
         }
 
