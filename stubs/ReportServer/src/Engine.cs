@@ -163,7 +163,7 @@ namespace WelraTro.ReportServer
         {
             var name = ExpressionTokens.GetParameterName(condition, true);
             if (name != null && pv != null && pv.Contains(name))
-                return Flatten(pv.Get(name).Value).ToList();
+                return Flatten(pv.Get(name).Value).SelectMany(v => SplitCondition(v, op)).ToList();
             return SplitCondition(Substitute(condition ?? string.Empty, pv), op);
         }
 
@@ -326,11 +326,12 @@ namespace WelraTro.ReportServer
                 var drill = new DrillDownInfo { Sheet = sheet.Sheet, Title = sheet.Sheet };
                 foreach (var layout in sheet.Mappings.Where(m => m.HasLayout).Select(m => m.LayoutDefinition))
                 {
-                    foreach (var item in layout.Items.Where(i => i.Type != DefinitionItemType.Report && i.Attributes.Any()))
+                    // Groups come first, top to bottom and left to right, so that every block is placed after the expansions that move it.
+                    foreach (var item in layout.Items.Where(i => i.Type != DefinitionItemType.Report && i.Attributes.Any()).OrderBy(i => i.Type == DefinitionItemType.Cell).ThenBy(i => i.Row).ThenBy(i => i.Column))
                     {
                         if (job.Cancelled)
                             return default(ExecuteResult);
-                        blocks.Add(Block(item, layout.Items, pv, companyId, drill));
+                        blocks.Add(Block(item, layout.Items, pv, companyId, drill, blocks));
                     }
                 }
                 instances.Add(new ResultInstance { Sheet = sheet.Sheet, Title = sheet.Sheet, Result = sheet.Result, DataBlocks = blocks.ToArray() });
@@ -353,15 +354,32 @@ namespace WelraTro.ReportServer
             };
         }
 
-        private DataBlock Block(DefinitionItem item, IEnumerable<DefinitionItem> items, ParameterValueCollection pv, string companyId, DrillDownInfo drill)
+        private List<object[]> Rows(DefinitionItem item, IEnumerable<DefinitionItem> items, ParameterValueCollection pv, string companyId)
         {
-            var cols = item.Attributes.ToList();
-            var rows = Table(cols, Facts(companyId, Conditions(item, items), pv));
+            var rows = Table(item.Attributes.ToList(), Facts(companyId, Conditions(item, items), pv));
             if (item.Limit > 0)
                 rows = rows.Take(item.Limit).ToList();
             if (!item.Expand && item.Type != DefinitionItemType.Cell)
                 rows = rows.Take(item.Size).ToList();
-            var isColumn = item.Type == DefinitionItemType.Column;
+            return rows;
+        }
+
+        private DrillDownFilter[] Filters(IList<ResultAttribute> cols, object[] row) =>
+            cols.Select((c, j) => (c, j)).Where(x => !IsAggregate(x.c)).Select(x => new DrillDownFilter { Name = x.c.DimensionName + "\t" + x.c.Name, Value = Text(row[x.j]) }).ToArray();
+
+        private bool Matches(Row fact, IEnumerable<DrillDownFilter> filters) =>
+            filters.All(f => Values(fact, AttributeInfo.Parse(f.Name, '\t')).Any(v => Text(v) == (f.Value ?? string.Empty)));
+
+        private DataBlock Block(DefinitionItem item, IEnumerable<DefinitionItem> items, ParameterValueCollection pv, string companyId, DrillDownInfo drill, IEnumerable<DataBlock> before)
+        {
+            var cols = item.Attributes.ToList();
+            // A cell inside a row (or column) group takes a value for each of the group's rows (or columns), from the facts of that row's group values.
+            var group = item.Type != DefinitionItemType.Cell ? null : items.FirstOrDefault(o => (o.Type == DefinitionItemType.Row || o.Type == DefinitionItemType.Column) && o.Attributes.Any() && Encloses(o, item));
+            var keys = group == null ? null : Rows(group, items, pv, companyId).Select(r => Filters(group.Attributes.ToList(), r))
+                .Skip(group.Type == DefinitionItemType.Row ? item.Row - group.Row : item.Column - group.Column).ToList();
+            var facts = keys == null ? null : Facts(companyId, Conditions(item, items), pv);
+            var rows = keys == null ? Rows(item, items, pv, companyId) : keys.Select(k => Table(cols, facts.Where(f => Matches(f, k))).FirstOrDefault() ?? new object[cols.Count]).ToList();
+            var isColumn = (group ?? item).Type == DefinitionItemType.Column;
             int top = Math.Max(item.Row, 1), left = Math.Max(item.Column, 1);
             var range = new ExcelRange(top, left);
             range = isColumn ? range.Resize(cols.Count, item.Size) : range.Resize(item.Type == DefinitionItemType.Row ? item.Size : 1, cols.Count);
@@ -375,12 +393,20 @@ namespace WelraTro.ReportServer
                 ExpandCols = isColumn && item.Expand
             };
             block.SetRows(values);
+            // It lands where its template cell is after the expansions of the groups above (or left of) it, handed before it.
+            foreach (var (b, r) in before.Where(b => !b.IsEmpty).Select(b => (b, new ExcelRange(b.Range))))
+            {
+                if (b.ExpandRows && top >= r.Row + r.RowCount)
+                    block.RowOffset += b.RowCount - r.RowCount;
+                if (b.ExpandCols && left >= r.Column + r.ColumnCount)
+                    block.ColumnOffset += b.ColumnCount - r.ColumnCount;
+            }
+            (top, left) = (top + block.RowOffset, left + block.ColumnOffset);
             var query = drill.Queries.Count;
-            drill.Queries.Add(new DrillDownQuery { DataSource = m_store.ConnectionName, DisplayName = drill.Sheet + "!" + range, Statement = ItemKey(item) });
+            drill.Queries.Add(new DrillDownQuery { DataSource = m_store.ConnectionName, DisplayName = drill.Sheet + "!" + block.GetRange(), Statement = ItemKey(item) });
             for (int i = 0; i < rows.Count; i++)
             {
-                var filters = cols.Select((c, j) => (c, j)).Where(x => !IsAggregate(x.c))
-                    .Select(x => new DrillDownFilter { Name = x.c.DimensionName + "\t" + x.c.Name, Value = Text(rows[i][x.j]) }).ToArray();
+                var filters = (keys?[i] ?? Enumerable.Empty<DrillDownFilter>()).Concat(Filters(cols, rows[i])).ToArray();
                 foreach (var j in Enumerable.Range(0, cols.Count).Where(j => IsAggregate(cols[j])))
                 {
                     var entry = new DrillDownEntry { Row = isColumn ? top + j : top + i, Column = isColumn ? left + i : left + j, Filters = filters };
@@ -397,9 +423,7 @@ namespace WelraTro.ReportServer
             var layout = items.FirstOrDefault(l => l.Any(i => ItemKey(i) == request.Query?.Statement))
                 ?? throw new HttpError(HttpStatusCode.NotFound, "The report has no item for drill-down '" + request.Query?.Statement + "'.");
             var item = layout.First(i => ItemKey(i) == request.Query.Statement);
-            var exact = (request.Filters ?? new DrillDownFilter[0]).Select(f => (Attr: AttributeInfo.Parse(f.Name, '\t'), f.Value)).ToList();
-            var facts = Facts(companyId, Conditions(item, layout), request.ParameterValues)
-                .Where(r => exact.All(f => Values(r, f.Attr).Any(v => Text(v) == (f.Value ?? string.Empty)))).ToList();
+            var facts = Facts(companyId, Conditions(item, layout), request.ParameterValues).Where(r => Matches(r, request.Filters ?? new DrillDownFilter[0])).ToList();
             var names = m_store.Facts.First().Keys.ToList();
             return new DrillDownDataResult
             {

@@ -24,7 +24,7 @@ namespace WelraTro.Tests.ReportDesigner
         }
 
         // Clicks the named button of every open dialog of type T while the UI thread waits in that dialog's modal loop.
-        static Timer ClickWhileOpen<T>(string button) where T : Form
+        internal static Timer ClickWhileOpen<T>(string button) where T : Form
         {
             var timer = new Timer { Interval = 300 };
             timer.Tick += (s, e) =>

@@ -11,6 +11,8 @@ using WelraTro.ReportDesigner.Shared.ViewModels.Api;
 using WelraTro.ReportPlayer;
 using WelraTro.Reporting;
 using WelraTro.Reporting.Report.Instance;
+using WelraTro.Reporting.Rql;
+using WelraTro.Toolkit;
 using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
 
@@ -28,11 +30,14 @@ namespace WelraTro.Tests.ReportDesigner
 
         static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 
-        // Opens its own copy of the sample report, switches the report pane to run mode and runs it from the run pane once per period given.
-        DesignEnvironment RunSampleReport(string name, params string[] periods)
+        // Opens its own copy of the sample report, lets design edit its sheet, switches the report pane to run mode and runs it from the
+        // run pane once per period given, picked from the list the Period drop-down got from the server's lookup.
+        DesignEnvironment RunSampleReport(string name, Action<DesignEnvironment, Excel.Worksheet> design, params string[] periods)
         {
             var app = m_host.OpenReport(name, "C01");
             var env = m_host.Run(() => app.CurrentEnvironment);
+            if (design != null)
+                m_host.Run(() => design(env, (Excel.Worksheet)m_host.App.ActiveWorkbook.Worksheets["Report"]));
             var switched = m_host.Run(() => env.ReportPane.ChangeMode(true));
             Assert.True(m_host.WaitFor(() => switched.IsCompleted && Field<Button>(env.RunPane, "_runSplitButton").Enabled));
             Assert.True(switched.Result);
@@ -40,7 +45,8 @@ namespace WelraTro.Tests.ReportDesigner
             {
                 m_host.Run(() =>
                 {
-                    Field<ParameterContainer>(env.RunPane, "_paramsPane").SetValue(new ParameterValue("Period", period));
+                    var list = WelraTro.Tests.Controls.Ui.All(env.RunPane.Controls.Find("Period", true).First()).OfType<ComboBox>().Single();
+                    list.SelectedItem = list.Items.Cast<NameValueItem>().Single(i => (string)i.Value == period);
                     typeof(RunPane).GetMethod("Run_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(env.RunPane, new object[] { null, EventArgs.Empty });
                 });
                 Assert.True(m_host.Run(() => env.RunPane.IsExecuting));
@@ -54,10 +60,21 @@ namespace WelraTro.Tests.ReportDesigner
         [Fact]
         public void RunWritesTheServersSumsIntoTheSheet()
         {
-            // The second run restores the first one's sheets before it renders again.
-            var env = RunSampleReport("Run report.xlsx", "2024-01", "2024-02");
+            // The second run restores the first one's sheets before it renders again. Dropped beside the Account row group: Account type
+            // and Quantity; below it: Actual amount. A filter takes the Account type parameter, its default the literal a lookup gives.
+            var env = RunSampleReport("Run report.xlsx", (design, sheet) =>
+            {
+                using (DesignTests.ClickWhileOpen<ParameterWizard>("m_next"))
+                    ((Excel.Range)sheet.Cells[5, 5]).Formula = "=SOLRODORGet(\"Account\",\"Type\")";
+                ((Excel.Range)sheet.Cells[5, 6]).Formula = "=SOLRODORGet(\"Ledger\",\"Quantity\")";
+                ((Excel.Range)sheet.Cells[9, 3]).Formula = "=SOLRODORGet(\"Ledger\",\"Amount\")";
+                design.Definition.Parameters["Account type"].Default = RqlHelper.MakeCondition("Revenue");
+                design.ActiveSheetMapping.LayoutDefinition.Items.SheetItem.SelectionElement.FilterGroups["Period"].Filters
+                    .Add(new ExpressionInfo { DimensionName = "Account", Name = "Type", Operator = RqlOperator.Equal, Condition = "{@Account type}" });
+            }, "2024-01", "2024-02");
 
-            var expected = m_host.Server.Store.Facts.Where(f => (string)f["Company"] == "C01" && (string)f["Period"] == "2024-02")
+            var accounts = m_host.Server.Store.FindDim("Account").ByKey;
+            var expected = m_host.Server.Store.Facts.Where(f => (string)f["Company"] == "C01" && (string)f["Period"] == "2024-02" && (string)accounts[(string)f["Account"]]["Type"] == "Revenue")
                 .GroupBy(f => (string)f["Account"]).OrderBy(g => g.Key).ToList();
             m_host.Run(() =>
             {
@@ -68,8 +85,11 @@ namespace WelraTro.Tests.ReportDesigner
                     Assert.Equal(expected[i].Key, Convert.ToString(Cell(sheet, 5 + i, 1)));
                     Assert.Equal(expected[i].Sum(f => (decimal)f["Amount"]), Convert.ToDecimal(Cell(sheet, 5 + i, 3)));
                     Assert.Equal(expected[i].Sum(f => (decimal)f["Budget"]), Convert.ToDecimal(Cell(sheet, 5 + i, 4)));
+                    Assert.Equal(accounts[expected[i].Key]["Type"], Cell(sheet, 5 + i, 5));
+                    Assert.Equal(expected[i].Sum(f => (decimal)f["Quantity"]), Convert.ToDecimal(Cell(sheet, 5 + i, 6)));
                 }
                 Assert.Null(Cell(sheet, 5 + expected.Count, 1));
+                Assert.Equal(expected.Sum(g => g.Sum(f => (decimal)f["Amount"])), Convert.ToDecimal(Cell(sheet, 9 + expected.Count - 1, 3)));
             });
 
             // Clicking the design page switches back and brings the template back.
@@ -82,7 +102,7 @@ namespace WelraTro.Tests.ReportDesigner
         [Fact]
         public void DrillDownOnAResultCellListsItsLedgerRows()
         {
-            RunSampleReport("Drill report.xlsx", "2024-02");
+            RunSampleReport("Drill report.xlsx", null, "2024-02");
 
             // Right-click on the actual amount of account 4000 and pick the drill-down item the add-in puts in the cell menu.
             var sheet = m_host.Run(() =>
