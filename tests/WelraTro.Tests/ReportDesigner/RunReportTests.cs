@@ -46,7 +46,7 @@ namespace WelraTro.Tests.ReportDesigner
                 m_host.Run(() =>
                 {
                     var list = WelraTro.Tests.Controls.Ui.All(env.RunPane.Controls.Find("Period", true).First()).OfType<ComboBox>().Single();
-                    list.SelectedItem = list.Items.Cast<NameValueItem>().Single(i => (string)i.Value == period);
+                    list.SelectedItem = list.Items.Cast<NameValueItem>().Single(i => i.Name == period);
                     typeof(RunPane).GetMethod("Run_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(env.RunPane, new object[] { null, EventArgs.Empty });
                 });
                 Assert.True(m_host.Run(() => env.RunPane.IsExecuting));
