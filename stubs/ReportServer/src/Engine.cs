@@ -402,15 +402,21 @@ namespace WelraTro.ReportServer
                     block.ColumnOffset += b.ColumnCount - r.ColumnCount;
             }
             (top, left) = (top + block.RowOffset, left + block.ColumnOffset);
-            var query = drill.Queries.Count;
+            var queries = new List<int> { drill.Queries.Count };
             drill.Queries.Add(new DrillDownQuery { DataSource = m_store.ConnectionName, DisplayName = drill.Sheet + "!" + block.GetRange(), Statement = ItemKey(item) });
+            // Each drill-to of the item is a query of its own, named after its definition.
+            foreach (var d in item.DrillTos)
+            {
+                queries.Add(drill.Queries.Count);
+                drill.Queries.Add(new DrillDownQuery { DataSource = m_store.ConnectionName, DisplayName = d.Name, Statement = ItemKey(item) + "|" + d.Name, DrillTo = true });
+            }
             for (int i = 0; i < rows.Count; i++)
             {
                 var filters = (keys?[i] ?? Enumerable.Empty<DrillDownFilter>()).Concat(Filters(cols, rows[i])).ToArray();
                 foreach (var j in Enumerable.Range(0, cols.Count).Where(j => IsAggregate(cols[j])))
                 {
                     var entry = new DrillDownEntry { Row = isColumn ? top + j : top + i, Column = isColumn ? left + i : left + j, Filters = filters };
-                    entry.AddIndex(query);
+                    queries.ForEach(entry.AddIndex);
                     drill.DrillDowns.Add(entry);
                 }
             }
@@ -420,10 +426,28 @@ namespace WelraTro.ReportServer
         public DrillDownDataResult DrillDown(DrillDownRequest request, string companyId)
         {
             var items = request.ReportDefinition.Excel.SelectMany(e => e.Mappings).Where(m => m.HasLayout).Select(m => m.LayoutDefinition.Items).ToList();
-            var layout = items.FirstOrDefault(l => l.Any(i => ItemKey(i) == request.Query?.Statement))
+            var key = (request.Query?.Statement ?? string.Empty).Split('|');
+            var layout = items.FirstOrDefault(l => l.Any(i => ItemKey(i) == key[0]))
                 ?? throw new HttpError(HttpStatusCode.NotFound, "The report has no item for drill-down '" + request.Query?.Statement + "'.");
-            var item = layout.First(i => ItemKey(i) == request.Query.Statement);
-            var facts = Facts(companyId, Conditions(item, layout), request.ParameterValues).Where(r => Matches(r, request.Filters ?? new DrillDownFilter[0])).ToList();
+            var item = layout.First(i => ItemKey(i) == key[0]);
+            var drillTo = key.Length > 1 ? request.ReportDefinition.Header.DrillToDefinitions[key[1]] : null;
+            var facts = Facts(companyId, Conditions(item, layout).Concat(drillTo?.Filters ?? new ExpressionInfoGroupCollection()), request.ParameterValues)
+                .Where(r => Matches(r, request.Filters ?? new DrillDownFilter[0])).ToList();
+            if (drillTo != null)
+            {
+                // A drill-to lists its own columns, grouped by its attributes, over the facts behind the cell.
+                var cols = drillTo.Columns.Select(a => new ResultAttribute(a.DimensionName, a.Name)).ToList();
+                return new DrillDownDataResult
+                {
+                    Columns = cols.Select(c => new DrillDownColumn
+                    {
+                        Name = request.TranslateAttributes ? (IsAggregate(c) ? m_store.Measures.FirstOrDefault(m => m.Name == c.Name).DisplayName : m_store.FindDim(c.DimensionName)?.Attributes.FirstOrDefault(a => a.Name == c.Name).DisplayName) ?? c.UniqueName : c.UniqueName,
+                        DataType = IsAggregate(c) ? typeof(decimal) : typeof(string),
+                        ExtendedProperties = new Hashtable { ["Attribute"] = c.UniqueName }
+                    }).ToList(),
+                    Rows = Table(cols, facts)
+                };
+            }
             var names = m_store.Facts.First().Keys.ToList();
             return new DrillDownDataResult
             {

@@ -10,6 +10,7 @@ using WelraTro.ReportDesigner;
 using WelraTro.ReportDesigner.Shared.ViewModels.Api;
 using WelraTro.ReportPlayer;
 using WelraTro.Reporting;
+using WelraTro.Reporting.Report.Definition;
 using WelraTro.Reporting.Report.Instance;
 using WelraTro.Reporting.Rql;
 using WelraTro.Toolkit;
@@ -102,7 +103,13 @@ namespace WelraTro.Tests.ReportDesigner
         [Fact]
         public void DrillDownOnAResultCellListsItsLedgerRows()
         {
-            RunSampleReport("Drill report.xlsx", null, "2024-02");
+            // A Quantity cell beside the account row group drills to a drill-to of its own.
+            RunSampleReport("Drill report.xlsx", (design, sheet) =>
+            {
+                ((Excel.Range)sheet.Cells[5, 6]).Formula = "=SOLRODORGet(\"Ledger\",\"Quantity\")";
+                design.ModifyDrillTo(null, new DrillToDefinition("Account detail", new AttributeInfoCollection { new AttributeInfo("Account", "Name"), new AttributeInfo("Ledger", "Amount") }, new ExpressionInfoGroupCollection()));
+                design.ActiveSheetMapping.LayoutDefinition.Items.FindCell(5, 6).DrillTos.Add(new DrillToItem("Account detail"));
+            }, "2024-02");
 
             // Right-click on the actual amount of account 4000 and pick the drill-down item the add-in puts in the cell menu.
             var sheet = m_host.Run(() =>
@@ -127,6 +134,21 @@ namespace WelraTro.Tests.ReportDesigner
                     Assert.Equal(rows[i]["Amount"], Convert.ToDecimal(Cell(sheet, 5 + i, 4)));
                 }
                 Assert.Null(Cell(sheet, 5 + rows.Count, 1));
+            });
+
+            var drillTo = m_host.Run(() =>
+            {
+                var report = (Excel.Worksheet)m_host.App.ActiveWorkbook.Worksheets["Report"];
+                report.Activate();
+                m_host.App.OnSheetBeforeRightClick(report, (Excel.Range)report.Cells[5, 6]);
+                Globals.ThisAddIn.CellPopupMenus.SelectMany(m => m.Controls.OfType<CommandBarButton>()).First(b => b.Caption == "Account detail" && b.Tag.Contains("|Normal|")).Execute();
+                return (Excel.Worksheet)m_host.App.ActiveWorkbook.ActiveSheet;
+            });
+            m_host.Run(() =>
+            {
+                Assert.Equal("Product sales", Cell(drillTo, 5, 1));
+                Assert.Equal(rows.Sum(r => (decimal)r["Amount"]), Convert.ToDecimal(Cell(drillTo, 5, 2)));
+                Assert.Null(Cell(drillTo, 6, 1));
             });
         }
     }
