@@ -84,22 +84,16 @@ namespace WelraTro.Tests.ReportDesigner
             Assert.Equal(ParameterType.LookupEdit, parameter.ParameterType);
 
             List<string> listed = null;
-            m_host.Run(() =>
+            AddInDialogs.Run(m_host, () =>
             {
-                var timer = new Timer { Interval = 300 };
-                timer.Tick += (s, e) =>
-                {
-                    var dialog = Application.OpenForms.OfType<LookupDialog>().FirstOrDefault();
-                    if (dialog == null)
-                        return;
-                    timer.Dispose();
-                    var rows = WelraTro.Tests.Controls.Ui.All(dialog).OfType<ListView>().Single().Items.Cast<ListViewItem>().ToList();
-                    listed = rows.Select(r => r.Text).ToList();
-                    rows.ForEach(r => r.Checked = r.Index == rows.Count - 1);
-                    Click(dialog, "OK");
-                };
-                timer.Start();
-                WelraTro.Tests.Controls.Ui.All(control).OfType<Button>().Single().PerformClick();
+                AddInDialogs.All(control).OfType<Button>().Single().PerformClick();
+                return System.Threading.Tasks.Task.CompletedTask;
+            }, dialog =>
+            {
+                var rows = AddInDialogs.All(dialog).OfType<ListView>().Single().Items.Cast<ListViewItem>().ToList();
+                listed = rows.Select(r => r.Text).ToList();
+                rows.ForEach(r => r.Checked = r.Index == rows.Count - 1);
+                Click(dialog, "OK");
             });
 
             Assert.Equal(Accounts, listed);
