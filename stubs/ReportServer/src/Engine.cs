@@ -119,8 +119,11 @@ namespace WelraTro.ReportServer
             switch (op)
             {
                 case RqlOperator.None: return true;
-                case RqlOperator.Equal:
-                case RqlOperator.In: return conditions.Any(c => CompareValues(value, c) == 0);
+                case RqlOperator.Equal: return conditions.Any(c => CompareValues(value, c) == 0);
+                // As the client writes an IN list: an empty list or * matches every value, NULL a missing one.
+                case RqlOperator.In:
+                    return conditions.All(c => c.Length == 0) || conditions.Any(c => c == RqlCondition.AllSelection
+                        || (value == null ? c.Equals("NULL", StringComparison.OrdinalIgnoreCase) : CompareValues(value, c) == 0));
                 case RqlOperator.NotEqual: return !conditions.Any(c => CompareValues(value, c) == 0);
                 case RqlOperator.LessThan: return CompareValues(value, conditions.FirstOrDefault()) < 0;
                 case RqlOperator.GreaterThan: return CompareValues(value, conditions.FirstOrDefault()) > 0;
@@ -327,11 +330,11 @@ namespace WelraTro.ReportServer
                 foreach (var layout in sheet.Mappings.Where(m => m.HasLayout).Select(m => m.LayoutDefinition))
                 {
                     // Groups come first, top to bottom and left to right, so that every block is placed after the expansions that move it.
-                    foreach (var item in layout.Items.Where(i => i.Type != DefinitionItemType.Report && i.Attributes.Any()).OrderBy(i => i.Type == DefinitionItemType.Cell).ThenBy(i => i.Row).ThenBy(i => i.Column))
+                    foreach (var item in layout.Items.Where(i => i.Type != DefinitionItemType.Report && (i.Attributes.Any() || i.HasParameters)).OrderBy(i => i.Type == DefinitionItemType.Cell).ThenBy(i => i.Row).ThenBy(i => i.Column))
                     {
                         if (job.Cancelled)
                             return default(ExecuteResult);
-                        blocks.Add(Block(item, layout.Items, pv, companyId, drill, blocks));
+                        blocks.Add(item.Attributes.Any() ? Block(item, layout.Items, pv, companyId, drill, blocks) : Parameter(item, pv, blocks));
                     }
                 }
                 instances.Add(new ResultInstance { Sheet = sheet.Sheet, Title = sheet.Sheet, Result = sheet.Result, DataBlocks = blocks.ToArray() });
@@ -393,14 +396,7 @@ namespace WelraTro.ReportServer
                 ExpandCols = isColumn && item.Expand
             };
             block.SetRows(values);
-            // It lands where its template cell is after the expansions of the groups above (or left of) it, handed before it.
-            foreach (var (b, r) in before.Where(b => !b.IsEmpty).Select(b => (b, new ExcelRange(b.Range))))
-            {
-                if (b.ExpandRows && top >= r.Row + r.RowCount)
-                    block.RowOffset += b.RowCount - r.RowCount;
-                if (b.ExpandCols && left >= r.Column + r.ColumnCount)
-                    block.ColumnOffset += b.ColumnCount - r.ColumnCount;
-            }
+            Place(block, top, left, before);
             (top, left) = (top + block.RowOffset, left + block.ColumnOffset);
             var queries = new List<int> { drill.Queries.Count };
             drill.Queries.Add(new DrillDownQuery { DataSource = m_store.ConnectionName, DisplayName = drill.Sheet + "!" + block.GetRange(), Statement = ItemKey(item) });
@@ -420,6 +416,29 @@ namespace WelraTro.ReportServer
                     drill.DrillDowns.Add(entry);
                 }
             }
+            return block;
+        }
+
+        // A block lands where its template cell is after the expansions of the groups above (or left of) it, handed before it.
+        private static void Place(DataBlock block, int top, int left, IEnumerable<DataBlock> before)
+        {
+            foreach (var (b, r) in before.Where(b => !b.IsEmpty).Select(b => (b, new ExcelRange(b.Range))))
+            {
+                if (b.ExpandRows && top >= r.Row + r.RowCount)
+                    block.RowOffset += b.RowCount - r.RowCount;
+                if (b.ExpandCols && left >= r.Column + r.ColumnCount)
+                    block.ColumnOffset += b.ColumnCount - r.ColumnCount;
+            }
+        }
+
+        // A parameter cell shows the run's value of its parameter.
+        private static DataBlock Parameter(DefinitionItem item, ParameterValueCollection pv, IEnumerable<DataBlock> before)
+        {
+            var name = item.ParameterElements.First().Parameter;
+            int top = Math.Max(item.Row, 1), left = Math.Max(item.Column, 1);
+            var block = new DataBlock { Range = new ExcelRange(top, left).ToString() };
+            block.SetRows(new object[] { new object[] { pv != null && pv.Contains(name) ? pv.Get(name).DisplayValue : null } });
+            Place(block, top, left, before);
             return block;
         }
 

@@ -36,6 +36,15 @@ namespace WelraTro.Tests.ReportDesigner
         (Parameter, Control) AddAccountParameterAndSwitchToRun(ReportDesignerApplication app, string typePanel)
         {
             var env = m_host.Run(() => app.CurrentEnvironment);
+            var parameter = AddAccountParameter(app, typePanel);
+            var switched = m_host.Run(() => env.ReportPane.ChangeMode(true));
+            Assert.True(m_host.WaitFor(() => switched.IsCompleted && env.RunPane.Controls.Find(parameter.Name, true).Any()));
+            return (parameter, m_host.Run(() => Find(env.RunPane, parameter.Name)));
+        }
+
+        Parameter AddAccountParameter(ReportDesignerApplication app, string typePanel)
+        {
+            var env = m_host.Run(() => app.CurrentEnvironment);
             var info = m_host.Run(() => env.GetMeta().GetModuleInfo(new AttributeInfo("Account", "Code").UniqueName));
             m_host.Run(() =>
             {
@@ -58,10 +67,7 @@ namespace WelraTro.Tests.ReportDesigner
                     .Invoke(app.ParametersPane, new object[] { null, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
             });
 
-            var parameter = m_host.Run(() => env.Definition.Parameters.Last());
-            var switched = m_host.Run(() => env.ReportPane.ChangeMode(true));
-            Assert.True(m_host.WaitFor(() => switched.IsCompleted && env.RunPane.Controls.Find(parameter.Name, true).Any()));
-            return (parameter, m_host.Run(() => Find(env.RunPane, parameter.Name)));
+            return m_host.Run(() => env.Definition.Parameters.Last());
         }
 
         [Fact]
@@ -74,6 +80,25 @@ namespace WelraTro.Tests.ReportDesigner
             Assert.Equal(2, m_host.Run(() => app.CurrentEnvironment.Definition.Parameters.Count));
             // In run mode the new parameter lists the server's accounts.
             Assert.Equal(Accounts, m_host.Run(() => WelraTro.Tests.Controls.Ui.All(control).OfType<ComboBox>().Single().Items.Cast<NameValueItem>().Select(i => (string)i.Value).OrderBy(a => a).ToList()));
+        }
+
+        [Fact]
+        public void ARunAfterAUsedParameterIsDeletedFromAllListsEveryAccount()
+        {
+            // Deleting the dropped parameter with Yes empties its sheet filter's IN list, which selects every account again.
+            var app = m_host.OpenReport("Parameter delete.xlsx", "C01");
+            var parameter = AddAccountParameter(app, null);
+            AddInDialogs.Run(m_host, () =>
+            {
+                AddInDialogs.Click(((FilterControl)Find(app.ParametersPane, parameter.Name)).DeleteButton);
+                return System.Threading.Tasks.Task.CompletedTask;
+            }, dialog => Click(dialog, "Yes"));
+            var env = m_host.Run(() => app.CurrentEnvironment);
+            Assert.False(m_host.Run(() => env.Definition.Parameters.Contains(parameter.Name)));
+
+            RunReportTests.RunPeriods(m_host, env, "2024-03");
+            var sheet = m_host.Run(() => (Microsoft.Office.Interop.Excel.Worksheet)m_host.App.ActiveWorkbook.Worksheets["Report"]);
+            Assert.Equal(Accounts.Concat(new string[] { null }), m_host.Run(() => Enumerable.Range(5, Accounts.Count + 1).Select(r => ((Microsoft.Office.Interop.Excel.Range)sheet.Cells[r, 1]).Value2?.ToString()).ToList()));
         }
 
         [Fact]

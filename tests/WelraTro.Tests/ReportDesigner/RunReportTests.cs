@@ -31,29 +31,35 @@ namespace WelraTro.Tests.ReportDesigner
 
         static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 
-        // Opens its own copy of the sample report, lets design edit its sheet, switches the report pane to run mode and runs it from the
-        // run pane once per period given, picked from the list the Period drop-down got from the server's lookup.
+        // Opens its own copy of the sample report, lets design edit its sheet and runs it once per period given.
         DesignEnvironment RunSampleReport(string name, Action<DesignEnvironment, Excel.Worksheet> design, params string[] periods)
         {
             var app = m_host.OpenReport(name, "C01");
             var env = m_host.Run(() => app.CurrentEnvironment);
             if (design != null)
                 m_host.Run(() => design(env, (Excel.Worksheet)m_host.App.ActiveWorkbook.Worksheets["Report"]));
-            var switched = m_host.Run(() => env.ReportPane.ChangeMode(true));
-            Assert.True(m_host.WaitFor(() => switched.IsCompleted && Field<Button>(env.RunPane, "_runSplitButton").Enabled));
+            RunPeriods(m_host, env, periods);
+            return env;
+        }
+
+        // Switches the report pane to run mode and runs it from the run pane once per period given, picked from the list the Period
+        // drop-down got from the server's lookup.
+        internal static void RunPeriods(AddInHost host, DesignEnvironment env, params string[] periods)
+        {
+            var switched = host.Run(() => env.ReportPane.ChangeMode(true));
+            Assert.True(host.WaitFor(() => switched.IsCompleted && Field<Button>(env.RunPane, "_runSplitButton").Enabled));
             Assert.True(switched.Result);
             foreach (var period in periods)
             {
-                m_host.Run(() =>
+                host.Run(() =>
                 {
                     var list = WelraTro.Tests.Controls.Ui.All(env.RunPane.Controls.Find("Period", true).First()).OfType<ComboBox>().Single();
                     list.SelectedItem = list.Items.Cast<NameValueItem>().Single(i => i.Name == period);
                     typeof(RunPane).GetMethod("Run_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(env.RunPane, new object[] { null, EventArgs.Empty });
                 });
-                Assert.True(m_host.Run(() => env.RunPane.IsExecuting));
-                Assert.True(m_host.WaitFor(() => !env.RunPane.IsExecuting));
+                Assert.True(host.Run(() => env.RunPane.IsExecuting));
+                Assert.True(host.WaitFor(() => !env.RunPane.IsExecuting));
             }
-            return env;
         }
 
         static object Cell(Excel.Worksheet sheet, int row, int column) => ((Excel.Range)sheet.Cells[row, column]).Value2;
@@ -80,7 +86,7 @@ namespace WelraTro.Tests.ReportDesigner
             m_host.Run(() =>
             {
                 var sheet = (Excel.Worksheet)m_host.App.ActiveWorkbook.Worksheets["Report"];
-                Assert.Equal("Sample Report", Cell(sheet, 1, 1));
+                Assert.Equal(("Sample Report", "2024-02"), ((string)Cell(sheet, 1, 1), (string)Cell(sheet, 2, 2)));
                 for (int i = 0; i < expected.Count; i++)
                 {
                     Assert.Equal(expected[i].Key, Convert.ToString(Cell(sheet, 5 + i, 1)));
@@ -97,7 +103,8 @@ namespace WelraTro.Tests.ReportDesigner
             var tabs = m_host.Run(() => Field<TabControl>(env.ReportPane, "_mainTab"));
             m_host.Run(() => tabs.SelectedIndex = 0);
             Assert.True(m_host.WaitFor(() => !env.ReportPane.IsRunMode && tabs.SelectedIndex == 0));
-            Assert.Equal("[Account code]", m_host.Run(() => Cell((Excel.Worksheet)m_host.App.ActiveWorkbook.Worksheets["Report"], 5, 1)));
+            var template = m_host.Run(() => (Excel.Worksheet)m_host.App.ActiveWorkbook.Worksheets["Report"]);
+            Assert.Equal(("[@Period]", "[Account code]"), m_host.Run(() => ((string)Cell(template, 2, 2), (string)Cell(template, 5, 1))));
         }
 
         [Fact]
