@@ -13,6 +13,7 @@ using WelraTro.Reporting.Rql;
 using WelraTro.Toolkit;
 using WelraTro.Reporting.Report.Definition;
 using Xunit;
+using Excel = Microsoft.Office.Interop.Excel;
 
 namespace WelraTro.Tests.ReportDesigner
 {
@@ -97,8 +98,8 @@ namespace WelraTro.Tests.ReportDesigner
             Assert.False(m_host.Run(() => env.Definition.Parameters.Contains(parameter.Name)));
 
             RunReportTests.RunPeriods(m_host, env, "2024-03");
-            var sheet = m_host.Run(() => (Microsoft.Office.Interop.Excel.Worksheet)m_host.App.ActiveWorkbook.Worksheets["Report"]);
-            Assert.Equal(Accounts.Concat(new string[] { null }), m_host.Run(() => Enumerable.Range(5, Accounts.Count + 1).Select(r => ((Microsoft.Office.Interop.Excel.Range)sheet.Cells[r, 1]).Value2?.ToString()).ToList()));
+            var sheet = m_host.Run(() => (Excel.Worksheet)m_host.App.ActiveWorkbook.Worksheets["Report"]);
+            Assert.Equal(Accounts.Concat(new string[] { null }), m_host.Run(() => Enumerable.Range(5, Accounts.Count + 1).Select(r => ((Excel.Range)sheet.Cells[r, 1]).Value2?.ToString()).ToList()));
         }
 
         [Fact]
