@@ -55,7 +55,8 @@ namespace WelraTro.ReportServer
                     HttpListenerContext ctx;
                     try { ctx = await m_listener.GetContextAsync(); }
                     catch { break; }
-                    var _ = Task.Run(() => Handle(ctx));
+                    // A request of its own thread: event streams and polls wait for messages, and pool threads they held would starve the client's own work.
+                    new System.Threading.Thread(() => Handle(ctx)) { IsBackground = true }.Start();
                 }
             });
         }

@@ -71,6 +71,8 @@ namespace WelraTro.Tests.Controls
                 extended.RunWorkerCompleted += (s, e) => { cancelled = e.Cancelled; completed.Set(); };
                 dialog.Load += (s, e) => extended.RunWorkerAsync();
                 dialog.ShowDialog();
+                // The completion is posted to this thread and may arrive after the dialog has closed: it is awaited while posts still reach here.
+                for (int i = 0; i < 150 && !completed.IsSet; i++) { Application.DoEvents(); Thread.Sleep(100); }
             }, form =>
             {
                 for (int i = 0; i < 30 && Ui.Find<Label>(form, "lblDescription").Text != "Working"; i++) { Application.DoEvents(); Thread.Sleep(100); }
@@ -78,8 +80,7 @@ namespace WelraTro.Tests.Controls
                 Ui.Shot(form, "worker");
                 Ui.Click(form, "Abort");
             });
-            // The completion is posted to the UI thread and may arrive after the dialog has closed.
-            Assert.True(completed.Wait(15000) && cancelled);
+            Assert.True(completed.IsSet && cancelled);
         }
     }
 }
