@@ -55,7 +55,7 @@ namespace WelraTro.ReportServer
                     HttpListenerContext ctx;
                     try { ctx = await m_listener.GetContextAsync(); }
                     catch { break; }
-                    // A request of its own thread: event streams and polls wait for messages, and pool threads they held would starve the client's own work.
+                    // Each request on a thread of its own: event streams and polls wait for messages, and pool threads they held would starve the client's own work.
                     new System.Threading.Thread(() => Handle(ctx)) { IsBackground = true }.Start();
                 }
             });
