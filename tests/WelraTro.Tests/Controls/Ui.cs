@@ -37,9 +37,10 @@ namespace WelraTro.Tests.Controls
         public static void Run(Action body, params Action<Form>[] dialogs)
         {
             Gate.Wait();
-            var previousTarget = PostTarget?.GetValue(null);
+            object previousTarget = null;
             try
             {
+                previousTarget = PostTarget?.GetValue(null);
                 PostTarget?.SetValue(null, UiThread());
                 s_error = null;
                 var done = new ManualResetEventSlim();
@@ -68,8 +69,9 @@ namespace WelraTro.Tests.Controls
             }
             finally
             {
-                PostTarget?.SetValue(null, previousTarget);
+                // Released first: without a display the post target can't be read or set, and the next test must still run.
                 Gate.Release();
+                PostTarget?.SetValue(null, previousTarget);
             }
         }
 
