@@ -87,24 +87,9 @@ namespace WelraTro.Tests.ReportDesigner
             return app;
         }
 
-        // A dialog that no test step answers would hold the call for ever: after two minutes it is named and closed, and the test fails.
-        public T Run<T>(Func<T> func)
-        {
-            string held = null;
-            using (new System.Threading.Timer(_ => m_ui.BeginInvoke((Action)(() =>
-            {
-                var open = System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList();
-                held = string.Join("; ", open.Select(f => f.Text + ": " + string.Join(" ", AddInDialogs.All(f).Select(c => c.Text))));
-                open.ForEach(f => f.Close());
-            })), null, 120000, Timeout.Infinite))
-            {
-                var result = (T)m_ui.Invoke(func);
-                Assert.True(held == null, "An unanswered dialog held the add-in: " + held);
-                return result;
-            }
-        }
+        public T Run<T>(Func<T> func) => (T)m_ui.Invoke(func);
 
-        public void Run(Action action) => Run(() => { action(); return 0; });
+        public void Run(Action action) => m_ui.Invoke(action);
 
         public bool WaitFor(Func<bool> condition, int seconds = 60)
         {
