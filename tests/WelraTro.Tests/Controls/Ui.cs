@@ -14,6 +14,7 @@ namespace WelraTro.Tests.Controls
         private static readonly SemaphoreSlim Gate = new SemaphoreSlim(1);
         private static Control s_thread;
         private static Exception s_error;
+        private static object s_run;
         private static readonly System.Reflection.FieldInfo PostTarget = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 
         private static Control UiThread()
@@ -44,14 +45,18 @@ namespace WelraTro.Tests.Controls
                 PostTarget?.SetValue(null, UiThread());
                 s_error = null;
                 var done = new ManualResetEventSlim();
+                var run = s_run = new object();
                 UiThread().BeginInvoke((Action)(() =>
                 {
                     int next = 0;
+                    // Only dialogs this run opens on the UI thread are its own: not those of another thread or of a run that hung.
+                    var before = Application.OpenForms.Cast<Form>().ToList();
                     var seen = new System.Collections.Generic.Dictionary<Form, DateTime>();
                     var timer = new System.Windows.Forms.Timer { Interval = 200 };
                     timer.Tick += (s, e) =>
                     {
-                        var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                        if (run != s_run) return;
+                        var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && !f.InvokeRequired && !before.Contains(f));
                         if (form == null) return;
                         if (!seen.ContainsKey(form)) seen[form] = DateTime.Now.AddMilliseconds(500);
                         if (seen[form] > DateTime.Now) return;
@@ -64,7 +69,7 @@ namespace WelraTro.Tests.Controls
                     timer.Dispose();
                     done.Set();
                 }));
-                Assert.True(done.Wait(60000), "ui did not finish");
+                Assert.True(done.Wait(60000), "ui did not finish: " + string.Join(" / ", Application.OpenForms.Cast<Form>().Select(f => f.Text)));
                 if (s_error != null) throw new Exception("ui failed", s_error);
             }
             finally

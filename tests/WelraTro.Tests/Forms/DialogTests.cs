@@ -17,7 +17,7 @@ namespace WelraTro.Tests.Forms
                 var timer = new System.Windows.Forms.Timer { Interval = 300 };
                 timer.Tick += (s, e) =>
                 {
-                    var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                    var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && !f.InvokeRequired);
                     if (form == null) return;
                     timer.Stop();
                     act(form);
