@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Reflection;
 using System.Windows.Forms;
 using WelraTro.Framework;
 using WelraTro.Toolkit;
@@ -13,6 +14,7 @@ namespace WelraTro.Controls
     public class BackgroundWorkerDialog : Form
     {
         private readonly BackgroundWorker m_worker;
+        private Exception m_error;
         private System.ComponentModel.IContainer components;
         private PictureBox m_statusLoading;
         private Label m_caption;
@@ -102,6 +104,10 @@ namespace WelraTro.Controls
 
             // Blocks until the close timer shuts the dialog after the work completes.
             dlg.ShowDialog(owner);
+            if (dlg.m_error != null)
+            {
+                throw new TargetInvocationException(dlg.m_error);
+            }
         }
 
 
@@ -135,6 +141,7 @@ namespace WelraTro.Controls
         {
             // Filled to 100 on completion even without progress reports; the close timer keeps it
             // visible for about one second.
+            m_error = e.Error;
             m_progressBar.Value = 100;
             m_progressBar.Refresh();
             m_closeTimer.Enabled = true;
