@@ -150,6 +150,7 @@ namespace WelraTro.Controls
         Close();
       }
       else {
+        m_firstPage = false;
         progressBar.Visible = true;
         // Lets the progress bar paint before the load goes on.
         Application.DoEvents();
