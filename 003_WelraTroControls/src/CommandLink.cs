@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Runtime.InteropServices;
 
 namespace WelraTro.Controls
 {
@@ -12,6 +13,23 @@ namespace WelraTro.Controls
     /// Sent with IMAGE_ICON, so the handle passed must be an icon handle, never a bitmap.
     /// </summary>
     private const int BM_SETIMAGE = 0xF7;
+
+    private IntPtr m_hicon = IntPtr.Zero;
+
+    [DllImport("user32.dll", EntryPoint = "DestroyIcon", SetLastError = true)]
+    private static extern bool DestroyIconNative(IntPtr hIcon);
+
+    // Where user32 or its DestroyIcon is absent (Mono) nothing is destroyed.
+    private static void DestroyIcon(IntPtr hIcon)
+    {
+      try {
+        DestroyIconNative(hIcon);
+      }
+      catch (DllNotFoundException) {
+      }
+      catch (EntryPointNotFoundException) {
+      }
+    }
 
     /// <summary>
     /// Creates a new instance of the CommandLink class.
@@ -177,12 +195,15 @@ namespace WelraTro.Controls
     public void SetImage()
     {
       IntPtr image = IntPtr.Zero;
+      IntPtr oldHicon = m_hicon;
+      m_hicon = IntPtr.Zero;
       if (!m_useIcon)
       {
         if (m_image != null)
         {
           // The bitmap is turned into an icon handle to match the IMAGE_ICON message type.
           image = m_image.GetHicon();
+          m_hicon = image;
         }
       }
       else
@@ -194,6 +215,10 @@ namespace WelraTro.Controls
       }
       // A zero handle removes the image from the button.
       NativeAPI.SendMessage(Handle, BM_SETIMAGE, new IntPtr(NativeAPI.IMAGE_ICON), image);
+      if (oldHicon != IntPtr.Zero)
+      {
+        DestroyIcon(oldHicon);
+      }
     }
 
     private bool m_showShield;
@@ -240,6 +265,11 @@ namespace WelraTro.Controls
       // Unsubscribes in case the handle was never created and the handler is still attached.
       this.HandleCreated -= SetNoteOnCreatedHandle;
       base.Dispose(disposing); 
+      if (m_hicon != IntPtr.Zero)
+      {
+        DestroyIcon(m_hicon);
+        m_hicon = IntPtr.Zero;
+      }
     }
   }
 }
