@@ -98,20 +98,29 @@ namespace WelraTro.Controls
       // raised as this control's own events.
       m_panel.MouseEnter += (sender, e) =>
       {
+        if(m_help.Visible)
+          return;
         m_help.Visible = m_enablehelp;
         OnMouseEnter(e);
       };
-      m_panel.MouseLeave += (sender, e) =>
-      {
-        m_help.Visible = false;
-        OnMouseLeave(e);
-      };
+      m_panel.MouseLeave += (sender, e) => LeavePanel(e, m_help.Bounds);
+      m_help.MouseLeave += (sender, e) => LeavePanel(e, m_panel.ClientRectangle);
+      m_panel.MouseDown += (sender, e) => m_helpclicked = false;
+    }
+
+    private void LeavePanel(EventArgs e, Rectangle stillOver)
+    {
+      // Moving between the panel and its help icon is no leave.
+      if(m_help.Visible && stillOver.Contains(m_panel.PointToClient(Cursor.Position)))
+        return;
+      m_help.Visible = false;
+      OnMouseLeave(e);
     }
 
     private void m_panel_MouseUp(object sender, MouseEventArgs e)
     {
-      // A help icon click sets the flag; the next panel MouseUp then only clears it and raises
-      // neither Click nor MouseUp.
+      // A help icon click sets the flag; a panel MouseUp that follows it without a panel
+      // MouseDown only clears it and raises neither Click nor MouseUp.
       if(m_helpclicked) {
         m_helpclicked = false;
       }
