@@ -192,6 +192,7 @@ namespace WelraTro.Controls.Configuration
             else
             {
                 // The display name keeps the label exactly as typed, spaces included.
+                expr.Name = nodeName;
                 expr.DisplayName = label;
 
                 UpdateUI();
