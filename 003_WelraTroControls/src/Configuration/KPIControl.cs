@@ -377,7 +377,13 @@ namespace WelraTro.Controls.Configuration
                             // Example: an imported "Margin" whose formula differs from the stored
                             // "Margin" is added as "Margin_2". Importing the same file again then
                             // finds "Margin_2" unchanged and skips it.
-                            conflictedKpis.ForEach(k => k.Name = k.Name + "_2");
+                            conflictedKpis.ForEach(k =>
+                                {
+                                    int suffix = 2;
+                                    while (existing.Kpis.OfType<KpiNode>().Any(existing_kpi => existing_kpi.Name == k.Name + "_" + suffix))
+                                        { suffix++; }
+                                    k.Name = k.Name + "_" + suffix;
+                                });
 
                             // Existing KPIs are kept as they are, never overwritten or removed.
                             // The two added groups have disjoint names.
