@@ -48,6 +48,8 @@ namespace WelraTro.Controls.Configuration
 
         private BackgroundWorker m_ValidationBackgroundWorker;
 
+        private bool m_validationPending;
+
         /// <summary>
         /// Gets the formula from the AvalonEditor
         /// </summary>
@@ -490,13 +492,18 @@ namespace WelraTro.Controls.Configuration
         private void m_formulaEditor_TextChanged(object sender, EventArgs e)
         {
             // Validation runs on a clone so that the edited formula is not written into KpiNode.
-            // If the worker is busy, this edit is not validated.
+            // If the worker is busy, this edit is validated once the current run completes.
             var tempKpiNode = (WelraTro.Reporting.KpiNode)this.KpiNode.Clone();
             tempKpiNode.Formula = m_formulaEditor.Text;
 
             if (!m_ValidationBackgroundWorker.IsBusy)
             {
+                m_validationPending = false;
                 m_ValidationBackgroundWorker.RunWorkerAsync(tempKpiNode);
+            }
+            else
+            {
+                m_validationPending = true;
             }
         }
 
@@ -598,6 +605,11 @@ namespace WelraTro.Controls.Configuration
             if (ContainsErrorsChanged != null)
             {
                 ContainsErrorsChanged(this, new FormulaErrorChangedEventArgs(ValidationResult));
+            }
+
+            if (m_validationPending)
+            {
+                m_formulaEditor_TextChanged(this, EventArgs.Empty);
             }
         }
 
