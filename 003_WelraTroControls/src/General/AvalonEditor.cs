@@ -96,15 +96,12 @@ namespace WelraTro.Controls.General
 					if (keywordCollection.FontStyle != null)
 						rule.Color.FontStyle = keywordCollection.FontStyle;
 
-					// SyntaxHighlightRegex is a format string whose {0} receives the keyword; only
-					// brackets and question marks are escaped, so keywords holding other regex
-					// metacharacters change the pattern.
+					// SyntaxHighlightRegex is a format string whose {0} receives the keyword; the
+					// keyword is escaped so its characters are matched literally.
 					rule.Regex = new System.Text.RegularExpressions.Regex(
 						string.Format(
 							keywordCollection.SyntaxHighlightRegex,
-							keyword.Text.Replace("[", "\\[")
-									.Replace("]", "\\]")
-									.Replace("?", "\\?")));
+							System.Text.RegularExpressions.Regex.Escape(keyword.Text)));
 
 					editor.SyntaxHighlighting.MainRuleSet.Rules.Add(rule);
 				}
