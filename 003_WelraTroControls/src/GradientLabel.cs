@@ -256,14 +256,14 @@ namespace WelraTro.Controls
             else
             {
                 //gradient label has 3 color, so paint it twice
-                int halfHeight = (int)Math.Round(((double)Height) / 2);
+                int halfHeight = (int)Math.Round(((double)r.Height) / 2);
 
                 // Math.Round rounds halves to even. Height 25 gives 12.5, rounded to 12, so the
                 // top half is 12 rows and the bottom 13. Height 27 gives 14 and 13.
-                Rectangle topR = new Rectangle(0, 0, Width, halfHeight);
+                Rectangle topR = new Rectangle(0, 0, r.Width, Math.Max(halfHeight, 1));
                 // Both brushes share colour 2, so with Vertical mode the halves meet in the same
                 // colour along the seam.
-                Rectangle bottomR = new Rectangle(0, halfHeight, Width, Height - halfHeight);
+                Rectangle bottomR = new Rectangle(0, halfHeight, r.Width, r.Height - halfHeight);
 
                 //paint top half.
                 using (LinearGradientBrush brush =
