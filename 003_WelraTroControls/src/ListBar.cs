@@ -77,6 +77,8 @@ namespace WelraTro.Controls
                     this.m_buttons[m_selectedIndex].Selected = false;
                 }
                 this.m_selectedIndex = index;
+                if (button != null && !button.Selected)
+                    button.Selected = true;
                 OnSelectedIndexChanged();
             }
         }
@@ -129,6 +131,11 @@ namespace WelraTro.Controls
             public new bool Remove(ListButton button)
             {
                 button.SelectedChanged -= new EventHandler(button_SelectedChanged);
+                int index = IndexOf(button);
+                if (index != -1 && index == m_bar.m_selectedIndex)
+                    m_bar.SelectButton(null);
+                else if (index != -1 && index < m_bar.m_selectedIndex)
+                    m_bar.m_selectedIndex--;
 
                 m_bar.RemoveButton(button);
                 return base.Remove(button);
