@@ -50,7 +50,20 @@ namespace WelraTro.Controls.Report
             // m_dataManager is null.
             Task.Factory.StartNew(() =>
                 {
-                    DataTable dt = (DataTable) m_dataManager.GetLookup("!");
+                    DataTable dt;
+                    try
+                    {
+                        dt = (DataTable) m_dataManager.GetLookup("!");
+                    }
+                    catch (Exception ex)
+                    {
+                        this.SyncInvoke(() =>
+                        {
+                            Cursor = Cursors.Default;
+                            MessageBox.Show(this, ex.Message);
+                        });
+                        return;
+                    }
                     // Control updates must run on the UI thread.
                     this.SyncInvoke(() =>
                     {
