@@ -130,7 +130,10 @@ namespace WelraTro.Controls.Report
                     }
                 }
             }
+            Control[] removed = tablePanel.Controls.Cast<Control>().ToArray();
             tablePanel.Controls.Clear();
+            foreach (Control removedCtrl in removed)
+                removedCtrl.Dispose();
             tablePanel.RowStyles.Clear();
             tablePanel.ResumeLayout();
         }
