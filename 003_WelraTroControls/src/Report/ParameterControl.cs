@@ -681,7 +681,7 @@ namespace WelraTro.Controls.Report {
 				object[] arr2 = arr;
 				CheckItems(arr2);
 			} else if (items is Array) {
-				var arrItems = (object[])items;
+				var arrItems = ((Array)items).Cast<object>().ToArray();
 				CheckItems(arrItems);
 			} else {
 				CheckItems(new[] { items });
@@ -703,7 +703,7 @@ namespace WelraTro.Controls.Report {
 				if (item is NameValueItem) {
 					item = ((NameValueItem)item).Value;
 				}
-				if (selected.Contains(item)) {
+				if (selected.Contains(Convert.ToString(item))) {
 					m_clb.SetItemChecked(i, true);
 				}
 			}
@@ -761,7 +761,7 @@ namespace WelraTro.Controls.Report {
 					// A value that is not in the lookup list leaves no selection. It is then shown
 					// as free text, which Value returns when nothing is selected.
 					if (this.cmb.SelectedValue == null) {
-						this.cmb.Text = (string)value.Value;
+						this.cmb.Text = Convert.ToString(value.Value);
 					}
 				}
 			}
