@@ -126,6 +126,7 @@ namespace WelraTro.Controls
 
                         // setup the companies list
                         await RefreshCompanies();
+                        m_companies.SelectedIndex = -1;
 
                         // set the selected company
                         if (!string.IsNullOrEmpty(_viewModel.SelectedCompany))
@@ -277,7 +278,7 @@ namespace WelraTro.Controls
         {
             // OK needs a complete configuration and no pending wait cursor, so it stays disabled
             // during any refresh.
-            m_ok.Enabled = _viewModel.IsConfigurationComplete && _cursorStack.IsEmpty;
+            m_ok.Enabled = _viewModel != null && _viewModel.IsConfigurationComplete && _cursorStack.IsEmpty;
         }
 
 
