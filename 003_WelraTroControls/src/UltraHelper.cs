@@ -35,6 +35,7 @@ namespace WelraTro.Controls
 			var valueLists = grid.DisplayLayout.ValueLists;
 			// Lists are keyed by the enum's full name, so a grid keeps one list per enum type.
 			var list = valueLists.Exists(enumType.FullName) ? valueLists[enumType.FullName] : valueLists.Add(enumType.FullName);
+			list.ValueListItems.Clear();
 			foreach (var item in Localizer.LocalizeEnum(enumType)) list.ValueListItems.Add(item.Value, item.Name);
 			return list;
 		}
