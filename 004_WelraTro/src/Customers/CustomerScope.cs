@@ -49,7 +49,15 @@ namespace WelraTro.Customers
         public void Dispose()
         {
             // Pops the current flow's stack; scopes must be disposed in reverse order of creation.
-            _scopes.Value.Pop();
+            // The stack is cloned before popping so a child flow's stack is never changed.
+            lock (CustomerScopeKey)
+            {
+                var scopes = _scopes.Value.Clone();
+
+                scopes.Pop();
+
+                _scopes.Value = scopes;
+            }
         }
 
         private static readonly AsyncLocal<Stack<CustomerScope>> _scopes = new AsyncLocal<Stack<CustomerScope>>();
