@@ -53,7 +53,7 @@ namespace WelraTro.DataAccess
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return Provider.Execute<IEnumerable>(Expression).GetEnumerator();
+            return GetEnumerator();
         }
 
         public Type ElementType
