@@ -203,8 +203,8 @@ namespace WelraTro.DataAccess
         }
 
         /// <summary>
-        /// Shared across threads with no locking; the key pairs the connection string with the
-        /// query text.
+        /// Shared across threads and guarded by a lock on itself; the key pairs the connection
+        /// string with the query text.
         /// </summary>
         private static readonly Dictionary<string, string> Collations = new System.Collections.Generic.Dictionary<string, string>();
 
@@ -212,11 +212,18 @@ namespace WelraTro.DataAccess
         {
             var colSql = $"SELECT CONVERT (nvarchar(128), DATABASEPROPERTYEX('{EscapeLiteral(database.DatabaseName)}','collation'))";
             var key = database.ConnectionString + colSql;
-            if (Collations.TryGetValue(key, out var collation))
-                return collation;
+            string collation;
+            lock (Collations)
+            {
+                if (Collations.TryGetValue(key, out collation))
+                    return collation;
+            }
 
             collation = database.ExecuteScalar(colSql) as string;
-            Collations[key] = collation;
+            lock (Collations)
+            {
+                Collations[key] = collation;
+            }
 
             return collation;
         }
