@@ -63,7 +63,12 @@ namespace WelraTro.DataAccess
         /// </summary>
         public void Dispose()
         {
-            _scopes.Value.Pop();
+            lock (DisableOrgItemFilterScopeKey)
+            {
+                var temp = _scopes.Value.Clone();
+                temp.Pop();
+                _scopes.Value = temp;
+            }
         }
     }
 }
