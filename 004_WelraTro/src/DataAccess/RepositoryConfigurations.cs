@@ -40,6 +40,7 @@ namespace WelraTro.DataAccess
             private readonly object _instance;
             private readonly Type _type;
             private IDictionary<string, Expression> _replacements = new Dictionary<string, Expression>();
+            private ParameterExpression _parentParameter;
 
             public ParentReferenceModifier(object instance)
             {
@@ -49,6 +50,7 @@ namespace WelraTro.DataAccess
 
             public Expression Modify(Expression expression)
             {
+                _parentParameter = (expression as LambdaExpression)?.Parameters[0];
                 return Visit(expression);
             }
 
@@ -60,6 +62,8 @@ namespace WelraTro.DataAccess
                 // members stay as parameters.
                 if (prop.DeclaringType != _type && !_type.IsSubclassOf(prop.ReflectedType))
                     return base.VisitMember(e);
+                if (e.Expression != _parentParameter)
+                    return base.VisitMember(e);
 
                 // Each property is read once per deleted object and the same constant is reused
                 // wherever it appears.
@@ -67,9 +71,8 @@ namespace WelraTro.DataAccess
                     return _replacements[prop.Name];
 
                 var value = prop.GetValue(_instance);
-                // A null value falls back to the declared property type so the constant still has
-                // a usable type.
-                var replacement = Expression.Constant(value, value?.GetType() ?? prop.PropertyType);
+                // The constant takes the declared property type so operand types still match.
+                var replacement = Expression.Constant(value, prop.PropertyType);
                 _replacements[prop.Name] = replacement;
 
                 return replacement;
