@@ -89,7 +89,8 @@ namespace WelraTro.DataAccess
                         {
                             using (DatabaseConfigurations.UnitOfWorkScopeFactoryResolver().Create(UnitOfWorkScopeOption.ForceCreateNew, connectionstring))
                             {
-                                return callback(repository.Read());
+                                var partialResult = callback(repository.Read());
+                                return initialValue == null ? partialResult : initialValue.Concat(partialResult).ToList();
                             }
                         }
                     },
