@@ -77,7 +77,13 @@ namespace WelraTro.Logging
         /// </summary>
         public void Dispose()
         {
-            _scopes.Value.Pop();
+            lock (LoggingScopeKey)
+            {
+                // A clone is popped so a child flow still sees the stack it inherited.
+                var scopes = _scopes.Value.Clone();
+                scopes.Pop();
+                _scopes.Value = scopes;
+            }
         }
     }
 }
