@@ -44,9 +44,14 @@ namespace WelraTro.Tenants
 
         public void Dispose()
         {
-            // Pops from the stack visible in the current flow, not a clone, so flows that share
-            // that stack instance see the pop as well.
-            _scopes.Value.Pop();
+            // Pops from a clone of the stack visible in the current flow, so flows that share
+            // the old stack instance do not see the pop.
+            lock (TenantScopeKey)
+            {
+                var scopes = _scopes.Value.Clone();
+                scopes.Pop();
+                _scopes.Value = scopes;
+            }
         }
     }
 }
