@@ -372,6 +372,7 @@ namespace WelraTro.Framework.Meta.Custom {
 				MetaModule mm = model.RootModules[i];
 				if (doIf1(mm))
 					model.RootModules.RemoveAt(i);
+				RemovePropertyChanges(mm, doIf1);
 				// An emptied property change list is set to null, matching RemovePropertyChanges,
 				// so that an empty list is not serialized.
 				if (mm.PropertyChanges != null && mm.PropertyChanges.Count == 0) {
@@ -569,13 +570,13 @@ namespace WelraTro.Framework.Meta.Custom {
 							if (doIf1(da))
 								CopyDimensionAttribute(da, d2, d2.DimensionAttributes);
 							else
-								CopyPropertyChanges(da, model2.FindAttributeTemplate(dim.Name, da.Name), doIf1);
+								CopyPropertyChanges(da, d2.DimensionAttributes.TryToGet(da.Name), doIf1);
 						}
 						foreach (DimensionAttribute da in dim.AttributeTemplates) {
 							if (doIf1(da))
 								CopyDimensionAttribute(da, d2, d2.AttributeTemplates);
 							else
-								CopyPropertyChanges(da, model2.FindAttribute(dim.Name, da.Name), doIf1);
+								CopyPropertyChanges(da, model2.FindAttributeTemplate(dim.Name, da.Name), doIf1);
 						}
 
 						foreach (Link lnk in dim.Links) {
