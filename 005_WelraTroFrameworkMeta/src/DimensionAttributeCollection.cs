@@ -28,6 +28,9 @@ namespace WelraTro.Framework.Meta
     //------------------------------------------------------------------------------
     public void TryToAdd(DimensionAttribute attr)
     {
+      if (NameDictionary.ContainsKey(attr.Name) || (!String.IsNullOrEmpty(attr.GenericName) && attr.GenericName != attr.Name && NameDictionary.ContainsKey(attr.GenericName))) {
+        return;
+      }
       if (!String.IsNullOrEmpty(attr.GenericName) && attr.GenericName != attr.Name) {
         NameDictionary.Add(attr.GenericName, attr);
       }
@@ -101,7 +104,7 @@ namespace WelraTro.Framework.Meta
     #endregion
     //------------------------------------------------------------------------------
     internal void ChangeGenericName(DimensionAttribute attr, string newName) {
-      if (attr.GenericName != null) {
+      if (attr.GenericName != null && attr.GenericName != attr.Name) {
         if (String.IsNullOrEmpty(newName) || NameDictionary.ContainsKey(attr.GenericName)) {
           NameDictionary.Remove(attr.GenericName);
         }
