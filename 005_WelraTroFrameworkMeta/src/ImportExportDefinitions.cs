@@ -189,6 +189,8 @@ namespace WelraTro.Framework.Meta
 						else if (!string.IsNullOrEmpty(dict[key]))
 						    cdict.Add(key, dict[key]);
 					}
+					else if (cdict.ContainsKey(key))
+						cdict.Remove(key);
 				}
 				// An extension that ends up with no terms is dropped, so there are no empty
 				// override layers.
@@ -911,7 +913,7 @@ namespace WelraTro.Framework.Meta
                     // Splits at the last '.'. For example, "Sales.Amount.DE" gives name
                     // "Sales.Amount" and type "DE".
                     int p = termRef.LastIndexOf('.');
-                    s.AppendFormat("{0}\t{1}\t{2}\t{3}", model.CompanyName, termRef.Substring(0, p), termRef.Substring(p + 1), dispName);
+                    s.AppendFormat("{0}\t{1}\t{2}\t\t{3}", model.CompanyName, termRef.Substring(0, p), termRef.Substring(p + 1), dispName);
                     foreach (TermDictionary dict in dictList)
                     {
                         TermDictionaryExtension ext = dict.FindExtension(model.CompanyName);
@@ -1039,6 +1041,11 @@ namespace WelraTro.Framework.Meta
 						
 						foreach (TermDictionary td in tdList)
 						{
+						    if (td == null)
+						    {
+						        fieldPos++;
+						        continue;
+						    }
 						    bool added = true;
 						    TermDictionaryExtension cTD = td.FindExtension(extensionName);
 							if (cTD == null)
@@ -1049,13 +1056,12 @@ namespace WelraTro.Framework.Meta
 							string term = fields[fieldPos];
 							if (!string.IsNullOrEmpty(term))
 							    cTD.SetValue(key, term, overwrite);
-							 // add to td list if used
-							 if (!added && cTD.Dictionary.Count > 0)
+							 // detach from td list if unused
+							 if (!added && cTD.Dictionary.Count == 0)
 							 {
-							    if (td.TermDictionaryExtensions == null)
-							        td.TermDictionaryExtensions = new TermDictionaryExtensionCollection();
-							    td.TermDictionaryExtensions.Add(cTD);
-							    cTD.TermDictionary = td;
+							    td.TermDictionaryExtensions.Remove(cTD);
+							    if (td.TermDictionaryExtensions.Count == 0)
+							        td.TermDictionaryExtensions = null;
 							 }
 								
 							 // Moves to the next column for each dictionary, keeping list entries
