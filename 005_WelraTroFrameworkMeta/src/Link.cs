@@ -488,7 +488,7 @@ namespace WelraTro.Framework.Meta
                     PropertyChanges = null;
                 else
                     PropertyChanges.ForEach(
-                        delegate(PropertyChange pchg) { pchg.Fixup(Model, this); });
+                        delegate(PropertyChange pchg) { pchg.Fixup(dim.Model, this); });
             }
 
             FromDimension = dim;
@@ -566,7 +566,7 @@ namespace WelraTro.Framework.Meta
             DefaultDisplayName = replacer.Replace(DefaultDisplayName);
             Formula = replacer.Replace(Formula);
             Description = replacer.Replace(Description);
-            // ToAttributeNames is not passed through the replacer here.
+            ToAttributeNames = replacer.Replace(ToAttributeNames);
             FromAttributeNames = replacer.Replace(FromAttributeNames);
         }
 
