@@ -152,11 +152,11 @@ namespace WelraTro.Framework.Meta
         {
             // The first condition written has no operator before it, so the first condition's
             // logical operator is never used.
-            if (sb.Length > 0)
+            if (sb.Length > 0 && Attribute1 != null && Attribute2 != null)
             {
                 sb.Append(" " + GetLogicalOperator() + " ");
             }
-            // With a missing attribute only the operator is written, leaving a dangling " AND ".
+            // With a missing attribute nothing is written.
             if (Attribute1 != null && Attribute2 != null)
             {
                 // Example: "[Sales].[CustId] = [Customer].[Id]".
