@@ -17,7 +17,7 @@ namespace WelraTro.Framework.Meta
     [XmlInclude(typeof(MetaModule))]
     [XmlInclude(typeof(MetaModel))]
     [XmlInclude(typeof(MetaDimension))]
-    [XmlInclude(typeof(System.Attribute))]
+    [XmlInclude(typeof(DimensionAttribute))]
     [XmlInclude(typeof(WelraTro.Meta.MetaParameter))]
     [XmlInclude(typeof(Link))]
     [XmlInclude(typeof(FunctionDefinition))]
