@@ -33,6 +33,10 @@ namespace WelraTro.Framework.Meta
         /// <param name="dim"></param>
         public void TryToAdd(MetaDimension dim)
         {
+            if (NameDictionary.ContainsKey(dim.Name) || (!string.IsNullOrEmpty(dim.GenericName) && dim.GenericName != dim.Name && NameDictionary.ContainsKey(dim.GenericName)))
+            {
+                return;
+            }
             if (!string.IsNullOrEmpty(dim.GenericName) && dim.GenericName != dim.Name)
             {
                 NameDictionary.Add(dim.GenericName, dim);
@@ -113,7 +117,7 @@ namespace WelraTro.Framework.Meta
         /// </summary>
         internal void ChangeGenericName(MetaDimension dim, String newName)
         {
-            if (NameDictionary.ContainsKey(dim.GenericName))
+            if (dim.GenericName != dim.Name && NameDictionary.ContainsKey(dim.GenericName))
             {
                 NameDictionary.Remove(dim.GenericName);
             }
@@ -305,9 +309,9 @@ namespace WelraTro.Framework.Meta
                     // through dimColl.
                     dimColl.Add(dimNew);
                     foreach (Link lnk in dimNew.Links)
-                        lnk.Formula = lnk.Formula.Replace(dim.SqlName, "[" + newName + "]");
+                        lnk.Formula = lnk.Formula.Replace(dim.SqlName, dimNew.SqlName);
                     foreach (Link lnk in dimNew.LinkTemplates)
-                        lnk.Formula = lnk.Formula.Replace(dim.SqlName, "[" + newName + "]");
+                        lnk.Formula = lnk.Formula.Replace(dim.SqlName, dimNew.SqlName);
 
                     dimNew.Fixup(model, dimColl);
                     //add new dimension's Terms to the original dimension's  termDictionary.
@@ -602,9 +606,9 @@ namespace WelraTro.Framework.Meta
 				}
 				foreach (MetaBaseTuple t in listTuple)
                 {
-                    // If the query returns no rows, found keeps its starting value of true and no
-                    // tuple is flagged.
-                    bool found = true;
+                    // If the query returns no rows, found keeps its starting value of false and
+                    // every tuple is flagged.
+                    bool found = false;
                     // A tuple matches a row when each of its values equals the value at the same
                     // position in that row; extra trailing columns in the row are ignored. The
                     // comparison is ordinal and case-sensitive.
