@@ -98,6 +98,7 @@ namespace WelraTro.Framework.Meta
             LinkTemplates = new LinkCollection();
             _basedOn = dim.BasedOn;
             _basedOnType = dim.BasedOnType;
+            _tablesInUse = dim._tablesInUse;
             _temporaryStorage = dim.TemporaryStorage;
             InModules = new MetaModuleList();
             _inModuleNames = dim.InModuleNames;
@@ -847,9 +848,9 @@ namespace WelraTro.Framework.Meta
             get
             {
                 // Picks the attribute with the smallest positive LookupDisplay. The first
-                // attribute is the seed, so if it has LookupDisplay 0 it is never replaced and the
-                // primary-key fallback below applies. If there are no attributes, the result is
-                // null.
+                // attribute is the seed; if it has LookupDisplay 0 it is replaced by any attribute
+                // with a positive value, otherwise the primary-key fallback below applies. If
+                // there are no attributes, the result is null.
                 DimensionAttribute defAttr = null;
                 foreach (DimensionAttribute attr in DimensionAttributes)
                 {
@@ -857,7 +858,7 @@ namespace WelraTro.Framework.Meta
                     {
                         defAttr = attr;    // Always return something
                     }
-                    else if ((attr.LookupDisplay > 0) && ((attr.LookupDisplay < defAttr.LookupDisplay)))
+                    else if ((attr.LookupDisplay > 0) && ((defAttr.LookupDisplay == 0) || (attr.LookupDisplay < defAttr.LookupDisplay)))
                     {
                         defAttr = attr;
                     }
@@ -1265,8 +1266,8 @@ namespace WelraTro.Framework.Meta
         {
             int result = DimensionType.CompareTo(dim.DimensionType);
             // Sequence numbers are compared only between dimensions of the same type, and only
-            // when this dimension uses them. A tie falls back to the base comparison.
-            result = result == 0 && UseSequenceNumber
+            // when both dimensions use them. A tie falls back to the base comparison.
+            result = result == 0 && UseSequenceNumber && dim.UseSequenceNumber
                         ? CompareSequenceNumber(dim) : result; 
             if (result != 0)
             {
@@ -1362,7 +1363,7 @@ namespace WelraTro.Framework.Meta
                 }
                 if (link.ToDimension != null && link.ToDimension != this)
                 {
-                    link.ToDimension.Links.Remove(link);
+                    link.ToDimension.ReverseLinks.Remove(link);
                 }
                 link.FromDimension = null;
                 link.ToDimension = null;
@@ -1535,10 +1536,10 @@ namespace WelraTro.Framework.Meta
 
                         if (subLink != null)
                         {
-                            // The sub-link's ends are swapped onto the other dimension and this
-                            // one, exactly as the replacement calls are written.
-                            string formula = ReplaceDimensionName(subLink.Formula, subLink.FromDimension.Name, otherDim.name);
-                            formula = ReplaceDimensionName(formula, subLink.ToDimension.Name, name);
+                            // The sub-link's from end is mapped onto this dimension and its to
+                            // end onto the other one.
+                            string formula = ReplaceDimensionName(subLink.Formula, subLink.FromDimension.Name, name);
+                            formula = ReplaceDimensionName(formula, subLink.ToDimension.Name, otherDim.name);
                             Link link = new Link
                             {
                                 LinkType = subLink.LinkType,
@@ -2269,7 +2270,7 @@ namespace WelraTro.Framework.Meta
                 dim.LinkTemplates.Add(new Link(templ)
                 {
                     Model = dim.Model,
-                    FromDimension = this,
+                    FromDimension = dim,
                     ToDimension = null,
                     Formula = templ.Formula.Replace("[]", "[" + dim.Name + "]"),
                     ParentCollection = dim.LinkTemplates
