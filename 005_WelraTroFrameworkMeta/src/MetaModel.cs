@@ -1487,19 +1487,18 @@ namespace WelraTro.Framework.Meta
 		{
 			if (isAssociated)
 			{
-				// The two membership lists are checked crosswise. Each side is updated based on
-				// the other side's current state, which keeps them paired when they start out
-				// consistent.
-				if (!mod.DimensionTemplates.Contains(templ))
-					templ.InModules.Add(mod);
+				// Each membership list is checked and updated on its own, which keeps both sides
+				// paired.
 				if (!templ.InModules.Contains(mod))
+					templ.InModules.Add(mod);
+				if (!mod.DimensionTemplates.Contains(templ))
 					mod.DimensionTemplates.Add(templ);
 			}
 			else
 			{
-				if (mod.DimensionTemplates.Contains(templ))
-					templ.InModules.Remove(mod);
 				if (templ.InModules.Contains(mod))
+					templ.InModules.Remove(mod);
+				if (mod.DimensionTemplates.Contains(templ))
 					mod.DimensionTemplates.Remove(templ);
 			}
 			IsModified = true;
@@ -2465,7 +2464,7 @@ namespace WelraTro.Framework.Meta
 							continue;
 						if (!AreConnected(factset, dim))
 							continue;
-						added = AddVirtualModuleAttribute(factset, mod);
+						added |= AddVirtualModuleAttribute(factset, mod);
 					}
 				}
 				else
