@@ -65,9 +65,8 @@ namespace WelraTro.Framework.Meta
         {
             int final = dim1.DimensionType.CompareTo(dim2.DimensionType);
 
-            // Sequence numbers are used only when the first dimension enables them; the second
-            // dimension's setting is not checked.
-            if (final == 0 && dim1.UseSequenceNumber)
+            // Sequence numbers are used only when both dimensions enable them.
+            if (final == 0 && dim1.UseSequenceNumber && dim2.UseSequenceNumber)
             {
                 final = CompareSequenceNumber(dim1, dim2);
             }
