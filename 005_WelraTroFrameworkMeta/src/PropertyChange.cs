@@ -492,9 +492,13 @@ namespace WelraTro.Framework.Meta
           // qualify type if missing assembly
           if (string.IsNullOrEmpty(typeName))
           {
-            // Items written without a type attribute (null values) are read back as strings, so a
-            // null value round-trips as a deserialized string rather than as null.
+            // Items written without a type attribute default to strings; empty items (null values)
+            // are read back as null.
             typeName = "System.String";
+          }
+          else if (Type.GetType(typeName, false) != null)
+          {
+            // A full name with its assembly that resolves as written is kept.
           }
           else if (typeName.Contains("."))
           {
@@ -511,6 +515,12 @@ namespace WelraTro.Framework.Meta
             // "Int32", so the namespace is put back in front.
             typeName = "System." + typeName;
           }
+          if (reader.IsEmptyElement)
+          {
+            reader.Read();
+            this.Add(key, null);
+            continue;
+          }
           reader.ReadStartElement();
           // Type.GetType is called with throwOnError true, so an unresolvable type name aborts the
           // whole read instead of skipping the item.
@@ -521,6 +531,10 @@ namespace WelraTro.Framework.Meta
         }
 
         reader.ReadEndElement();
+      }
+      else
+      {
+        reader.Read();
       }
     }
 
