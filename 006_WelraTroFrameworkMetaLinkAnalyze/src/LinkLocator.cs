@@ -23,11 +23,10 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
             {
                 var otherDetailDims = otherDetailDimensionNames.ToHashSet();
                 var otherDetailLinks = FindDirectLinks(model, otherDetailDims, otherDetailDims);
-                // First throws when no two of these detail dimensions are linked, so more than one
-                // detail dimension requires at least one link between them.
-                var otherDetailLink = otherDetailLinks.First();
+                // When no two of these detail dimensions are linked, no detail dimension is chosen.
+                var otherDetailLink = otherDetailLinks.FirstOrDefault();
 
-                detailDimension = otherDetailLink.FromName;
+                detailDimension = otherDetailLink?.FromName;
             }
 
             var allDimensions = primaryDimensionNames.Union(dimensionNames).ToHashSet();
@@ -106,7 +105,7 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
                     return dim.DimensionType == DimensionType.Factset;
                 }) ?? dimensionNames.First();
             return dimensionNames
-                .Where(d => !links.Any(l => (l.FromDimension.Name == d && l.ToDimension.Name == baseDimension) ||
+                .Where(d => d != baseDimension && !links.Any(l => (l.FromDimension.Name == d && l.ToDimension.Name == baseDimension) ||
                                             (l.FromDimension.Name == baseDimension && l.ToDimension.Name == d)));
         }
 
