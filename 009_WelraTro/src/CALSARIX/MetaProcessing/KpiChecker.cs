@@ -24,7 +24,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
             var item = ParseKpiDefinition(kpi);
             if (item == null)
             {
-                // Joins every message gathered so far, not only the one for this KPI.
+                // Joins every message gathered while parsing this KPI.
                 return new KpiValidationResult
                 {
                     IsValid = false,
@@ -41,12 +41,13 @@ namespace WelraTro.CALSARIX.MetaProcessing
         }
 
         /// <summary>
-        /// Returns null when parsing fails or when any message has built up on this checker,
-        /// including messages from earlier calls, since the list is never cleared.
+        /// Returns null when parsing fails or when any message has built up on this checker
+        /// during this call; messages from earlier calls are cleared first.
         /// </summary>
         internal QueryNode ParseKpiDefinition(Kpi kpi, INodeAttributeBuilder attributeNodeBuilder = null)
         {
             QueryNode item = null;
+            _messages.Clear();
             // Any parse exception is swallowed; a failure shows up only as a null result plus the
             // message below.
             try
