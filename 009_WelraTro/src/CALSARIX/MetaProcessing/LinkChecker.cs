@@ -79,6 +79,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                 return false;
             }
 
+            var messageCount = _messages.Count;
             _queryNodeLink = ParseLink(metaLink, false, null);
             if (_queryNodeLink == null)
                 return false;
@@ -201,9 +202,9 @@ namespace WelraTro.CALSARIX.MetaProcessing
             }
             metaLink.ToAttributeNames = string.Join(",", metaLink.ToAttributes.Select(a => a.Name));
 
-            // _messages is never cleared, so a message recorded by any earlier call on this
-            // checker also makes this link fail and skips SetValid.
-            var isOk = !_messages.Any();
+            // _messages is never cleared, so only messages recorded by this call make this link
+            // fail and skip SetValid.
+            var isOk = _messages.Count == messageCount;
 
             if (isOk)
             {
@@ -256,6 +257,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
 
         internal QueryNodeLink ParseLink(Link metaLink, bool reverse, string funcDef, QueryNodeLinkQualified fromLink = null, QueryNodeLinkQualified toLink = null)
         {
+            var messageCount = _messages.Count;
             var replacedFormula = _replacer.Replace(metaLink.Formula);
             var parser = new RqlParser();
             // The parser's default dimension is the target for ManyToOne links and the source
@@ -282,9 +284,9 @@ namespace WelraTro.CALSARIX.MetaProcessing
                  root = root.Accept(visitor);
             }
 
-            // Any message already in _messages, from this or an earlier link, makes parsing return
-            // null; CheckLink then stops with false.
-            if (_messages.Count > 0)
+            // A message recorded while parsing this link makes parsing return null; CheckLink then
+            // stops with false.
+            if (_messages.Count > messageCount)
             {
                 return null;
             }
