@@ -61,10 +61,9 @@ namespace WelraTro.CALSARIX.MetaProcessing
         /// </returns>
         public Framework.Meta.LinkConditionList AnalyzeLink(Framework.Meta.Link lnk, bool getConstantConditions = false)
         {
-            // The getConstantConditions argument is not forwarded; the checker is always called
-            // with false.
+            // The getConstantConditions argument is forwarded to the checker.
             var checker = new LinkChecker(_attributeNodeBuilder, lnk.Model, new Framework.Meta.DefaultReplacer());
-            var list = checker.AnalyzeLink(lnk, false);
+            var list = checker.AnalyzeLink(lnk, getConstantConditions);
             _messages.AddRange(checker.Messages);
             return list;
         }
