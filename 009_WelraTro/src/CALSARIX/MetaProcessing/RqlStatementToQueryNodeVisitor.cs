@@ -80,7 +80,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
             var aKpiId = item.Attribute.Split('.');
             if (aKpiId.Length != 2)
                 throw new ApplicationException("Invalid KPI id:" + item.Attribute);
-            return new QueryNodeKpiIdentifier(aKpiId[0], aKpiId[1]);
+            return new QueryNodeRetrieveItem(new QueryNodeKpiIdentifier(aKpiId[0], aKpiId[1]), new QueryNodeIdentifier(item.Alias));
         }
 
         public object VisitTreeColumn(TreeColumn item)
