@@ -89,7 +89,7 @@ namespace WelraTro.CALSARIX.Shared.Tree
         {
             // XOR of per-link hashes ignores order, so reordered chains share a hash while Equals
             // still tells them apart; an empty chain hashes to 0.
-            return Links.Any() ? Links.Select(l => l.Dimension.Value.GetHashCode() ^ l.Link.Value.GetHashCode()).Aggregate(0, (current, code) => current == 0 ? code : current ^ code) : 0;
+            return Links.Any() ? Links.Select(l => (l.Dimension == null ? 0 : l.Dimension.Value.GetHashCode()) ^ l.Link.Value.GetHashCode()).Aggregate(0, (current, code) => current == 0 ? code : current ^ code) : 0;
         }
     }
 }
