@@ -66,9 +66,9 @@ namespace WelraTro.CALSARIX.Shared.Tree
         /// <returns></returns>
         public bool Equals(QueryNodeLinkQualified other)
         {
-            // Compares converted values of dimension and link; either side having a null part
-            // throws.
-            return Dimension.Value.Equals(other.Dimension.Value) && Link.Value.Equals(other.Link.Value);
+            // Compares converted values of dimension and link; a missing dimension on both sides
+            // matches, while a null link throws.
+            return object.Equals(Dimension?.Value, other.Dimension?.Value) && Link.Value.Equals(other.Link.Value);
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace WelraTro.CALSARIX.Shared.Tree
         {
             // XOR makes the hash symmetric, so swapping dimension and link values yields the same
             // hash code.
-            return Dimension.Value.GetHashCode() ^ Link.Value.GetHashCode();
+            return (Dimension?.Value.GetHashCode() ?? 0) ^ Link.Value.GetHashCode();
         }
 
         #endregion IQueryNode
