@@ -14,13 +14,13 @@ namespace WelraTro.CALSARIX.Shared.Tree
         /// <summary>
         /// Gets the real value.
         /// </summary>
-        public double RealValue => System.Convert.ToDouble(Value);
+        public double RealValue => System.Convert.ToDouble(Value, System.Globalization.CultureInfo.InvariantCulture);
 
         /// <inheritdoc/>
         public override QueryNode Accept(IQueryVisitor visitor)
         {
-            // RealValue parses with the current culture, while CreateConstant writes invariant
-            // text, so "1.5" can misread under a comma-decimal culture.
+            // RealValue parses with the invariant culture, matching the invariant
+            // text that CreateConstant writes.
             return visitor.VisitRealConstant(this);
         }
     }
