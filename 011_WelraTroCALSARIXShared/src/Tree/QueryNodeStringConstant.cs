@@ -21,7 +21,7 @@ namespace WelraTro.CALSARIX.Shared.Tree
             {
                 // The national-string prefix is two characters, so the value starts at index 2 and
                 // the closing quote is dropped. For example, N'it''s' becomes it's.
-                if (text.Length >= 3 && (text.StartsWith("N\'") || text.StartsWith("N\\\"")))
+                if (text.Length >= 3 && (text.StartsWith("N\'") || text.StartsWith("N\"")))
                 {
                     var value = text.Substring(2, text.Length - 3);
                     // The quote character is taken from the last character, and doubled
