@@ -40,13 +40,18 @@ namespace WelraTro.CALSARIX.Shared.Visitors
         {
             // The flags describe only the current aggregation; an attribute may land in several
             // sets, for example group with all values.
+            bool outerGroupAll = _withinGroupAll;
+            bool outerGroup = _withinGroup;
+            bool outerAggregation = _withinAggregation;
             _withinGroupAll = item.AllValues;
             _withinGroup = item.Aggregation == AggregationType.Group;
             _withinAggregation = item.Aggregation == AggregationType.Sum || item.Aggregation == AggregationType.Avg;
             base.VisitAggregation(item);
-            // Flags are reset after the children, so a nested aggregation clears them for the rest
-            // of its outer one.
-            _withinGroup = _withinGroupAll = _withinAggregation = false;
+            // Flags are restored after the children, so a nested aggregation leaves its outer
+            // one's flags in place for the rest of it.
+            _withinGroupAll = outerGroupAll;
+            _withinGroup = outerGroup;
+            _withinAggregation = outerAggregation;
             return null;
         }
 
