@@ -478,9 +478,8 @@ namespace WelraTro.ReportDesigner
         #region Storing Report Definition
         
         /// <summary>
-        /// Rebuilds Definition.Excel from the sheet mappings. The result is false only when an item
-        /// cannot be fixed. Other exceptions are shown to the user, but the method still returns
-        /// true.
+        /// Rebuilds Definition.Excel from the sheet mappings. The result is false when an item
+        /// cannot be fixed or when an exception is thrown. Exceptions are shown to the user.
         /// </summary>
         internal bool BuildDefinition()
         {
@@ -550,6 +549,7 @@ namespace WelraTro.ReportDesigner
             {
                 EventLogger.LogError(ex.Message, 1001, ex);
                 InfoBox.Show(ExcelContext.ExcelWindow, ex.Message, ex);
+                return false;
             }
             finally
             {
@@ -830,14 +830,14 @@ namespace WelraTro.ReportDesigner
                     if (newParameter)
                     {
 	                    var grpName = GetMeta().GetGroupName(attr);
-                        // The token uses parameter.Name, which is still the caller's name at this
-                        // point and can differ from the uniquified name stored above.
-                        fgc.Add(grpName, attr, ExpressionTokens.GetParameterToken(parameter.Name));
+                        // The token uses the name stored in the definition, which can differ
+                        // from the caller's name.
+                        fgc.Add(grpName, attr, ExpressionTokens.GetParameterToken(searchParameter.Name));
                     }
                 }
                 else
                 {
-                    filter.Condition = ExpressionTokens.GetParameterToken(parameter.Name);
+                    filter.Condition = ExpressionTokens.GetParameterToken(searchParameter.Name);
                 }
             }
             parameter.Name = searchParameter.Name;
