@@ -139,14 +139,14 @@ namespace WelraTro.ReportDesigner
                         WorkbookProperties.SetProperty("ReportXmlID", DocumentPropertyType.Text, id); 
                         break;
                     }
+                    xml = null;
                 }
             }
             else
             {
                 xml = part.XML;
             }
-            // Null when no part matched. When the scan finds nothing, this is the XML of the last
-            // part visited, even though it holds no report definition.
+            // Null when no part matched, including when the scan finds no report definition.
             return xml;
         }
 
@@ -184,6 +184,7 @@ namespace WelraTro.ReportDesigner
             if (ret == null)
             {
                 Metafile enh = GetEnhMetafileOnClipboard();
+                if (enh == null) return null;
                 // Paints the metafile onto a white-filled bitmap so transparent areas come out
                 // white.
                 ret = new Bitmap(enh.Width, enh.Height);
