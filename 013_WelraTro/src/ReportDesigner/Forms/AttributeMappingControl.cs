@@ -203,6 +203,7 @@ namespace WelraTro.ReportDesigner.Forms
                         var exrange = new ExcelRange(value.Value);
                         if (exrange.IsValid)
                         {
+                            _cellEntry.Value = value.Value;
                             _cellEntry.Bounds = CreateCell(exrange);
                             cmbMapping.SelectedItem = _cellEntry;
                         }
@@ -215,6 +216,7 @@ namespace WelraTro.ReportDesigner.Forms
                         var exrange = new ExcelRange(value.Value);
                         if (exrange.IsValid)
                         {
+                            _factorEntry.Value = value.Value;
                             _factorEntry.Bounds = CreateCell(exrange);
                             cmbMapping.SelectedItem = _factorEntry;
                         }
