@@ -68,11 +68,11 @@ namespace WelraTro.ReportDesigner.Forms
             var excelRange = new ExcelRange(result);
             if (!excelRange.IsValid)
                 return false;
-            // The row check only runs when showError is true, so silent validation accepts a valid
-            // reference on any row.
-            if (showError && excelRange.Row != Bounds.Row)
+            // The row check always runs; the error box is shown only when showError is true.
+            if (excelRange.Row != Bounds.Row)
             {
-                MsgBox.ErrorBox(this, Resources.MustReferenceFromSameRow);
+                if (showError)
+                    MsgBox.ErrorBox(this, Resources.MustReferenceFromSameRow);
                 return false;
             }
             return true;
