@@ -135,7 +135,15 @@ namespace WelraTro.ReportDesigner.Forms
 			// A dropped field starts with ascending sort. Its aggregation is Sum when the item
 			// expands and None otherwise.
 			var att = Env.ActiveSheetMapping.AddResult(_item.SelectionElement, info, false, _item.Expand ? RqlAggregation.Sum : RqlAggregation.None, RqlSorting.Ascending);
-			AddControl(att);
+			var ctl = AddControl(att);
+			if (!AllowDelete)
+			{
+				ctl.DeleteButton.Enabled = false;
+			}
+			if (!AllowOrdering)
+			{
+				ctl.UpButton.Enabled = ctl.DownButton.Enabled = false;
+			}
 			// The row that was last before the drop now needs its Down arrow enabled.
 			RefreshArrows();
 		}
