@@ -323,6 +323,8 @@ namespace WelraTro.ReportDesigner.Forms
             s = m_drawing.Max(s, offset);
 
             m_gridPanel.Size = s;
+
+            base.OnSizeChanged(e);
         }
 
         protected override void Dispose(bool disposing)
@@ -369,7 +371,9 @@ namespace WelraTro.ReportDesigner.Forms
             // repaint only draws the cells that can be seen.
             if (e.ClipRectangle == m_gridPanel.ClientRectangle)
             {
-                paintArea.Intersect(ClientRectangle);
+                Rectangle visible = ClientRectangle;
+                visible.Offset(-m_gridPanel.Left, -m_gridPanel.Top);
+                paintArea.Intersect(visible);
             }
             var pm = PerfMon.StartNew();
             var g = e.Graphics;
