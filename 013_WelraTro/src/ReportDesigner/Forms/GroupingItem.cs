@@ -8,6 +8,7 @@ namespace WelraTro.ReportDesigner.Forms
     public class GroupingItem : IDisposable
     {
         private bool m_expand = false;
+        private object m_tag;
 
         private Point m_clickPos;
         private Point m_oldRange;
@@ -127,11 +128,11 @@ namespace WelraTro.ReportDesigner.Forms
         {
             get
             {
-                return this.Button.Tag;
+                return this.m_tag;
             }
             set
             {
-                this.Button.Tag = value;
+                this.m_tag = value;
             }
         }
 
