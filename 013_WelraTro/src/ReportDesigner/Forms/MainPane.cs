@@ -126,9 +126,9 @@ namespace WelraTro.ReportDesigner.Forms
 
             if (DesignerApp.IsConnected)
 			{
-				// Loaded without activating when already connected. Through Connect the default
-				// activate = true applies.
-				await LoadExistingReport(env, false);
+				// Loaded and activated directly when already connected, as it is through
+				// Connect.
+				await LoadExistingReport(env);
 			}
             else
 			{
