@@ -35,7 +35,7 @@ namespace WelraTro.ReportDesigner.Forms
             m_contentPanel.Padding = new System.Windows.Forms.Padding(0, 0, SystemInformation.VerticalScrollBarWidth, 0);
         }
 
-        [DefaultValue(LookupDialogStyles.Hierarchy)]
+        [DefaultValue(LookupDialogStyles.Standard)]
         public LookupDialogStyles LookupStyle { get; set; }
 
         [Browsable(false)]
@@ -76,6 +76,10 @@ namespace WelraTro.ReportDesigner.Forms
 
         private void RemoveControls()
         {
+            for (int i = m_contentPanel.Controls.Count - 1; i >= 0; i--)
+            {
+                m_contentPanel.Controls[i].Dispose();
+            }
             m_contentPanel.Controls.Clear();
         }
 
