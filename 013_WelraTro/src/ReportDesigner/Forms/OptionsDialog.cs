@@ -132,6 +132,8 @@ namespace WelraTro.ReportDesigner.Forms
     private async void Ok_Click(object sender, EventArgs e)
     {
       this.Cursor = Cursors.WaitCursor;
+      // Held open until the work below has finished; set to OK only once it succeeds.
+      this.DialogResult = DialogResult.None;
 
       try
       {
@@ -182,9 +184,9 @@ namespace WelraTro.ReportDesigner.Forms
             this.ReportingSettings.SetDictionary(currentManager.ReportModelId, (string)this._dictionary.SelectedValue);
         }
 
-        // The OK button's DialogResult would close the dialog, so false from OnOK keeps it open.
-        if (!this.OnOK())
-          this.DialogResult = DialogResult.None;
+        // The dialog closes only when OnOK returns true; false keeps it open.
+        if (this.OnOK())
+          this.DialogResult = DialogResult.OK;
       }
       catch (Exception ex)
       {
