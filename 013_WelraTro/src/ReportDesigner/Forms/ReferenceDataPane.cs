@@ -86,14 +86,16 @@ namespace WelraTro.ReportDesigner.Forms
 
             TogglePanes();
 
-            cellReferencePane.Range = CurrentItem.DataReference;
             cellReferencePane.Bounds = CurrentItem.Bounds;
+            cellReferencePane.Range = CurrentItem.DataReference;
 
             var measureInfo = History.Columns.FirstOrDefault();
             Measure.RefreshList(measureInfo?.UniqueName);
 
             Filters.FilterGroups = History.FilterGroups;
             Filters.Populate();
+
+            Options.Attach(History);
 
             UpdateUI();
 
@@ -113,6 +115,7 @@ namespace WelraTro.ReportDesigner.Forms
                 History.FilterGroups = Filters.FilterGroups;
                 History.Columns.Clear();
                 History.Columns.Add(new ResultAttribute(measure.DimensionName, measure.Name, RqlAggregation.Sum));
+                Options.Attach(History);
             }
             else
                 CurrentItem.HistoryElement = null;
