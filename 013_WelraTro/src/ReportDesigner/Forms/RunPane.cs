@@ -348,7 +348,14 @@ namespace WelraTro.ReportDesigner.Forms
                 switch (result)
                 {
                     case ConfirmBudgetChangesResult.Save:
-                        await StoreEntries();
+                        try
+                        {
+                            await StoreEntries();
+                        }
+                        catch (Exception ex)
+                        {
+                            InfoBox.Show(this, Resources.ServerError, ex);
+                        }
                         return;
                     case ConfirmBudgetChangesResult.Discard:
                         _manager.DiscardBudgetChanges();
@@ -499,12 +506,19 @@ namespace WelraTro.ReportDesigner.Forms
 
         private async void btnSaveData_Click(object sender, EventArgs e)
         {
-            var result = await StoreEntries();
-            // A count of zero means nothing was pending; the user is told so because
-            // ShowStorageResult showed nothing.
-            if (result.TotalEntriesCount == 0)
+            try
             {
-                MessageBox.Show(this, Resources.StoreEntriesNoChanges, Resources.StoreEntriesDialogCaption);
+                var result = await StoreEntries();
+                // A count of zero means nothing was pending; the user is told so because
+                // ShowStorageResult showed nothing.
+                if (result.TotalEntriesCount == 0)
+                {
+                    MessageBox.Show(this, Resources.StoreEntriesNoChanges, Resources.StoreEntriesDialogCaption);
+                }
+            }
+            catch (Exception ex)
+            {
+                InfoBox.Show(this, Resources.ServerError, ex);
             }
         }
 
