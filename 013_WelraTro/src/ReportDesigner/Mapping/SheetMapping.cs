@@ -216,7 +216,7 @@ namespace WelraTro.ReportDesigner.Mapping {
                                 };
                                 result = false;
 
-                                break;
+                                continue;
                             }
                         }
                     }
