@@ -308,8 +308,8 @@ namespace WelraTro.ReportPlayer {
             // Caps the picture at A1:T50, taking one extra row and column past the last used cell.
             // For example, a last cell at row 10, column 5 gives A1:F11, and a last cell at row
             // 80, column 30 gives A1:T50.
-            usedRange = GetCell(System.Math.Min(50, usedRange.Row + 1), System.Math.Min(20, usedRange.Column + 1));
-            range = GetRange("A1", usedRange.Address[Type.Missing, Type.Missing, MSExcel.XlReferenceStyle.xlA1]);
+            usedRange = GetCell(range.Worksheet, System.Math.Min(50, usedRange.Row + 1), System.Math.Min(20, usedRange.Column + 1));
+            range = GetRange(range.Worksheet, "A1", usedRange.Address[Type.Missing, Type.Missing, MSExcel.XlReferenceStyle.xlA1]);
 
             var xlApp = range.Application;
             // The application is made visible during the copy, and the earlier visibility is
