@@ -94,7 +94,8 @@ namespace WelraTro.ReportPlayer
             var worksheet = ExcelSheetWrapper.Create(insertBefore == null ? insertAfter.ActiveSheet : insertBefore.ActiveSheet);
             // The copy carries the source's logical key, which for worksheets is kept in a custom
             // sheet property rather than taken from the sheet name.
-            worksheet.Key = this.Key;
+            if (!(worksheet is ChartSheetWrapper))
+                worksheet.Key = this.Key;
             Logger.Global.LogVerbose($"Trying to set sheet visibility to {visibility} on sheet {this.Name}");
             // The copy takes the source's original visibility, and the source gets its own
             // visibility back.
