@@ -719,8 +719,8 @@ namespace WelraTro.Reporting.Report.Definition
 		public IEnumerable<DefinitionItem> GetRoots(DefinitionItemType type)
 		{
 			// Because items are sorted by From, an item starting past the last root's end lies
-			// outside it. With edge starting at 0, an item starting at index 0 is never returned.
-			int edge = 0;
+			// outside it. Edge starts at -1 so that an item starting at index 0 can be a root.
+			int edge = -1;
 			foreach (DefinitionItem di in this.InternalList.FindByType(type))
 			{
 				if (di.Bounds.From > edge)
