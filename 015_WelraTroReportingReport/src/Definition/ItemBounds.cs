@@ -104,17 +104,17 @@ namespace WelraTro.Reporting.Report.Definition
                 }
                 return 0;
             }
-            // The setter writes the start position, not the end, so setting To moves the item and
-            // keeps Size unchanged.
+            // The setter keeps the start position and changes Size so that the item ends at the
+            // given index.
             set
             {
                 switch (Type)
                 {
                     case DefinitionItemType.Column:
-                        Column = value;
+                        Size = value - Column + 1;
                         break;
                     case DefinitionItemType.Row:
-                        Row = value;
+                        Size = value - Row + 1;
                         break;
                 }
             }
