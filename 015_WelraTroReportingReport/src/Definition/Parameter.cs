@@ -46,6 +46,8 @@ namespace WelraTro.Reporting.Report.Definition
             Prompt = source.Prompt;
             Default = source.Default;
             LookupFilter = source.LookupFilter;
+            LookupInit = source.LookupInit;
+            Preselect = source.Preselect;
             m_dataType = source.GetDataType();
             Postback = source.Postback;
             ParameterType = source.ParameterType;
