@@ -127,6 +127,9 @@ namespace WelraTro.Reporting.Report.Definition
 
 		private void UpgradePeriodFunctions( ReportDefinition def )
 		{
+			if ( def.Excel == null )
+				return;
+
 			foreach ( var mapping in def.Excel )
 			{
 				// Only the first mapping of each Excel entry is upgraded.
