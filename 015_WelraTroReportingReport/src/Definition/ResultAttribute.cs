@@ -37,6 +37,7 @@ namespace WelraTro.Reporting.Report.Definition
             IsDrillDown = source.IsDrillDown;
             Lookup = source.Lookup;
             Caption = source.Caption;
+            Factor = source.Factor;
 
             if (source.Function != null)
             {
