@@ -251,7 +251,7 @@ namespace WelraTro.Reporting.Report.Excel
 		/// Gets the first cell of the range.
 		/// </summary>
 		/// <value>The first cell.</value>
-        public ExcelRange FirstCell => this[1, 1];
+        public ExcelRange FirstCell => new ExcelRange(new Area(FirstArea.Left, FirstArea.Top, 1, 1));
 
         /// <summary>
 		/// Gets the first column of the range.
@@ -370,9 +370,16 @@ namespace WelraTro.Reporting.Report.Excel
 		[SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", Justification="TODO: Need to validate arguments")]
 		public static bool IsValidAddress(string address)
 		{
-			// A malformed address throws ArgumentException instead of returning false.
-			ExcelRange er = new ExcelRange(address);
-			return er.IsValid;
+			// A malformed address returns false.
+			try
+			{
+				ExcelRange er = new ExcelRange(address);
+				return er.IsValid;
+			}
+			catch (ArgumentException)
+			{
+				return false;
+			}
 		}
 
 		/// <summary> Adds the specified range to this instance.</summary>
@@ -698,10 +705,11 @@ namespace WelraTro.Reporting.Report.Excel
 					// offset each area, but make sure it doesn't go off the edge.
 					Area r = _areas[i];
 					r.Offset(colOffset, rowOffset);
-					// Areas are clamped so they never start before row 1 or column 1. The size is
-					// kept, so the far edge moves in toward the origin.
-					r.Y = Math.Max(r.Top, 1);
-					r.X = Math.Max(r.Left, 1);
+					// Areas are clamped so they never start before row 1 or column 1, except that a
+					// 0 marking entire rows or columns is kept. The size is kept, so the far edge
+					// moves in toward the origin.
+					r.Y = (_areas[i].Y == 0) ? 0 : Math.Max(r.Top, 1);
+					r.X = (_areas[i].X == 0) ? 0 : Math.Max(r.Left, 1);
 					_areas[i] = r;
 				}
 			}
