@@ -150,10 +150,10 @@ namespace WelraTro.Reporting.Report.Instance
             }
             set
             {
-                // An empty string fails in Convert.ToInt32, so an entry with no indexes cannot be
+                // An empty string yields no indexes, so an entry with no indexes can be
                 // read back from its own empty output.
                 _indexes.Clear();
-                foreach (var s in value.Split(','))
+                foreach (var s in value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     _indexes.Add(Convert.ToInt32(s));
                 }
