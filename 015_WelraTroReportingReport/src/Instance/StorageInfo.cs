@@ -82,7 +82,7 @@ namespace WelraTro.Reporting.Report.Instance
             {
                 // A missing name reuses the last known one, e.g. ranges {"A", null} with count 3
                 // give A at 0, 1 and 2.
-                if (c < ranges.Length) range = ranges[c];
+                if (c < ranges.Length && ranges[c] != null) range = ranges[c];
                 // Columns before the first non-null name get no entry.
                 if (range != null) list.Add(new IndexedInfo(c, range));
             }
