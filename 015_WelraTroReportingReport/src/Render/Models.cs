@@ -110,7 +110,7 @@ namespace WelraTro.Reporting.Report.Render
         #endregion
     }
 
-    [DataContract]
+    [CollectionDataContract]
     public class RenderResults : List<RenderResult>
     {
         public RenderResults()
