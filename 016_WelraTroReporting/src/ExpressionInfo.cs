@@ -31,6 +31,7 @@ public class ExpressionInfo : AttributeInfo, IRqlCondition
 		Operator = info.Operator;
 		Parenthesis = info.Parenthesis;
 		Condition = info.Condition;
+		DisplayName = info.DisplayName;
 		Aggregation = info.Aggregation;
 		Hidden = info.Hidden;
 	}
