@@ -177,7 +177,12 @@ namespace WelraTro.Reporting
 
 		public override string ToString()
 		{
-			return ToString(ExpressionName, ExpressionSetName, PathSeparator == 0 ? '.' : PathSeparator);
+			char separator = PathSeparator == 0 ? '.' : PathSeparator;
+			if (HasPath && !IsEmpty)
+			{
+				return string.Format("{{{0}{1}{2}}}", ExpressionSetName, separator, ExpressionName);
+			}
+			return ToString(ExpressionName, ExpressionSetName, separator);
 		}
 	}
 }
