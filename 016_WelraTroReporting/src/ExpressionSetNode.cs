@@ -39,12 +39,12 @@ namespace WelraTro.Reporting
 		}
 
 		/// <summary>
-		/// Unlike Clone, the Id is kept; Name receives DisplayName and DisplayName falls back to
+		/// Unlike Clone, the Id is kept; Name is copied and DisplayName falls back to
 		/// Name.
 		/// </summary>
 		public ExpressionSetInfo ToInfo()
 		{
-			var clone = new ExpressionSetInfo { Id = Id, Name = DisplayName, Description = Description };
+			var clone = new ExpressionSetInfo { Id = Id, Name = Name, Description = Description };
 			clone.DisplayName = this.DisplayName ?? this.Name;
 			clone.Nodes.AddRange(this.Nodes.Select(n => n.Clone()));
 			return clone;
