@@ -86,7 +86,7 @@ namespace WelraTro.Reporting
 			if (string.IsNullOrEmpty(path))
 				return $"{{{expressionName}}}";
 			else
-				return $"{{{expressionName}{pathSeparator}{path}}}";
+				return $"{{{path}{pathSeparator}{expressionName}}}";
 		}
 
 		public string ToDisplayString(string selection)
