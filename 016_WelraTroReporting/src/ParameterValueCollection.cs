@@ -124,12 +124,13 @@ namespace WelraTro.Reporting
 
 		public override bool Equals(object obj)
 		{
-			if (obj == null)
+			var other = obj as ParameterValueCollection;
+			if (other == null || other.Count != Count)
 				return false;
 
-			// Equality compares hash codes, so any object of another type whose hash happens to
-			// match also counts as equal.
-			return (GetHashCode() == obj.GetHashCode());
+			// Equality requires matching hash codes and the same names and values in order.
+			return GetHashCode() == other.GetHashCode()
+				&& this.Zip(other, (a, b) => a.Name == b.Name && object.Equals(a.Value, b.Value)).All(same => same);
 		}
 
 		public override string ToString()
