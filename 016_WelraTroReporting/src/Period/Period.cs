@@ -50,7 +50,9 @@ namespace WelraTro.Reporting.Period
 
 		public static implicit operator Period(PeriodInterval interval)
 		{
-			return new Period(interval.StartDate, interval.EndDate);
+			var period = new Period(interval.StartDate, interval.EndDate);
+			period.Range = interval.Range;
+			return period;
 		}
 	}
 }
