@@ -127,7 +127,7 @@ namespace WelraTro.Reporting.Period
 	            // in4 is the number of periods per quarter. For example, 12 periods give 3, so
 	            // period 8 gives ((7/3)*3)+1 = 7 as the quarter start.
 	            var in4 = YearEnd.FiscPer / 4;
-	            return in4 == 0 ? 1 : ((FiscPer - 1) / in4) * in4 + 1;
+	            return in4 == 0 ? 1 : Math.Min((FiscPer - 1) / in4, 3) * in4 + 1;
 	        }
 	    }
 
