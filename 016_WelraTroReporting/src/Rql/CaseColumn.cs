@@ -64,7 +64,7 @@ namespace WelraTro.Reporting.Rql
 
 		public override bool Equals(object obj)
 		{
-			return Equals((CaseColumn)obj);
+			return obj is CaseColumn && Equals((CaseColumn)obj);
 		}
 
 		protected bool Equals(CaseColumn other)
