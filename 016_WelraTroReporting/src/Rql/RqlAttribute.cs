@@ -83,9 +83,8 @@ namespace WelraTro.Reporting.Rql
 
         protected bool Equals(RqlAttribute other)
         {
-            // Also compares the cached bracketed name, so it can differ from Equals(object) before
-            // and after ToString has run.
-            return string.Equals(_attrName, other._attrName) && string.Equals(Dimension, other.Dimension) && string.Equals(Attribute, other.Attribute) && string.Equals(Function, other.Function);
+            // Compares the same fields as Equals(object), whether or not ToString has run.
+            return string.Equals(Dimension, other.Dimension) && string.Equals(Attribute, other.Attribute) && string.Equals(Function, other.Function);
         }
 
         public override int GetHashCode()
