@@ -115,8 +115,8 @@ namespace WelraTro.Reporting.Rql
 
 		public override bool Equals(object obj)
 		{
-			RqlColumn c = (RqlColumn)obj;
-			return Equals((RqlSortable)c) && Aggregate == c.Aggregate && All == c.All;
+			RqlColumn c = obj as RqlColumn;
+			return !ReferenceEquals(c, null) && Equals((RqlSortable)c) && Aggregate == c.Aggregate && All == c.All;
 		}
 
 		public override object Accept(IRqlStatementVisitor visitor)
