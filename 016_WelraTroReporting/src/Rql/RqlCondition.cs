@@ -143,7 +143,7 @@ namespace WelraTro.Reporting.Rql
 
 		public override RqlCondition Clone()
 		{
-			return new RqlCondition(this, Aggregate);
+			return new RqlCondition(this, Aggregate) { ExpressionSet = ExpressionSet, ExpressionName = ExpressionName };
 		}
 	} // RqlCondition
 }
