@@ -44,7 +44,8 @@ namespace WelraTro.Reporting.Rql
 
 		public override bool Equals(object obj)
 		{
-			return Equals((RqlExpressionColumn)obj);
+			var other = obj as RqlExpressionColumn;
+			return other != null && Equals(other);
 		}
 
 		protected bool Equals(RqlExpressionColumn other)
