@@ -26,7 +26,7 @@ namespace WelraTro.Reporting.Rql
 
 		public override RqlCondition Clone()
 		{
-			return new RqlFalseCondition();
+			return new RqlFalseCondition { LogicalOperator = LogicalOperator, Parenthesis = Parenthesis };
 		}
 	}
 }
