@@ -40,12 +40,11 @@ namespace WelraTro.Reporting.Rql
 		}
 
 		/// <summary>
-		/// A hard cast, so comparing with an object of another type throws InvalidCastException
-		/// instead of returning false.
+		/// Comparing with an object that is not an RqlSortable returns false.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			return Equals((RqlSortable)obj);
+			return obj is RqlSortable && Equals((RqlSortable)obj);
 		}
 
 		protected bool Equals(RqlSortable other)
