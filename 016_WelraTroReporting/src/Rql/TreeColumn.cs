@@ -38,7 +38,7 @@ namespace WelraTro.Reporting.Rql
 
 		public override bool Equals(object obj)
 		{
-			return Equals((TreeColumn)obj);
+			return obj is TreeColumn && Equals((TreeColumn)obj);
 		}
 
 		protected bool Equals(TreeColumn other)
