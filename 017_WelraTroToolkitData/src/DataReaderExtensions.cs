@@ -23,10 +23,10 @@ namespace WelraTro.Toolkit.Data
                 ? descending
 
                     ? GetRows(reader)
-                    .OrderByDescending(r => r[orderBy])
+                    .OrderByDescending(r => r[orderBy], DbNullComparer)
 
                     : GetRows(reader)
-                    .OrderBy(r => r[orderBy])
+                    .OrderBy(r => r[orderBy], DbNullComparer)
 
                 : GetRows(reader);
 
@@ -94,6 +94,11 @@ namespace WelraTro.Toolkit.Data
             return new ReadOnlyCollection<object>(list);
         }
         
+        private static readonly IComparer<object> DbNullComparer = Comparer<object>.Create((x, y) =>
+            Convert.IsDBNull(x) ? (Convert.IsDBNull(y) ? 0 : -1)
+            : Convert.IsDBNull(y) ? 1
+            : Comparer<object>.Default.Compare(x, y));
+
         private static bool HasColumn(DataTable table, string columnName)
             => table.GetColumns().Any(c => c.ColumnName == columnName);
 
