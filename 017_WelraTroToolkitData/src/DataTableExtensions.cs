@@ -167,9 +167,17 @@ namespace WelraTro.Toolkit.Data
             {
                 TableName = lite.Name,
             };
-            // A HyperLink column type from GetDataType becomes the DataColumn type here, not the
-            // original storage type.
+            // A HyperLink column type from GetDataType is stored as object and flagged with the
+            // "AttributeType" extended property, since the original storage type is not kept.
             result.Columns.AddRange(lite.ToColumns().ToArray());
+            foreach (DataColumn col in result.Columns)
+            {
+                if (col.DataType == typeof(HyperLink))
+                {
+                    col.DataType = typeof(object);
+                    col.ExtendedProperties["AttributeType"] = "HyperLink";
+                }
+            }
             foreach (object[] row in lite.Rows)
             {
                 // Null entries in the row array are stored as DBNull by the DataTable.
