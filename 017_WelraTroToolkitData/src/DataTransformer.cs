@@ -120,14 +120,16 @@ namespace WelraTro.Toolkit.Data
 			// Create a data view and ensure row lookup by key column values.
 			// CAUTION: Searching a view does not consider pending changes.
 			string sortBy = string.Join(",", keys);
-			// The filter and sort apply to the pivot table, not the source, so Find works on the
+			// The sort applies to the pivot table, not the source, so Find works on the
 			// key columns added above.
-			DataView view = new DataView(pivotTable, m_sourceFilter, sortBy, 
+			DataView view = new DataView(pivotTable, "", sortBy, 
 				DataViewRowState.CurrentRows);
+			HashSet<DataRow> sourceRows = new HashSet<DataRow>(m_table.Select(m_sourceFilter));
 
 			// Iterate over the rows in the input table.
 			foreach (DataRow row in m_table.Rows)
 			{
+				if (!sourceRows.Contains(row)) continue;
 				// Copy the key column values.
 				ArrayList viewKeys = new ArrayList(keys.Length);
 				// The key values go first in the buffer, matching the key columns at the start of
@@ -138,7 +140,7 @@ namespace WelraTro.Toolkit.Data
 				// Look up the pivot row, if the key collection is not empty.
 				// If no key exists yet, each item is added into a new row.
 				int pivotRowIndex = viewKeys.Count > 0 ? 
-					view.Find(viewKeys.ToArray()) : 0;
+					view.Find(viewKeys.ToArray()) : (view.Count > 0 ? 0 : -1);
 
 				// Find the grouping value.
 				for (int j = 0; j < measureCols.Count; j++)
@@ -245,9 +247,8 @@ namespace WelraTro.Toolkit.Data
 
 				if (fNoSort)
 				{
-					// Only this branch reads the table rows directly rather than the view, so
-					// SourceFilter is not applied here.
-					foreach (DataRow row in m_table.Rows)
+					// This branch reads every row of the filtered view at once.
+					foreach (DataRowView row in view)
 					{
 						colls.AddValues(row);
 					}
@@ -315,6 +316,7 @@ namespace WelraTro.Toolkit.Data
 			m_table.AcceptChanges(); // Cannot do data view on a modified table.
 			DataView view = new DataView(m_table, m_sourceFilter, sortBy, 
 				DataViewRowState.Unchanged);
+			HashSet<DataRow> visibleRows = new HashSet<DataRow>(m_table.Select(m_sourceFilter));
 
 			// Create the group table.
 			DataTable groupedTable = GetGroupTable(unique, colls, alias);
@@ -322,6 +324,7 @@ namespace WelraTro.Toolkit.Data
 			// Iterate over the rows in the input table.
 			foreach (DataRow row in m_table.Rows)
 			{
+				if (!visibleRows.Contains(row)) continue;
 				// Collector values are added after the key values, matching the column order built
 				// in GetGroupTable.
 				List<object> values;
