@@ -22,8 +22,8 @@ namespace WelraTro.Toolkit.Data
             Sql.LogInfo(sql);
             if (parameters != null && parameters.Any())
             {
-                // Parameter values are written to the log in plain text.
-                Sql.LogInfo(string.Join(", ", parameters.Select(p => $"{p.ParameterName}={p.Value}")));
+                // Only parameter names are written to the log; values are left out.
+                Sql.LogInfo(string.Join(", ", parameters.Select(p => p.ParameterName)));
             }
 
             if (!parameters.IsNullOrEmpty())
