@@ -208,7 +208,7 @@ namespace WelraTro.Toolkit.Data.Render
             }
             // The existence check matches both schema and name, so running this when the view is
             // absent does nothing.
-            return string.Format("IF  EXISTS (SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE  TABLE_NAME = '{1}' AND TABLE_SCHEMA = '{0}' AND TABLE_TYPE = 'VIEW') BEGIN DROP VIEW {2} END", EscapeLiteral(schema), EscapeLiteral(name), name);
+            return string.Format("IF  EXISTS (SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE  TABLE_NAME = '{1}' AND TABLE_SCHEMA = '{0}' AND TABLE_TYPE = 'VIEW') BEGIN DROP VIEW {2} END", EscapeLiteral(schema), EscapeLiteral(name), schema + "." + name);
         }
 
 
