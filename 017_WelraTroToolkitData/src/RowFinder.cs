@@ -35,7 +35,7 @@ namespace WelraTro.Toolkit.Data
             // indexes refer to that copy.
             _table = string.IsNullOrEmpty(rowFilter)
                    ? table
-                   : new DataView(table, rowFilter, string.Join(",", keyColumns), DataViewRowState.CurrentRows).ToTable();
+                   : new DataView(table, rowFilter, string.Join(",", keyColumns ?? Enumerable.Empty<string>()), DataViewRowState.CurrentRows).ToTable();
 
             // Blank column names are skipped; with no key columns every row hashes to DEFAULT_HASH
             // and falls into one group.
