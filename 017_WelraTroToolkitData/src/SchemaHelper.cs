@@ -182,9 +182,9 @@ namespace WelraTro.Toolkit.Data
                 }
                 catch (Exception ex)
                 {
-                    // The failure is only logged. The empty list is still cached, so later cached
-                    // calls return it until useCache is false.
+                    // The failure is only logged. The empty list is returned but not cached.
                     Sql.LogWarning(ex);
+                    return l;
                 }
             }
 
