@@ -121,7 +121,7 @@ namespace WelraTro.Toolkit.Data
         public string BuildColumnList(string[] columns, int startIndex)
         {
             // With "[" and "]", {"A","B"} gives "\t[A],\n\t[B]". An empty array gives "\t[]".
-            return $"\t{IdentifierPrefix}{string.Join(IdentifierSuffix + ",\n\t" + IdentifierPrefix, columns)}{IdentifierSuffix}";
+            return $"\t{IdentifierPrefix}{string.Join(IdentifierSuffix + ",\n\t" + IdentifierPrefix, columns, startIndex, columns.Length - startIndex)}{IdentifierSuffix}";
         }
 
         public string BuildParameterList(string[] columns)
@@ -155,13 +155,13 @@ namespace WelraTro.Toolkit.Data
         {
             var sb = new StringBuilder(127);
 
-            for (var i = startIndex; i < length; i++)
+            for (var i = startIndex; i < startIndex + length; i++)
             {
                 sb.AppendFormat("\t{0}{1}{2}={3}{4}{5}{6}\n",
                                 IdentifierPrefix, columns[i], IdentifierSuffix,
                                 ParameterToken, paramNamePrefix, columns[i], separator);
             }
-            return sb.ToString(0, sb.Length - separator.Length - 1);
+            return sb.Length == 0 ? string.Empty : sb.ToString(0, sb.Length - separator.Length - 1);
         }
 
         /// <summary>
