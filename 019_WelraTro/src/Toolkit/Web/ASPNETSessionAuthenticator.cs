@@ -35,6 +35,8 @@ namespace Toolkit.Web
                 // Cleared before the login call so that the inner Get does not enter Authenticate
                 // again and recurse.
                 client.Authenticator = null;
+                try
+                {
                 var response = client.Get(new RestRequest(_authenticationUrl));
                 var authCookie = response.Cookies.FirstOrDefault(x => x.Name == ".AspNet.Cookies" || x.Name == FormsAuthentication.FormsCookieName);
 
@@ -59,7 +61,11 @@ Response Exception: {response.ErrorException?.ToString() ?? "None"}
                 client.CookieContainer.Add(new Cookie(authCookie.Name, authCookie.Value, authCookie.Path, authCookie.Domain));
 
                 _isAuthenticated = true;
-                client.Authenticator = this;
+                }
+                finally
+                {
+                    client.Authenticator = this;
+                }
             }
         }
     }
