@@ -73,8 +73,8 @@ namespace WelraTro.Toolkit.Web.Http
         #region InitializeControllerDictionary()
 
         /// <summary>
-        /// Built lazily on first use. A namespace with fewer than two segments makes
-        /// segments.Length - 2 negative and throws, and a type name shorter than the suffix makes
+        /// Built lazily on first use. A namespace with fewer than two segments uses its only
+        /// segment (empty for the global namespace), and a type name shorter than the suffix makes
         /// Remove throw.
         /// </summary>
         private Dictionary<string, HttpControllerDescriptor> InitializeControllerDictionary()
@@ -86,15 +86,16 @@ namespace WelraTro.Toolkit.Web.Http
             ICollection<Type> controllerTypes = controllersResolver.GetControllerTypes(assembliesResolver);
             foreach (Type t in controllerTypes)
             {
-                var segments = t.Namespace.Split(Type.Delimiter);
+                var segments = (t.Namespace ?? String.Empty).Split(Type.Delimiter);
 
                 // For the dictionary key, strip "Controller" from the end of the type name.
                 // This matches the behavior of DefaultHttpControllerSelector.
                 string controllerName = t.Name.Remove(t.Name.Length - DefaultHttpControllerSelector.ControllerSuffix.Length);
 
-                // Key format is "namespace.controller", using the next-to-last namespace segment
+                // Key format is "namespace.controller", using the next-to-last namespace segment,
+                // or the only segment when there is just one
                 string keyName = String.Format(CultureInfo.InvariantCulture, "{0}.{1}",
-                    segments[segments.Length - 2],
+                    segments.Length > 1 ? segments[segments.Length - 2] : segments[0],
                     controllerName);
 
                 // A later type with the same key overwrites the earlier one, since keys are
