@@ -38,7 +38,7 @@ namespace WelraTro.Toolkit.Web.Http
 
             try
             {
-                return new UrlHelper().Link(routeName, routeValues);
+                return new UrlHelper(HttpContext.Current.Items["MS_HttpRequestMessage"] as System.Net.Http.HttpRequestMessage).Link(routeName, routeValues);
             }
             catch
             {
