@@ -66,7 +66,13 @@ namespace WelraTro.Toolkit.Web
                 }
                 else if (FixedBaseUrls.Any(u => file.StartsWith(u)))
                 {
-                    filePath = file;
+                    if (!file.StartsWith("/"))
+                    {
+                        // External URLs cannot be read into a bundle.
+                        continue;
+                    }
+
+                    filePath = VirtualPathUtility.ToAppRelative(file);
                 }
                 else
                 {
