@@ -27,12 +27,18 @@ namespace WelraTro.WebAdapter
                 m_workerList.Add(userState, worker);
                 worker.DoWork += handler;
                 worker.WorkerSupportsCancellation = true;
-                // Completion removes the key without taking the lock and before the caller's
-                // callback runs.
+                // Completion removes the key under the lock, only while it still maps to this
+                // worker, and before the caller's callback runs.
                 worker.RunWorkerCompleted += (sender, e) =>
                 {
-                    Toolkit.Logger.Global.LogInfo("Removing Worker: " + userState.GetHashCode());
-                    m_workerList.Remove(userState);
+                    lock (m_workerList)
+                    {
+                        if (m_workerList.TryGetValue(userState, out var tracked) && tracked == worker)
+                        {
+                            Toolkit.Logger.Global.LogInfo("Removing Worker: " + userState.GetHashCode());
+                            m_workerList.Remove(userState);
+                        }
+                    }
                     callback.Invoke(sender, e);
                 };
                 // Started inside the lock so the worker is registered before it can complete.
