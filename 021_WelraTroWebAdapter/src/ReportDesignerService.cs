@@ -540,7 +540,12 @@ namespace WelraTro.WebAdapter
 		{
 			if (!isAuthenticated)
 			{
+				if (_signalrConnection != null)
+				{
+					_signalrConnection.Closed -= SignalrConnectionClosed;
+				}
 				DisposeSignalrConnection();
+				_signalrConnection = null;
 				return;
 			}
 
@@ -643,9 +648,15 @@ namespace WelraTro.WebAdapter
 
 		public void CleanUp()
 		{
-			// Both the hub connection and the keep-alive service must be released. The retry timer
-			// is not touched here.
+			// The hub connection, the retry timer and the keep-alive service must all be released.
+			if (_signalrConnection != null)
+			{
+				_signalrConnection.Closed -= SignalrConnectionClosed;
+			}
 			DisposeSignalrConnection();
+			_signalrConnection = null;
+			_signalrRetryConnectTimer?.Dispose();
+			_signalrRetryConnectTimer = null;
 			_keepAliveService.Dispose();
 		}
 
