@@ -173,7 +173,7 @@ namespace WelraTro.Toolkit
                         // been requested explicitly. It holds the SIDs of every group the account
                         // belongs to, including nested ones.
                         entry.RefreshCache(new string[] { "tokenGroups" });
-                        foreach (byte[] tokenBytes in (object[])entry.Properties["tokenGroups"].Value)
+                        foreach (byte[] tokenBytes in entry.Properties["tokenGroups"])
                         {
                             // Each SID arrives as raw bytes. It is rendered as \XX escapes so it
                             // can be matched inside the objectsid filter.
@@ -564,9 +564,9 @@ namespace WelraTro.Toolkit
             {
                 if (item.IsUser == true)
                 {
-                    // Account names are compared ordinally, so differing case does not count as a
-                    // match.
-                    if (item.Name.Equals(username))
+                    // Account names are compared ordinally, ignoring case, as Windows account
+                    // names are case-insensitive.
+                    if (item.Name.Equals(username, StringComparison.OrdinalIgnoreCase))
                     {
                         if (!groupnames.Contains(groupname))
                             groupnames.Add(groupname);
