@@ -144,6 +144,11 @@ namespace WelraTro.Toolkit
         /// <param name="includeUsers">Should the lookup occur for child users</param>
         public static IEnumerable<ADUserInfo> ResolveMembersOfGroup(string domain, ADUserInfo adGroup, bool includeGroups = true, bool includeUsers = true)
         {
+            return ResolveMembersOfGroup(domain, adGroup, includeGroups, includeUsers, new HashSet<string>(StringComparer.OrdinalIgnoreCase));
+        }
+
+        private static IEnumerable<ADUserInfo> ResolveMembersOfGroup(string domain, ADUserInfo adGroup, bool includeGroups, bool includeUsers, HashSet<string> path)
+        {
             // Get all the members of the group
             var members = ADUtils.GetMembersOfGroup(domain, adGroup.Name);
 
@@ -164,8 +169,9 @@ namespace WelraTro.Toolkit
                     if (includeGroups)
                         yield return member;
 
-                    foreach (var child in ResolveMembersOfGroup(domain, member, includeGroups, includeUsers))
-                        yield return child;
+                    if (!path.Contains(member.Name))
+                        foreach (var child in ResolveMembersOfGroup(domain, member, includeGroups, includeUsers, new HashSet<string>(path, StringComparer.OrdinalIgnoreCase) { member.Name }))
+                            yield return child;
                 }
             }
         }
@@ -295,7 +301,8 @@ namespace WelraTro.Toolkit
             List<object> groups = new List<object>();
 
             // Only strings are ever added, so the cast cannot fail.
-            return AttributeValuesMultiString("memberOf", userDistinguishedName, groups, recursive).Cast<string>();
+            var userPath = userDistinguishedName.StartsWith(@"LDAP://", StringComparison.OrdinalIgnoreCase) ? userDistinguishedName : @"LDAP://" + userDistinguishedName;
+            return AttributeValuesMultiString("memberOf", userPath, groups, recursive).Cast<string>();
         }
 
         /// <summary>
