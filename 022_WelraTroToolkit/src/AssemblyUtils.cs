@@ -40,9 +40,9 @@ namespace WelraTro.Toolkit
             if (assembly == null)
                 throw new ArgumentNullException("assembly");
 
-            // The name is rebuilt from FullName, so the public key comes from the identity string,
-            // not from the loaded module.
-            AssemblyName an = GetName(assembly);
+            // The name is taken from the loaded assembly, so the full public key is available,
+            // not only the key token held in FullName.
+            AssemblyName an = assembly.GetName();
             byte[] publicKey = an.GetPublicKey();
             // A missing or empty public key means the assembly is unsigned and cannot yield a
             // StrongName.
