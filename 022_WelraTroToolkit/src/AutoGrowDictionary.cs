@@ -13,7 +13,7 @@ namespace WelraTro.Toolkit
         where TValue:class,new()
     {
         /// <summary>
-        /// Only FindOrAdd locks this dictionary; Find, Clear and enumeration take no lock.
+        /// Only FindOrAdd and Find lock this dictionary; Clear and enumeration take no lock.
         /// </summary>
         private readonly Dictionary<TKey, TValue> _dict = new Dictionary<TKey, TValue>();
 
@@ -25,8 +25,11 @@ namespace WelraTro.Toolkit
         public TValue Find(TKey key)
         {
             // A missing key leaves value as null, which callers use as the not-found signal.
-            _dict.TryGetValue(key, out TValue value);
-            return value;
+            lock (_dict)
+            {
+                _dict.TryGetValue(key, out TValue value);
+                return value;
+            }
         }
 
         /// <summary>
