@@ -46,9 +46,9 @@ namespace WelraTro.Toolkit.Collections
 
     public static object DynamicCount(this IEnumerable<object> values)
     {
-      // A list with no non-null values yields null from DynamicFunc; the coalesce turns that into
-      // 0.
-      return DynamicFunc(values, (list, func) => list.Count()) ?? 0;
+      // A list with no non-null values, or with no mapped type, yields null from DynamicFunc; the
+      // coalesce then counts the non-null values directly.
+      return DynamicFunc(values, (list, func) => list.Count()) ?? values.NotNull().Count();
     }
     public static object DynamicMax(this IEnumerable<object> values)
     {
