@@ -28,7 +28,7 @@ namespace WelraTro.Toolkit.Collections.Generic
             }
             set
             {
-                if (_size < 1)
+                if (value < 1)
                 {
                     throw new ArgumentOutOfRangeException("value");
                 }
@@ -107,12 +107,12 @@ namespace WelraTro.Toolkit.Collections.Generic
 
             // Check if the item already exists.
             // If so, remove it before adding the item.
-            T i = _items.FirstOrDefault(p => p.Equals(item));
+            int i = _items.FindIndex(p => p.Equals(item));
             // A duplicate is moved to the front rather than stored twice. Because the count does
             // not grow, nothing is evicted on this path.
-            if (i != null)
+            if (i >= 0)
             {
-                this.Remove(i);
+                _items.RemoveAt(i);
             }
             else if (_items.Count >= _size && _items.Count > 0)
             {
@@ -150,10 +150,10 @@ namespace WelraTro.Toolkit.Collections.Generic
             {
                 // Existing copies are removed first, so each incoming item ends up only at its new
                 // position near the front.
-                T i = _items.FirstOrDefault(p => p.Equals(item));
-                if (i != null)
+                int i = _items.FindIndex(p => p.Equals(item));
+                if (i >= 0)
                 {
-                    _items.Remove(i);
+                    _items.RemoveAt(i);
                 }
             }
 
