@@ -110,8 +110,8 @@ namespace WelraTro.Toolkit
                     }
 
                     // Switch names are lowercased, so matching is case-insensitive only against
-                    // lowercase map keys. Names given in SwitchNameAttribute are stored as
-                    // written.
+                    // lowercase map keys. Names given in SwitchNameAttribute are lowercased
+                    // when mapped.
                     name = arg.TrimStart('/').ToLower();
 
                     if ((i + 1) < args.Length)
@@ -237,15 +237,15 @@ namespace WelraTro.Toolkit
                             // An alias without a name keeps the lowercased member name as the
                             // primary switch.
                             name = mbrInfo.Name.ToLower();
-                            alias = switchInfos[0].Alias;
+                            alias = switchInfos[0].Alias.ToLower();
                         }
                     }
                     else
                     {
-                        // An explicit Name is stored as written. A name with capitals can never
-                        // match, because parsed names are lowercased.
-                        name = switchInfos[0].Name;
-                        alias = switchInfos[0].Alias;
+                        // An explicit Name is lowercased to match parsed names, which are
+                        // lowercased.
+                        name = switchInfos[0].Name.ToLower();
+                        alias = switchInfos[0].Alias == null ? null : switchInfos[0].Alias.ToLower();
                     }
                 }
                 else
