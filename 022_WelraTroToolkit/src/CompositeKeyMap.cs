@@ -146,6 +146,8 @@ namespace WelraTro.Toolkit
         {
             var parts = key.GetParts().GetValuesArray();
             var keysForRemoval = new List<int>();
+            // The exact key is removed directly, as a key with one set field has no cache entry.
+            RemoveValue(Hash.GetCode(parts));
             // Every listed full key matching the given parts is removed, so a partial key removes
             // all keys it covers.
             foreach (var item in m_keyCache)
@@ -155,8 +157,8 @@ namespace WelraTro.Toolkit
                 {
                     if (PartialMatch(parts, permKeys[i]))
                     {
-                        // Only values reached through the cache are removed; a key stored while
-                        // PermutateKeys was off is left.
+                        // Besides the exact key, only values reached through the cache are removed;
+                        // a key stored while PermutateKeys was off is left unless given exactly.
                         RemoveValue(Hash.GetCode(permKeys[i]));
                         permKeys.RemoveAt(i);
                     }
