@@ -27,14 +27,13 @@ namespace WelraTro.Toolkit
             // enum parsing, then ChangeType. Changing the order can change results for types that
             // more than one step can handle.
             TypeConverter converter = targetType.GetTypeConverter();
-            // value.GetType() is called without a null check, so a null value throws
-            // NullReferenceException here.
-            if (converter?.CanConvertFrom(value.GetType()) == true)
+            // A null value skips the type converter steps and goes on to the later steps.
+            if (value != null && converter?.CanConvertFrom(value.GetType()) == true)
             {
                 return converter.ConvertFrom(value)!;
             }
 
-            converter = value.GetType().GetTypeConverter();
+            converter = value?.GetType().GetTypeConverter();
             if (converter?.CanConvertTo(targetType) == true)
             {
                 return converter.ConvertTo(value, targetType)!;
