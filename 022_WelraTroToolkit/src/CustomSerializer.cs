@@ -51,7 +51,9 @@ namespace WelraTro.Toolkit
 
             XmlSerializer xs = new XmlSerializer(type);
 
+            reader.ReadStartElement();
             Item = (T)xs.Deserialize(reader);
+            reader.ReadEndElement();
         }
 
         void IXmlSerializable.WriteXml(XmlWriter writer)
