@@ -416,14 +416,24 @@ namespace WelraTro.Toolkit.IO
         }
 
         /// <summary>
-        /// The deflate stream always wraps the source, so with Compress mode the CopyTo reads from
-        /// a write-only stream and throws; only Decompress completes.
+        /// Compression wraps the target, which is left open for the caller; decompression wraps
+        /// the source, which is closed when the deflate stream is disposed.
         /// </summary>
         private static void CompressOrDecompressTo([NotNull] Stream sourceStream, [NotNull] Stream targetStream, CompressionMode mode)
         {
-            using (var deflateStream = new DeflateStream(sourceStream, mode))
+            if (mode == CompressionMode.Compress)
             {
-                deflateStream.CopyTo(targetStream);
+                using (var deflateStream = new DeflateStream(targetStream, mode, true))
+                {
+                    sourceStream.CopyTo(deflateStream);
+                }
+            }
+            else
+            {
+                using (var deflateStream = new DeflateStream(sourceStream, mode))
+                {
+                    deflateStream.CopyTo(targetStream);
+                }
             }
         }
 
