@@ -40,9 +40,14 @@ namespace WelraTro.Toolkit
                     throw new KeyNotFoundException(String.Format("{0} '{1}'", typeof(TValue), key));
                 return InternalList[key];
             }
-            // The setter adds or overwrites without calling GetKey, so the stored key can differ
-            // from the item's own key.
-            set { InternalList[key] = value; }
+            // The setter adds or overwrites through InternalRemove and InternalAdd, and the key
+            // must match the item's own key.
+            set
+            {
+                if (!InternalList.Comparer.Equals(key, GetKey(value)))
+                    throw new ArgumentException(String.Format("{0} '{1}'", typeof(TValue), key), nameof(key));
+                Replace(key, value);
+            }
         }
 
         /// <summary>
@@ -294,6 +299,10 @@ namespace WelraTro.Toolkit
                     InternalAdd(GetKey(item), item);
                 }
                 reader.ReadEndElement();
+            }
+            else
+            {
+                reader.Read();
             }
         }
 
