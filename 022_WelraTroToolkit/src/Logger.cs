@@ -84,9 +84,9 @@ namespace WelraTro.Toolkit
         public static Logger CreateAssemblyLogger()
         {
             // GetCallingAssembly gives the assembly of the method that called this one, so the
-            // call must not be wrapped in a shared helper. The full assembly name becomes the
+            // call must not be wrapped in a shared helper. The simple assembly name becomes the
             // switch and config section name.
-            var sectionName = Assembly.GetCallingAssembly().FullName;
+            var sectionName = Assembly.GetCallingAssembly().GetName().Name;
             return new Logger(new TraceSwitch(sectionName, sectionName + " logging switch."));
         }
 
