@@ -73,7 +73,7 @@ namespace WelraTro.Toolkit {
         var data = new byte[4096];
         int count = 0;
         int c = 0;
-        f = File.OpenWrite(fileName);
+        f = File.Create(fileName);
         s = r.GetResponseStream();
         while ((count = s.Read(data, 0, data.Length)) > 0) {
           f.Write(data, 0, count);
