@@ -70,7 +70,11 @@ namespace WelraTro.Toolkit
 
         int InternalCompare(object t1, object t2)
         {
-            // Null sorts first: a null right side is checked first, so two nulls compare as 1.
+            // Null sorts first: two nulls compare as equal.
+            if (t1 == null && t2 == null)
+            {
+                return 0;
+            }
             if (t2 == null)
             {
                 return 1;
@@ -90,9 +94,9 @@ namespace WelraTro.Toolkit
             // other values are compared as numbers when both print as invariant numbers, e.g. 9
             // before 10.
             if (!(t1 is string) && !(t2 is string) &&
-                double.TryParse(Convert.ToString(t1), System.Globalization.NumberStyles.Any,
+                double.TryParse(Convert.ToString(t1, System.Globalization.CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Any,
                 System.Globalization.NumberFormatInfo.InvariantInfo, out value1) &&
-                double.TryParse(Convert.ToString(t2), System.Globalization.NumberStyles.Any,
+                double.TryParse(Convert.ToString(t2, System.Globalization.CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Any,
                 System.Globalization.NumberFormatInfo.InvariantInfo, out value2))
             {
                 return value1.CompareTo(value2);
