@@ -140,6 +140,8 @@ namespace WelraTro.Toolkit
                 }
                 reader.ReadEndElement();
             }
+            else
+                reader.Read();
         }
 
         void IXmlSerializable.WriteXml(XmlWriter writer)
@@ -156,9 +158,11 @@ namespace WelraTro.Toolkit
                     // Short names like "Int32" reload through the namespace rule in ReadXml, which
                     // only works when the value type shares TValue's namespace.
                     string typeName = itemType.Name;
+                    bool shortNameResolves = !itemType.IsGenericType && !itemType.IsNested
+                        && itemType.Namespace == typeof(TValue).Namespace && itemType.Assembly == typeof(TValue).Assembly;
 
-                    // System types keep the short name even when full names are requested.
-                    if (WriteFullTypeName && !itemType.FullName.StartsWith("System."))
+                    // System types whose short name reloads correctly keep it even when full names are requested.
+                    if ((WriteFullTypeName && !itemType.FullName.StartsWith("System.")) || !shortNameResolves)
                         typeName = $"{itemType.FullName}, {itemType.Assembly.GetName().Name}";
 
                     writer.WriteAttributeString("type", "http://www.w3.org/2001/XMLSchema-instance", typeName);
