@@ -145,9 +145,8 @@ namespace WelraTro.Toolkit
 
         SparkValue Scale(double percentage)
         {
-            // Transform is applied here as well as in Init, so a subclass transform is applied
-            // twice to each value.
-            double index = (Transform(percentage) * _scale + 1d);
+            // Transform has already been applied in Init, so percentage is used as given.
+            double index = (percentage * _scale + 1d);
 
             // A positive _zero means the series crosses or lies below zero; bars then run from the
             // baseline, downward ones flagged IsNegative.
