@@ -113,6 +113,10 @@ namespace WelraTro.Toolkit
                 }
                 reader.ReadEndElement();
             }
+            else
+            {
+                reader.Read();
+            }
         }
 
         void IXmlSerializable.WriteXml(XmlWriter writer)
