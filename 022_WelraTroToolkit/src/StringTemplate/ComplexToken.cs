@@ -35,8 +35,8 @@ namespace WelraTro.Toolkit.StringTemplate
 
                 if (type.IsArray && int.TryParse(segment.Name, out int id))
                 {
-                    // The cast to object[] fails for arrays of value types.
-                    value = ((object[])value)[id];
+                    // Array.GetValue boxes elements, so arrays of value types are indexed too.
+                    value = ((Array)value).GetValue(id);
                     if (value == null)
                     {
                         throw new StringTemplateException(
