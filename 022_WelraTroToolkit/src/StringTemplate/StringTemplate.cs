@@ -206,17 +206,16 @@ namespace WelraTro.Toolkit.StringTemplate
             {
                 var clone = new StringTemplate(st._template, st._delimiters[0], st._delimiters[1]);
 
-                foreach (TemplateToken token in st.Tokens)
-                {
-                    // Re-adding by value can pick a different token kind than the source, because
-                    // extenders are copied only afterwards and AddToken checks extenders for
-                    // primitives.
-                    clone.AddToken(token.Name, token.Token);
-                }
-
                 foreach (var pair in st.TypeExtenders)
                 {
                     clone.AddTypeExtender(pair.Key, pair.Value);
+                }
+
+                foreach (TemplateToken token in st.Tokens)
+                {
+                    // Re-adding by value after the extenders are copied, because AddToken checks
+                    // extenders for primitives.
+                    clone.AddToken(token.Name, token.Token);
                 }
 
                 return clone;
@@ -452,7 +451,7 @@ namespace WelraTro.Toolkit.StringTemplate
 
                     if (token == null) throw new StringTemplateException("Undefined Token: " + currPiece.Token, currPiece.Token);
 
-                    val = token.Evaluate(currPiece).ToString();
+                    val = token.Evaluate(currPiece)?.ToString() ?? string.Empty;
 
                     if (valuesParserFunc != null)
                         val = valuesParserFunc.Invoke(val);
@@ -498,7 +497,7 @@ namespace WelraTro.Toolkit.StringTemplate
             // type, so only values already converted into an extender match.
             foreach (var pair in TypeExtenders)
             {
-                if (pair.Value == val.GetType())
+                if (val != null && pair.Value == val.GetType())
                 {
                     val = ((ITypeExtender) val).ConvertFrom(val);
                     break;
