@@ -98,9 +98,9 @@ namespace WelraTro.Toolkit.Text
 
         public static bool EndsWithExpression(this string input, string regEx, bool ignoreCase = false)
 		{
-			var pattern = Regex.Escape(regEx);
+			var pattern = regEx;
             var o = ignoreCase ? RegexOptions.IgnoreCase : RegexOptions.None;
-            var rg = new Regex(".*" + pattern + "$", o);
+            var rg = new Regex(".*(?:" + pattern + ")$", o);
             return rg.IsMatch (input);
 		}
 	
@@ -134,7 +134,7 @@ namespace WelraTro.Toolkit.Text
 
 		public static string ToCamelCase(this string name)
 		{
-			return name == null ? null : string.Join(".", name.Split('.').Select(n => char.ToLower(n[0], CultureInfo.InvariantCulture) + n.Substring(1)));
+			return name == null ? null : string.Join(".", name.Split('.').Select(n => n.Length == 0 ? n : char.ToLower(n[0], CultureInfo.InvariantCulture) + n.Substring(1)));
 		}
 	}
 }
