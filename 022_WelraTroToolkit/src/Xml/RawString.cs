@@ -1,3 +1,4 @@
+using System;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
@@ -32,11 +33,18 @@ namespace WelraTro.Toolkit.Xml
 		}
 
 		/// <summary>
-		/// The value is written as a single CDATA section rather than as escaped text.
+		/// The value is written as CDATA sections rather than as escaped text.
 		/// </summary>
 		void IXmlSerializable.WriteXml(XmlWriter writer)
 		{
-			writer.WriteCData(Value);
+			string value = Value ?? string.Empty;
+			int start = 0, end;
+			while ((end = value.IndexOf("]]>", start, StringComparison.Ordinal)) >= 0)
+			{
+				writer.WriteCData(value.Substring(start, end + 2 - start));
+				start = end + 2;
+			}
+			writer.WriteCData(value.Substring(start));
 		}
 		
 		#endregion
