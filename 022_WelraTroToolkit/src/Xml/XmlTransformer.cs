@@ -28,7 +28,7 @@ namespace WelraTro.Toolkit.Xml
         {
             foreach (var xpath in xPaths)
             {
-                foreach (XmlNode node in _xmlDocument.SelectNodes(xpath))
+                foreach (XmlNode node in _xmlDocument.SelectNodes(xpath).Cast<XmlNode>().ToList())
                 {
                     Remove(node);
                 }
@@ -38,7 +38,7 @@ namespace WelraTro.Toolkit.Xml
 
         public void StripElements(string xPath)
         {
-            foreach (XmlElement node in _xmlDocument.SelectNodes(xPath).OfType<XmlElement>())
+            foreach (XmlElement node in _xmlDocument.SelectNodes(xPath).OfType<XmlElement>().ToList())
             {
                 Remove(node);
             }
@@ -46,7 +46,7 @@ namespace WelraTro.Toolkit.Xml
 
         public void StripAttributes(string xPath)
         {
-            foreach (XmlAttribute node in _xmlDocument.SelectNodes(xPath).OfType<XmlAttribute>())
+            foreach (XmlAttribute node in _xmlDocument.SelectNodes(xPath).OfType<XmlAttribute>().ToList())
             {
                 Remove(node);
             }
