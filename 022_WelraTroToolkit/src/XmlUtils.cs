@@ -465,7 +465,9 @@ namespace WelraTro.Toolkit
         public static XmlSerializer GetSerializer(Type type, XmlAttributeOverrides overrides, Type[] extraTypes)
         {
             var sw = Stopwatch.StartNew();
-            var serializer = GetCachedSerializer(type, extraTypes);
+            var serializer = overrides == null
+                ? GetCachedSerializer(type, extraTypes)
+                : new XmlSerializer(type, overrides, extraTypes, null, null);
             Logger.Performance.LogVerbose("Created serializer for '{0}' in {1}", type.Name, StringUtils.ToString(sw));
             return serializer;
         }
@@ -491,7 +493,7 @@ namespace WelraTro.Toolkit
 
         public static XmlSerializer GetSerializer(Type type, XmlRootAttribute rootAtt)
         {
-            return GetSerializer(type, (XmlAttributeOverrides)null);
+            return rootAtt == null ? GetSerializer(type, (XmlAttributeOverrides)null) : new XmlSerializer(type, rootAtt);
         }
 
         /// <summary>
