@@ -743,7 +743,14 @@ namespace WelraTro.ReportDesigner.Forms
 				switch (RunPane.ConfirmBudgetChanges())
 				{
 					case ConfirmBudgetChangesResult.Save:
-						await RunPane.StoreEntries();
+						try
+						{
+							await RunPane.StoreEntries();
+						}
+						catch (Exception ex)
+						{
+							InfoBox.Show(ExcelWindow, WelraTro.Framework.Resources.ServerError, ex);
+						}
 						// After saving, the pane stays in run mode. The switch is not carried out
 						// by this call.
 						return false;
