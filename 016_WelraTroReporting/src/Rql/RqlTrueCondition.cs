@@ -23,7 +23,7 @@ namespace WelraTro.Reporting.Rql
 
 		public override RqlCondition Clone()
 		{
-			return new RqlTrueCondition();
+			return new RqlTrueCondition { LogicalOperator = LogicalOperator, Parenthesis = Parenthesis };
 		}
 	}
 }
