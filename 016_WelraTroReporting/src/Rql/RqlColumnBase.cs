@@ -45,8 +45,8 @@ namespace WelraTro.Reporting.Rql
 
         public override bool Equals(object obj)
         {
-            // A cast failure throws for objects that are not columns.
-            return Equals((RqlColumnBase) obj);
+            // Objects that are not columns, and null, compare unequal.
+            return obj is RqlColumnBase && Equals((RqlColumnBase) obj);
         }
 
         protected bool Equals(RqlColumnBase other)
