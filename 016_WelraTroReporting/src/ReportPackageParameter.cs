@@ -14,7 +14,7 @@ namespace WelraTro.Reporting
         public ParameterValueCollection ParameterValues { get; set; }
 
         /// <summary>
-        /// Delegates to ParameterValueCollection.Equals, which compares hash codes only.
+        /// Delegates to ParameterValueCollection.Equals.
         /// </summary>
         protected bool Equals(ReportPackageParameter other)
         {
