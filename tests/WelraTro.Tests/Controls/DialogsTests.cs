@@ -48,6 +48,18 @@ namespace WelraTro.Tests.Controls
         }
 
         [Fact]
+        public void ConfigurationPickerTakesTheFirstCompanyWhenNoneWasSaved()
+        {
+            var model = new Configuration { SelectedModel = Configuration.Sales, SelectedConnection = Configuration.Main };
+            Ui.Run(() => new SimpleConfigurationDialog(model).ShowDialog(), form =>
+            {
+                Assert.Equal("01", model.SelectedCompany);
+                Assert.True(Ui.Find<Button>(form, "m_ok").Enabled);
+                form.Close();
+            });
+        }
+
+        [Fact]
         public void ProgressDialogsFollowTheWorkerAndCloseOrAbort()
         {
             var captions = new List<string>();

@@ -59,5 +59,25 @@ namespace WelraTro.Tests.Controls
             Assert.Equal(new[] { "Regions", "Regions edited" }, service.Sets.Values.Select(s => s.DisplayName).OrderBy(n => n));
             Assert.All(service.Sets.Values, s => Assert.Equal("East", s.Nodes.Single().Name));
         }
+
+        [Fact]
+        public void RenamedExpressionStoresItsName()
+        {
+            var set = new ExpressionSetInfo { Name = "Regions", DisplayName = "Regions", IntegrationName = "Int" };
+            Ui.Run(() =>
+            {
+                var list = new ExpressionListControl();
+                var form = Ui.Host(list, 300, 300);
+                list.SetupExpressionList(set);
+                Ui.Find<ToolStrip>(list, "treeToolBar").Items["m_nodeAdd"].PerformClick();
+                var tree = Ui.Find<TreeView>(list, "m_treeControl");
+                // The user types a new label for the added entry.
+                typeof(TreeView).GetMethod("OnAfterLabelEdit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(tree, new object[] { new NodeLabelEditEventArgs(tree.Nodes[0], "Sales total") });
+                var node = list.ExpressionSet.Nodes.Single();
+                Assert.Equal(("Salestotal", "Sales total"), (node.Name, node.DisplayName));
+                form.Close();
+            });
+        }
     }
 }

@@ -39,6 +39,9 @@ namespace WelraTro.Tests.Controls
                 (ParameterType.DatePicker, new ParameterValue("", "2024-01-31"), new DateTime(2024, 1, 31)),
                 (ParameterType.PeriodSelection, new ParameterValue("", new PeriodInterval(start, start.AddDays(9))), new PeriodInterval(start, start.AddDays(9))),
                 (ParameterType.Radio, new ParameterValueLookup("", "y", Items("x", "y")), "y"),
+                // Numbers stored and looked up as numbers, and a number not in a combo's list.
+                (ParameterType.MultiList, new ParameterValueLookup("", new[] { 1, 3 }, new[] { new NameValueItem("One", 1), new NameValueItem("Two", 2), new NameValueItem("Three", 3) }), new object[] { 1, 3 }),
+                (ParameterType.Combo, new ParameterValueLookup("", 7, Items("a", "b")), "7"),
             };
             var ps = kinds.Select((k, i) => new Parameter { Name = "p" + i, Prompt = k.type.ToString(), ParameterType = k.type, AllowBlank = k.expected == null && k.type != ParameterType.PasswordEdit }).ToArray();
             for (int i = 0; i < kinds.Length; i++) kinds[i].value.Name = "p" + i;

@@ -39,6 +39,32 @@ namespace WelraTro.Tests.Data
         }
 
         [Fact]
+        public void PivotTakesOnlyRowsOfTheSourceFilter()
+        {
+            var pivot = new DataTransformer(Sales(), "Year = 2024").Pivot(new[] { "Region" }, "Amount", "Year", null, true);
+            Assert.Equal("North,7", Dump(pivot));
+        }
+
+        [Fact]
+        public void GetTableOrdersByColumnWithNulls()
+        {
+            var t = Sales();
+            t.Rows.Add("East", System.DBNull.Value, 1m);
+            Assert.Equal("East,,1|North,2023,10|South,2023,5|North,2024,7", Dump(t.CreateDataReader().GetTable("Year")));
+        }
+
+        [Fact]
+        public void HyperLinkColumnSurvivesLiteRoundTrip()
+        {
+            var t = new DataTable("Links");
+            t.Columns.Add("Link", typeof(string)).ExtendedProperties["AttributeType"] = "HyperLink";
+            t.Rows.Add("http://x/a");
+            var back = t.ToLiteDataTable().FromLiteDataTable();
+            Assert.Equal("http://x/a", Dump(back));
+            Assert.Equal(new[] { 0 }, WelraTro.Toolkit.Data.DataTableExtensions.GetHyperLinkCols(back));
+        }
+
+        [Fact]
         public void LeftJoinKeepsUnmatchedRowsAndFilterSelects()
         {
             var regions = new DataTable();

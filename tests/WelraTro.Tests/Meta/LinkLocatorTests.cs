@@ -30,5 +30,13 @@ namespace WelraTro.Tests.Meta
             Assert.Equal(partitions, result.Count);
             Assert.Contains(result, p => p.Any(d => d.Name == shared));
         }
+
+        [Fact]
+        public void FindLinksJoinsTwoUnlinkedFactsetsOverTheirSharedDimension()
+        {
+            var model = MetaModelTests.Load();
+            var links = new LinkLocator().FindLinks(model, new HashSet<string> { "Sales" }, new HashSet<string> { "Sales", "Budget", "Period" }).ToList();
+            Assert.Contains(links, l => l.Link1.FromName == "Sales" && l.Link1.ToName == "Period");
+        }
     }
 }

@@ -162,6 +162,20 @@ namespace WelraTro.Tests.Meta
             Assert.NotNull(model.FindAttribute("Free1", "Code"));
         }
 
+        [Fact]
+        public void PropertyValuesRoundTripNullAndEnumValues()
+        {
+            var values = new PropertyValuesDictionary { ["Description"] = null, ["AttributeType"] = DimensionAttributeType.Measure, ["Formula"] = "Qty" };
+            var serializer = new System.Xml.Serialization.XmlSerializer(typeof(PropertyValuesDictionary));
+            var writer = new StringWriter();
+            serializer.Serialize(writer, values);
+
+            var read = (PropertyValuesDictionary)serializer.Deserialize(new StringReader(writer.ToString()));
+            Assert.Null(read["Description"]);
+            Assert.Equal(DimensionAttributeType.Measure, read["AttributeType"]);
+            Assert.Equal("Qty", read["Formula"]);
+        }
+
         [Theory]
         [InlineData("{a}-{b}", "A-{b}")]
         [InlineData("x{a", "x{a")]

@@ -74,6 +74,21 @@ namespace WelraTro.Tests.Meta
         }
 
         [Fact]
+        public void RealConstantsReadTheirDotDecimalUnderACommaCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(1.5, new QueryNodeRealConstant("1.5").RealValue);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void TreeTypeFollowsTheRootExpression()
         {
             Assert.Equal(TreeType.Empty, new QueryTree().TreeType);

@@ -44,5 +44,17 @@ namespace WelraTro.Tests.MetaProcessing
             Assert.Equal(Shape(parsed), Shape(converted));
             Assert.Equal(10, converted.Top);
         }
+
+        [Fact]
+        public void VisitRqlStatement_TakesAKpiColumnAsARetrieveItem()
+        {
+            var statement = new RqlStatement();
+            statement.Columns.Add(new RqlColumn("Customer", "Name", RqlAggregation.Group));
+            statement.Columns.Add(new KpiColumn("Sales.Margin", "Margin"));
+
+            var converted = Query((IQueryTree)statement.Accept(new RqlStatementToQueryNodeVisitor(true)));
+
+            Assert.IsType<QueryNodeKpiIdentifier>(converted.RetrieveList[1].InnerExpression);
+        }
     }
 }

@@ -103,6 +103,24 @@ namespace WelraTro.Tests.ReportDesigner
         }
 
         [Fact]
+        public void AParameterAddedAgainUnderTheSameNameFiltersOnItsStoredName()
+        {
+            var app = m_host.OpenReport("Parameter twice.xlsx", "C01");
+            var env = m_host.Run(() => app.CurrentEnvironment);
+            var names = m_host.Run(() => Enumerable.Range(0, 2).Select(i =>
+            {
+                var parameter = new Parameter("AccountCode", "Account", typeof(string), ParameterType.LookupEdit);
+                parameter.Source.Attribute = new AttributeInfo("Account", "Code").UniqueName;
+                env.AddParameter(parameter, true, true);
+                return parameter.Name;
+            }).ToList());
+
+            Assert.NotEqual(names[0], names[1]);
+            var filters = m_host.Run(() => env.ActiveSheetMapping.LayoutDefinition.Items.SheetItem.SelectionElement.FilterGroups);
+            Assert.All(names, name => Assert.Single(m_host.Run(() => filters.FindParameterUse(name))));
+        }
+
+        [Fact]
         public void RunPageLookupListsTheServersAccountsAndFillsThePickedOne()
         {
             var app = m_host.OpenReport("Parameter lookup.xlsx", "C01");

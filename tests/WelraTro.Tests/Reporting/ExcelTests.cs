@@ -17,6 +17,7 @@ namespace WelraTro.Tests.Reporting
             Assert.Equal((2, 5, 2, 2), (range.Areas, range.Count, range.Row, range.Column));
             Assert.Equal("C3:D4,F6", range.Clone().Offset(1, 1).ToString());
             Assert.Equal("B2:D3", new ExcelRange("B2").Resize(2, 3).ToString());
+            Assert.Equal("4:6", ExcelRange.FromRows(3, 5).Offset(1, 0).ToString());
             Assert.Equal("A1:B2,C3", new ExcelRange("A1:B2").Union(3, 3).ToString());
             var grown = new ExcelRange("A1:A2");
             grown.Expand(1, 2);
@@ -76,12 +77,16 @@ namespace WelraTro.Tests.Reporting
         {
             var block = new DataBlock { Range = "B2:C3", RowCount = 2, ColumnCount = 2, Values = new object[] { "a", 1.5, null, 3 } };
             var result = new ExecuteResult { DataSheet = "Data", Instances = new[] { new ResultInstance { Sheet = "Sheet1", DataBlocks = new[] { block } } } };
+            var drill = new DrillDownInfo { Sheet = "Sheet1" };
+            drill.DrillDowns.Add(new DrillDownEntry { Row = 2, Column = 3 });
+            result.DrillDowns = new DrillDownInfoCollection { drill };
 
             var back = XmlUtils.DeserializeFromString<ExecuteResult>(XmlUtils.SerializeToString(result));
 
             var values = back.Instances.Single().DataBlocks.Single().Values;
             Assert.Equal(("Data", "B2:C3"), (back.DataSheet, back.Instances[0].DataBlocks[0].Range));
             Assert.Equal(new object[] { "a", 1.5, null, 3 }, values);
+            Assert.Empty(back.DrillDowns.Single().DrillDowns.Single().QueryIndexes);
         }
     }
 }

@@ -51,6 +51,21 @@ namespace WelraTro.Tests.Reporting
         }
 
         [Fact]
+        public void ThirteenthPeriodStartsTheFourthQuarter()
+        {
+            // Two fiscal years of 13 four-week periods each.
+            var entries = new PeriodEntries(new[] { "Period.Id", "Period.Index" });
+            for (int i = 0; i < 26; i++)
+            {
+                var start = new DateTime(2021, 1, 4).AddDays(28 * i);
+                entries.Insert(i, new PeriodEntry(i, start, start.AddDays(28).AddMilliseconds(-2), (2021 + i / 13) + (i % 13 + 1).ToString("00"), 2021 + i / 13, i % 13 + 1));
+            }
+            var calc = new PeriodCalc(entries, new NameValueItem<string>[0]);
+            Assert.Equal("'202110'", calc.GetPeriod("202113").QuarterStart.ToString());
+            Assert.Equal("'202110':'202113'", calc.GetPeriod("202113").WholeQuarter.Periods);
+        }
+
+        [Fact]
         public void CalendarRangesFollowTheClock()
         {
             var today = DateTime.Today;

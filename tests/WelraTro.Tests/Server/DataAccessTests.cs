@@ -84,6 +84,49 @@ namespace WelraTro.Tests.Server
             Assert.Equal(2, cache.Get("k"));
         }
 
+        public class TreeNode
+        {
+            public int Id { get; set; }
+            public int? ParentId { get; set; }
+        }
+
+        private class DeleteNotifier : WelraTro.Events.ILocalNotifier<WelraTro.Events.AfterDeleteNotification<TreeNode>>
+        {
+            private readonly List<Action<WelraTro.Events.AfterDeleteNotification<TreeNode>, IDictionary<string, object>>> _listeners = new List<Action<WelraTro.Events.AfterDeleteNotification<TreeNode>, IDictionary<string, object>>>();
+            public void AddListener(Action<WelraTro.Events.AfterDeleteNotification<TreeNode>, IDictionary<string, object>> handleCallback) => _listeners.Add(handleCallback);
+            public void RaiseNotification(WelraTro.Events.AfterDeleteNotification<TreeNode> notification, IDictionary<string, object> arguments) => _listeners.ForEach(l => l(notification, arguments));
+            public void AddListener(Action<WelraTro.Events.AfterDeleteNotification<TreeNode>, IDictionary<string, object>, global::Autofac.ILifetimeScope> handleCallback) => throw new NotSupportedException();
+            public void AddAsyncListener(Func<WelraTro.Events.AfterDeleteNotification<TreeNode>, IDictionary<string, object>, System.Threading.Tasks.Task> handleCallback) => throw new NotSupportedException();
+            public void RemoveListener(Action<WelraTro.Events.AfterDeleteNotification<TreeNode>, IDictionary<string, object>> handleCallback) => throw new NotSupportedException();
+            public void RemoveAsyncListener(Func<WelraTro.Events.AfterDeleteNotification<TreeNode>, IDictionary<string, object>, System.Threading.Tasks.Task> handleCallback) => throw new NotSupportedException();
+            public void AddListener(Action<object, IDictionary<string, object>> handleCallback) => throw new NotSupportedException();
+            public void AddAsyncListener(Func<object, IDictionary<string, object>, System.Threading.Tasks.Task> handleCallback) => throw new NotSupportedException();
+            public void RemoveListener(Action<object, IDictionary<string, object>> handleCallback) => throw new NotSupportedException();
+            public void RemoveAsyncListener(Func<object, IDictionary<string, object>, System.Threading.Tasks.Task> handleCallback) => throw new NotSupportedException();
+            public void RaiseNotification(object notification, IDictionary<string, object> arguments) => throw new NotSupportedException();
+            public bool HasListeners() => _listeners.Count > 0;
+        }
+
+        [Fact]
+        public void CascadingDeleteOfATreeNodeDeletesItsChildrenOnly()
+        {
+            var repository = new MemoryRepository<TreeNode>();
+            repository.Rows.AddRange(new[] { new TreeNode { Id = 1 }, new TreeNode { Id = 2, ParentId = 1 }, new TreeNode { Id = 3, ParentId = 1 }, new TreeNode { Id = 4, ParentId = 2 } });
+            var notifier = new DeleteNotifier();
+            var builder = new global::Autofac.ContainerBuilder();
+            global::Autofac.RegistrationExtensions.RegisterInstance(builder, repository).As<IRepository<TreeNode>>();
+            global::Autofac.RegistrationExtensions.RegisterInstance(builder, notifier).As<WelraTro.Events.ILocalNotifier<WelraTro.Events.AfterDeleteNotification<TreeNode>>>();
+            var container = builder.Build();
+            RepositoryConfigurations.Configure(() => container);
+            RepositoryConfigurations.AddCascadingDelete<TreeNode, TreeNode>((parent, child) => child.ParentId == parent.Id);
+
+            var deleted = repository.Rows[1];
+            repository.Delete(deleted);
+            notifier.RaiseNotification(new WelraTro.Events.AfterDeleteNotification<TreeNode>(deleted, null), new Dictionary<string, object>());
+
+            Assert.Equal(new[] { 1, 3 }, repository.Rows.Select(r => r.Id));
+        }
+
         public class CleanupRequest
         {
             public string Table { get; set; }

@@ -45,6 +45,7 @@ namespace WelraTro.Tests.Toolkit
             Assert.Equal("äbc äbc", StringUtils.UnGZipBase64String(StringUtils.GZipAndBase64String("äbc äbc")));
             var data = Encoding.UTF8.GetBytes("payload");
             Assert.Equal(data, StreamUtils.DecompressGZip(StreamUtils.CompressGZip(data)));
+            Assert.Equal(data, StreamUtils.Decompress(StreamUtils.Compress(data)));
         }
     }
 }

@@ -11,6 +11,7 @@ namespace WelraTro.Tests.Toolkit
             public string Name { get; set; }
             public Person Boss { get; set; }
             public string[] Tags { get; set; }
+            public int[] Scores { get; set; }
             public string Greet(string to, int times) { return string.Concat(System.Linq.Enumerable.Repeat("Hi " + to + " ", times)).Trim(); }
         }
 
@@ -18,12 +19,13 @@ namespace WelraTro.Tests.Toolkit
         public void ReplacesTokensPathsMethodsAndIndexers()
         {
             var template = new StringTemplate();
-            template.AddToken("P", new Person { Name = "Ann", Boss = new Person { Name = "Bob" }, Tags = new[] { "a", "b" } });
+            template.AddToken("P", new Person { Name = "Ann", Boss = new Person { Name = "Bob" }, Tags = new[] { "a", "b" }, Scores = new[] { 3, 5 } });
             template.AddToken("N", 42);
             template.AddToken("M", new System.Collections.Generic.Dictionary<string, string> { { "First", "f" } });
 
             Assert.Equal("Ann/Bob/b/42/f", template.Replace("{P.Name}/{P.Boss.Name}/{P.Tags.1}/{N}/{M.First}"));
             Assert.Equal("Hi Bob Hi Bob", template.Replace("{P.Greet(Bob, 2)}"));
+            Assert.Equal("5", template.Replace("{P.Scores.1}"));
         }
 
         [Fact]

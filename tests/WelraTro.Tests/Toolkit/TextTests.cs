@@ -47,6 +47,8 @@ namespace WelraTro.Tests.Toolkit
             public string file;
             public int count;
             public bool verbose;
+            [SwitchName("OutDir")]
+            public string target;
         }
 
         [Fact]
@@ -57,6 +59,8 @@ namespace WelraTro.Tests.Toolkit
             Assert.Equal("a b.xls", options.file);
             Assert.Equal(3, options.count);
             Assert.True(options.verbose);
+            Assert.True(CommandLineParser.Parse(new[] { "/OutDir", "out" }, ref options));
+            Assert.Equal("out", options.target);
             Assert.False(CommandLineParser.Parse(new[] { "/unknown", "x" }, ref options));
         }
 
