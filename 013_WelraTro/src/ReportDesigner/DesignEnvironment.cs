@@ -707,7 +707,7 @@ namespace WelraTro.ReportDesigner
         {
             Parameter param = null;
 
-            // Bug 92322, issue 3, 4: parameter cannot be created if this setting is off
+            // No parameter is auto-created while the AutoParameters setting is off.
             if (!DesignerSettings.AutoParameters)
             {
                 return null;
