@@ -445,39 +445,39 @@ namespace WelraTro.Toolkit
         {
             // Placeholders are filled by position, and the text inside braces is ignored. "{a} and
             // {b}" with values 1 and 2 gives "1 and 2".
-            var yo = new StringBuilder();
+            var result = new StringBuilder();
 
-            int ix = 0, iXend = 0;
-            int i0 = 0;
-            while ((i0 = template.IndexOf('{', i0)) >= 0)
+            int valueIndex = 0, copiedTo = 0;
+            int open = 0;
+            while ((open = template.IndexOf('{', open)) >= 0)
             {
-                int i1 = template.IndexOf('}', i0);
+                int close = template.IndexOf('}', open);
                 // A brace with no closing brace after it stops the scan, and the rest of the
                 // template is copied as is.
-                if (i1 <= 0)
+                if (close <= 0)
                 {
                     break;
                 }
 
-                yo.Append(template.Substring(iXend, i0 - iXend));
-                iXend = i0;
+                result.Append(template.Substring(copiedTo, open - copiedTo));
+                copiedTo = open;
 
                 // When values run out, the placeholder and everything after it are copied
                 // unchanged.
-                if (propertyValues.Length <= ix)
+                if (propertyValues.Length <= valueIndex)
                     break;
 
                 // A null value gives an empty string. The invariant culture keeps numbers the same
                 // whatever the locale.
-                var value = Convert.ToString(propertyValues[ix++], CultureInfo.InvariantCulture);
+                var value = Convert.ToString(propertyValues[valueIndex++], CultureInfo.InvariantCulture);
 
-                yo.Append(value);
-                iXend = i0 = i1 + 1;
+                result.Append(value);
+                copiedTo = open = close + 1;
             }
 
-            yo.Append(template.Substring(iXend, template.Length - iXend));
+            result.Append(template.Substring(copiedTo, template.Length - copiedTo));
 
-            return yo.ToString();
+            return result.ToString();
         }
 
         #endregion
