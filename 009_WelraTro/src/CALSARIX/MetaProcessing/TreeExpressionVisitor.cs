@@ -31,16 +31,16 @@ namespace WelraTro.CALSARIX.MetaProcessing
             
             // An unset lower level defaults to 1 and an unset upper level to 99, e.g. From=2 with
             // no To gives BETWEEN 2 AND 99.
-            var level1 = expression.LevelFrom.LevelType == LevelType.Absolute
+            var levelFrom = expression.LevelFrom.LevelType == LevelType.Absolute
                 ? expression.LevelFrom.Level
                 : 1;
             
-            var level96 = expression.LevelTo.LevelType == LevelType.Absolute
+            var levelTo = expression.LevelTo.LevelType == LevelType.Absolute
                 ? expression.LevelTo.Level
                 : 99;
 
             var betweenExpression = new QueryNodeBetweenExpression(_attributeNodeBuilder.GetAttributeNode(new QueryNodeDimensionAttribute(tree, new QueryNodeIdentifier("DescendantLevel"))),
-                new QueryNodeIntegerConstant(level1.ToString(CultureInfo.InvariantCulture)), new QueryNodeIntegerConstant(level96.ToString(CultureInfo.InvariantCulture)), false);
+                new QueryNodeIntegerConstant(levelFrom.ToString(CultureInfo.InvariantCulture)), new QueryNodeIntegerConstant(levelTo.ToString(CultureInfo.InvariantCulture)), false);
 
             var treeSelection = new QueryNodeAndOrExpression(treeExpression, betweenExpression, "AND");
             Logger.Rql.LogVerbose(() => new RqlVisitor().GetRql(treeSelection));
