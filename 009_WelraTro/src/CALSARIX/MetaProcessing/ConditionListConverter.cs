@@ -29,15 +29,15 @@ namespace WelraTro.CALSARIX.MetaProcessing
                 node = _tokenStack.Pop() as QueryNodePredicateExpression;
 
             _tokenStack.Clear();
-            _tokenQue.Clear();
+            _tokenQueue.Clear();
             return node;
         }
 
         private void EvalConditions()
         {
-            while (_tokenQue.Count != 0)
+            while (_tokenQueue.Count != 0)
             {
-                var token = _tokenQue.Dequeue();
+                var token = _tokenQueue.Dequeue();
                 if (token is QueryNode)
                 {
                     _tokenStack.Push(token);
@@ -46,22 +46,22 @@ namespace WelraTro.CALSARIX.MetaProcessing
 
                 // Operators are flag values; a combined Not flag negates the right operand before
                 // the And or Or is applied.
-                var toke = (RqlLogicalOperator) token;
+                var logicalOperator = (RqlLogicalOperator) token;
                 if (_tokenStack.Count >= 2)
                 {
                     var op2 = (QueryNodePredicateExpression) _tokenStack.Pop();
                     var op1 = (QueryNodePredicateExpression) _tokenStack.Pop();
-                    if ((toke & RqlLogicalOperator.Not) != 0)
+                    if ((logicalOperator & RqlLogicalOperator.Not) != 0)
                     {
                         op2 = new QueryNodeNotExpression(op2, true);
                     }
 
                     QueryNodePredicateExpression expression;
                     expression = new QueryNodeAndOrExpression(op1, op2,
-                        (toke & RqlLogicalOperator.And) != 0 ? RqlLogicalOperator.And.ToString() : RqlLogicalOperator.Or.ToString());
+                        (logicalOperator & RqlLogicalOperator.And) != 0 ? RqlLogicalOperator.And.ToString() : RqlLogicalOperator.Or.ToString());
                     _tokenStack.Push(expression);
                 }
-                else if (_tokenStack.Count >= 1 && toke == RqlLogicalOperator.Not)
+                else if (_tokenStack.Count >= 1 && logicalOperator == RqlLogicalOperator.Not)
                 {
                     var op2 = (QueryNodePredicateExpression) _tokenStack.Pop();
                     op2 = new QueryNodeNotExpression(op2, true);
@@ -73,7 +73,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
         }
 
         private readonly Stack<object> _tokenStack = new Stack<object>();
-        private readonly Queue<object> _tokenQue = new Queue<object>();
+        private readonly Queue<object> _tokenQueue = new Queue<object>();
         
         private void ParseConditions(IEnumerable<RqlConditionBase> conditions)
         {
@@ -94,7 +94,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                 }
                 // The visitor's nodes go straight to the output queue; only operators and
                 // parentheses pass through the stack.
-                _tokenQue.Enqueue(condition.Accept(_visitor));
+                _tokenQueue.Enqueue(condition.Accept(_visitor));
 
                 if (condition.Parenthesis == RqlParenthesis.Right)
                 {
@@ -105,7 +105,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
             // Remaining operators are flushed to the output in stack order.
             while (_tokenStack.Count > 0)
             {
-                _tokenQue.Enqueue(_tokenStack.Pop());
+                _tokenQueue.Enqueue(_tokenStack.Pop());
             }
         }
 
@@ -120,7 +120,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                 }
                 else
                 {
-                    _tokenQue.Enqueue(token);
+                    _tokenQueue.Enqueue(token);
                 }
             }
         }
@@ -167,7 +167,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
                     continue;
                 }
 
-                _tokenQue.Enqueue(_tokenStack.Pop());
+                _tokenQueue.Enqueue(_tokenStack.Pop());
 
                 if (_tokenStack.Count == 0)
                 {
