@@ -12,8 +12,8 @@ namespace WelraTro.CALSARIX.MetaProcessing
             if (cond == null) return null;
             // Works on a clone so the caller's condition tree is not altered by removal.
             var cloned = (QueryNodePredicateExpression)cond.Clone();
-            var removeter = new RemoveConditionVisitor(keepDimensions);
-            return removeter.RemoveInvalidConditions(cloned);
+            var remover = new RemoveConditionVisitor(keepDimensions);
+            return remover.RemoveInvalidConditions(cloned);
         }
 
         public QueryNodeParameterCollection RemoveInvalidParameters(QueryNodeParameterCollection collection, IReadOnlyCollection<string> keepDimensions, Framework.Meta.MetaModel runtimeModel)
