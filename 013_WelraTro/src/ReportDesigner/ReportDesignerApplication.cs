@@ -114,9 +114,9 @@ namespace WelraTro.ReportDesigner
             {
                 // Assumes history already holds an entry for this model id; the indexer is used
                 // without a check.
-                var mstngs = HistorySettings.ModelsHistory[env.ReportModelId].ModulesSettings;
-                mstngs.Clear();
-                mstngs.AddRange(env.ReportPane.DesignPane.GetModulesVisibility());
+                var modulesSettings = HistorySettings.ModelsHistory[env.ReportModelId].ModulesSettings;
+                modulesSettings.Clear();
+                modulesSettings.AddRange(env.ReportPane.DesignPane.GetModulesVisibility());
             }
             env.ReportPane.Disconnect();
             await MainPane.DeactivateReport();
