@@ -337,18 +337,18 @@ namespace WelraTro.ReportDesigner
                                     // Items are keyed by "row;column". A second item on the same
                                     // cell is grouped under the first but never added to the sheet
                                     // mapping, and its cell is not rewritten.
-                                    var theCell = $"{item.Row};{item.Column}";
-                                    if (!items.ContainsKey(theCell))
+                                    var cellKey = $"{item.Row};{item.Column}";
+                                    if (!items.ContainsKey(cellKey))
                                     {
-                                        var colec = new DefinitionItemCollection();
-                                        colec.Add(item);
+                                        var cellItems = new DefinitionItemCollection();
+                                        cellItems.Add(item);
 
-                                        items.Add(theCell, colec);
+                                        items.Add(cellKey, cellItems);
                                     }
                                     else
                                     {
-                                        var colec = items[theCell];
-                                        colec.Add(item);
+                                        var cellItems = items[cellKey];
+                                        cellItems.Add(item);
                                         addCell = false;
                                     }
 
