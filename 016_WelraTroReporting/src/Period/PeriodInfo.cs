@@ -124,10 +124,10 @@ namespace WelraTro.Reporting.Period
 	    {
 	        get
 	        {
-	            // in4 is the number of periods per quarter. For example, 12 periods give 3, so
+	            // For example, 12 periods a year give 3 periods per quarter, so
 	            // period 8 gives ((7/3)*3)+1 = 7 as the quarter start.
-	            var in4 = YearEnd.FiscPer / 4;
-	            return in4 == 0 ? 1 : Math.Min((FiscPer - 1) / in4, 3) * in4 + 1;
+	            var periodsPerQuarter = YearEnd.FiscPer / 4;
+	            return periodsPerQuarter == 0 ? 1 : Math.Min((FiscPer - 1) / periodsPerQuarter, 3) * periodsPerQuarter + 1;
 	        }
 	    }
 
@@ -136,12 +136,12 @@ namespace WelraTro.Reporting.Period
 	        get
 	        {
 	            var yearEnd = YearEnd.FiscPer;
-	            var in4 = yearEnd / 4;
-	            if (in4 == 0) return yearEnd;
-                var quarter = (FiscPer - 1) / in4;
+	            var periodsPerQuarter = yearEnd / 4;
+	            if (periodsPerQuarter == 0) return yearEnd;
+                var quarter = (FiscPer - 1) / periodsPerQuarter;
 	            // The fourth quarter always ends at the year end, so leftover periods (for example
 	            // 13 of 13) land in it.
-	            return quarter >= 3 ? yearEnd : quarter * in4 + in4;
+	            return quarter >= 3 ? yearEnd : quarter * periodsPerQuarter + periodsPerQuarter;
 	        }
 	    }
 
