@@ -197,12 +197,12 @@ namespace WelraTro.Framework.Meta.LinkAnalyzer
         /// </summary>
         private int GetLinkOrder(Link link)
         {
-            var bigness = 0;
-            bigness += (link.FromDimension.DimensionType == DimensionType.Factset && link.ToDimension.DimensionType == DimensionType.Factset ? 4 : 0);
-            bigness += (link.FromDimension.DimensionType == DimensionType.Factset ? 2 : 0);
-            bigness += (link.ToDimension.DimensionType == DimensionType.Factset ? 1 : 0);
-            bigness += (link.FromAttributes != null && link.FromAttributes.Any(a => a.FormulaType == FormulaType.SqlSubquery) ? -1 : 0);
-            return bigness;
+            var order = 0;
+            order += (link.FromDimension.DimensionType == DimensionType.Factset && link.ToDimension.DimensionType == DimensionType.Factset ? 4 : 0);
+            order += (link.FromDimension.DimensionType == DimensionType.Factset ? 2 : 0);
+            order += (link.ToDimension.DimensionType == DimensionType.Factset ? 1 : 0);
+            order += (link.FromAttributes != null && link.FromAttributes.Any(a => a.FormulaType == FormulaType.SqlSubquery) ? -1 : 0);
+            return order;
         }
 
         private IReadOnlyCollection<MultiLink> FindDoubleLinks(MetaModel model, IEnumerable<string> primaryDimensionNames, IEnumerable<string> secondaryDimensionNames)
