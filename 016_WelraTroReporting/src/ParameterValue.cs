@@ -55,12 +55,11 @@ namespace WelraTro.Reporting
 				if (_displayValue != null)
 					return _displayValue;
 
-				// if loop is an array of objects...
-				var loopobjs = Value as IEnumerable<NameValueItem>;
+				var items = Value as IEnumerable<NameValueItem>;
 				// For a sequence of items this shows only the first item's value, and an empty
 				// string when the sequence is empty.
-				if (loopobjs != null)
-					return String.Empty + loopobjs.FirstOrDefault()?.Value;
+				if (items != null)
+					return String.Empty + items.FirstOrDefault()?.Value;
 
 				var treeValue = Value as TreeNodeValue;
 				if (treeValue != null)
