@@ -63,7 +63,7 @@ namespace WelraTro.Reporting.Rql
         public string ToString(bool useRanges)
         {
             var sb = new StringBuilder();
-            var sl = new SortedList(m_selectedItems);
+            var sl = new SortedKeyView(m_selectedItems);
             int count = sl.Count;
             if (count == 0)
                 return string.Empty;
@@ -98,7 +98,7 @@ namespace WelraTro.Reporting.Rql
         public string ToString(bool useRanges, bool isStringColumn)
         {
             var sb = new StringBuilder();
-            var sl = new SortedList(m_selectedItems);
+            var sl = new SortedKeyView(m_selectedItems);
             int count = sl.Count;
             if (count == 0)
                 return string.Empty;
@@ -171,7 +171,7 @@ namespace WelraTro.Reporting.Rql
         public RangeList ToRange()
         {
             var list = new RangeList();
-            var sl = new SortedList(m_selectedItems);
+            var sl = new SortedKeyView(m_selectedItems);
             int count = sl.Count;
             for (int first, i = 0; i < count; i++)
             {
@@ -362,12 +362,12 @@ namespace WelraTro.Reporting.Rql
             return (index < s.Length && s[index] == c);
         }
 
-        private class SortedList
+        private class SortedKeyView
         {
             private readonly int[] m_keys;
             private readonly IDictionary<int, object> m_dic;
 
-            public SortedList(IDictionary<int, object> dic)
+            public SortedKeyView(IDictionary<int, object> dic)
             {
                 m_dic = dic;
                 // Keys are sorted once at construction, so the dictionary must not change while
