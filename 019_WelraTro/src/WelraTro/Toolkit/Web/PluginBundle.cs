@@ -108,8 +108,8 @@ namespace WelraTro.Toolkit.Web
 
         internal HttpResponseMessage GetResponse(Bundle bundle, string mediaType)
         {
-            // The context is built around a stub HttpContextBase, not the live request.
-            var context = new BundleContext(new HttpContext(), BundleTable.Bundles, _url);
+            // The context is built around an EmptyHttpContext stub, not the live request.
+            var context = new BundleContext(new EmptyHttpContext(), BundleTable.Bundles, _url);
 
             var response = bundle.GenerateBundleResponse(context);
 
@@ -139,7 +139,7 @@ namespace WelraTro.Toolkit.Web
             Scripts = 2
         }
 
-        private class HttpContext : HttpContextBase
+        private class EmptyHttpContext : HttpContextBase
         {
         }
     }
