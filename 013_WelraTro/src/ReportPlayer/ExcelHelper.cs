@@ -572,15 +572,15 @@ namespace WelraTro.ReportPlayer {
 
         private static T[,] AsArray<T>(object arr) {
             if (arr is System.Array) {
-                object[,] tmp = (object[,])arr;
-                int row = tmp.GetLowerBound(0), maxRow = tmp.GetUpperBound(0);
-                int col = tmp.GetLowerBound(1), maxCol = tmp.GetUpperBound(1);
+                object[,] source = (object[,])arr;
+                int row = source.GetLowerBound(0), maxRow = source.GetUpperBound(0);
+                int col = source.GetLowerBound(1), maxCol = source.GetUpperBound(1);
                 // The result keeps the source's lower bounds, which are 1 for Excel arrays, so the
                 // same indexes work on both arrays. A cell that is not a T makes the cast throw.
-                var result = (T[,])Array.CreateInstance(typeof(T), new int[] { tmp.GetLength(0), tmp.GetLength(1) }, new int[] { row, col });
+                var result = (T[,])Array.CreateInstance(typeof(T), new int[] { source.GetLength(0), source.GetLength(1) }, new int[] { row, col });
                 for (; row <= maxRow; row++) {
                     for (int column = col; column <= maxCol; column++) {
-                        result[row, column] = (T)tmp[row, column];
+                        result[row, column] = (T)source[row, column];
                     }
                 }
                 return result;
