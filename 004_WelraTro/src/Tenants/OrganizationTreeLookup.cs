@@ -290,50 +290,50 @@ namespace WelraTro.Tenants
 
             foreach (var treeRow in rowsToProcess)
             {
-                var rowForAncestory = treeRow;
-                while (rowForAncestory != null)
+                var ancestorRow = treeRow;
+                while (ancestorRow != null)
                 {
                     // A row already collected means its ancestors are collected too, so the walk
                     // stops, which also breaks cycles. A row skipped by ExcludeSelf or
                     // ExcludeCustomerLevel was never added, so it is not caught by this check.
-                    if (!ancestors.ContainsKey(rowForAncestory.Id))
+                    if (!ancestors.ContainsKey(ancestorRow.Id))
                     {
-                        if (!filter.ExcludeSelf || seenIds == null || !seenIds.Contains(rowForAncestory.Id))
+                        if (!filter.ExcludeSelf || seenIds == null || !seenIds.Contains(ancestorRow.Id))
                         {
-                            if (!filter.ExcludeCustomerLevel || rowForAncestory.SourceType != "Customer")
+                            if (!filter.ExcludeCustomerLevel || ancestorRow.SourceType != "Customer")
                             {
-                                ancestors.Add(rowForAncestory.Id, rowForAncestory);
+                                ancestors.Add(ancestorRow.Id, ancestorRow);
                             }
                         }
 
-                        if (rowForAncestory.ParentId != null)
+                        if (ancestorRow.ParentId != null)
                         {
                             OrganizationTreeRow parentRow;
                             // When the parent id is not in the index, the walk ends here.
-                            if (_rowsById.TryGetValue(rowForAncestory.ParentId.Value, out parentRow))
+                            if (_rowsById.TryGetValue(ancestorRow.ParentId.Value, out parentRow))
                             {
                                 if (!filter.IncludeSystemLevel && parentRow.SourceType == "System")
                                 {
-                                    rowForAncestory = null;
+                                    ancestorRow = null;
                                 }
                                 else
                                 {
-                                    rowForAncestory = parentRow;
+                                    ancestorRow = parentRow;
                                 }
                             }
                             else
                             {
-                                rowForAncestory = null;
+                                ancestorRow = null;
                             }
                         }
                         else
                         {
-                            rowForAncestory = null;
+                            ancestorRow = null;
                         }
                     }
                     else
                     {
-                        rowForAncestory = null;
+                        ancestorRow = null;
                     }
                 }
             }
