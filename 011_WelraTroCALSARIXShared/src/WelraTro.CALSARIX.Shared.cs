@@ -496,7 +496,7 @@ namespace WelraTro.CALSARIX.Shared
       using (reader)
       {
         var dict = reader.ColumnInfoList;
-        var metaAttiributesDict = reader.MetaAttributes;
+        var metaAttributes = reader.MetaAttributes;
 
         // If no name is given, the table is named "Rql".
         var dataTable = new DataTable(tableName ?? "Rql");
@@ -523,7 +523,7 @@ namespace WelraTro.CALSARIX.Shared
           // Every column name must have an entry in ColumnInfoList; a missing name throws
           // KeyNotFoundException from the dictionary indexer.
           col.SetProperties(dict[col.ColumnName]);
-          if (metaAttiributesDict.TryGetValue(col.ColumnName, out var attList))
+          if (metaAttributes.TryGetValue(col.ColumnName, out var attList))
           {
             // Only the first attribute mapped to a column is recorded. An empty list still adds
             // the three keys, each with a null value.
