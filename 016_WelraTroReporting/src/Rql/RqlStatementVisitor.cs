@@ -13,7 +13,7 @@ namespace WelraTro.Reporting.Rql
     public class RqlStatementVisitor : IRqlStatementVisitor
     {
         private const string ColumnIndent = @"  ";
-        private static readonly string ColumnSeperator = string.Concat(@",", Environment.NewLine, ColumnIndent);
+        private static readonly string ColumnSeparator = string.Concat(@",", Environment.NewLine, ColumnIndent);
         private StringBuilder _buf;
         /// <summary>
         /// When true, columns get an aggregation prefix. When false, the bare attribute is written.
@@ -348,7 +348,7 @@ namespace WelraTro.Reporting.Rql
             {
                 // The first column gets only the indent, and every later column starts with a
                 // comma and a new line.
-                _buf.Append(ReferenceEquals(first, column) ? ColumnIndent : ColumnSeperator);
+                _buf.Append(ReferenceEquals(first, column) ? ColumnIndent : ColumnSeparator);
                 column.Accept(this);
             }
 
