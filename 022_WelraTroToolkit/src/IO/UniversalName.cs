@@ -8,7 +8,7 @@ namespace WelraTro.Toolkit.IO
     {
         [Serializable]
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-        private class MyUNC
+        private class RemoteNameInfo
         {
             [MarshalAs(UnmanagedType.LPStr)]
             public string UniversalName;
@@ -54,13 +54,13 @@ namespace WelraTro.Toolkit.IO
             // including when the buffer is too small.
             int size = 2000;
             IntPtr buf = Marshal.AllocHGlobal(size);
-            // Level 2 requests the universal-name structure that MyUNC maps; the native call
+            // Level 2 requests the universal-name structure that RemoteNameInfo maps; the native call
             // receives the path as given, not the normalized one.
             if (WNetGetUniversalName(localPath, 2, buf, ref size) == 0)
             {
-                UniversalName.MyUNC uni = new MyUNC();
-                Marshal.PtrToStructure(buf, uni);
-                result = uni.UniversalName;
+                var info = new RemoteNameInfo();
+                Marshal.PtrToStructure(buf, info);
+                result = info.UniversalName;
             }
             Marshal.FreeHGlobal(buf);
             return result;
