@@ -81,7 +81,7 @@ namespace WelraTro.Controls.Report
 
                 var functionList = functions?
                     .OfType<FunctionNode>()
-                    .Select(f => new { Name = (string)f.Name, DisplayName = f.GetDisplayName() })
+                    .Select(f => new { Name = f.Name, DisplayName = f.GetDisplayName() })
                     .ToArray();
 
                 gridFunctions.DataSource = functionList;
