@@ -99,8 +99,7 @@ namespace WelraTro.Tenants
                 }
             }
 
-            var retVal = seen;
-            return retVal;
+            return seen;
         }
 
         public virtual IEnumerable<Guid> GetOrgIdsInSubtree(Guid organizationItemId, bool includeLinkedTenants = true)
