@@ -254,8 +254,7 @@ namespace WelraTro.ReportPlayer
 
             if (currentValue is bool)
             {
-                var b = ((bool)currentValue);
-                return b;
+                return (bool)currentValue;
             }
             // Non-text, non-bool values count as set when they are not zero.
             return Math.Abs(TypeUtils.GetDoubleSafe(currentValue)) > Double.Epsilon;
