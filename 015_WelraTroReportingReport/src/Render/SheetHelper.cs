@@ -24,7 +24,7 @@ namespace WelraTro.Reporting.Report.Render
                 foreach (var invalidChar in ExcelConstants.INVALID_SHEET_CHARACTERS)
                     safeName.Replace(invalidChar, '_');
 
-                var maxLength = 31;
+                var maxLength = ExcelConstants.MAX_SHEETNAME_LENGTH;
                 var ellipses = "...";
                 // The check uses the original length; replacements keep the length unchanged. A
                 // 40-character name keeps 28 characters and gains "...", giving 31.
@@ -39,7 +39,7 @@ namespace WelraTro.Reporting.Report.Render
             {
                 var extension = 0;
                 var appending = 0;
-                var maxLength = 31;
+                var maxLength = ExcelConstants.MAX_SHEETNAME_LENGTH;
                 var ellipses = "...";
 
                 // Each pass removes the previous suffix before adding the next, so "Sheet(1)"
@@ -76,7 +76,7 @@ namespace WelraTro.Reporting.Report.Render
         static void SplitNamedRange(Action<string, string> addNamedRange, string sheetName, string key, string rangeStr, char listSeparator)
         {
             // Splits when the text exceeds 8191 characters or holds more than 1637 separators.
-            if (rangeStr.Length > 8191 || rangeStr.CountChar(listSeparator) > 1637)
+            if (rangeStr.Length > ExcelConstants.MAX_FORMULA_LENGTH || rangeStr.CountChar(listSeparator) > ExcelConstants.MAX_NAMED_RANGE_AREAS)
             {
                 string left, right;
                 if (rangeStr.Divide(listSeparator, out left, out right))
