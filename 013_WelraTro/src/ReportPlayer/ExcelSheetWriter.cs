@@ -202,7 +202,7 @@ namespace WelraTro.ReportPlayer
                         {
                             // Excel limits sheet names to 31 characters, so a long title is
                             // shortened with an ellipsis in the middle.
-                            var sheetName = StringUtils.MidEllipsify(it.Title, 31, "...");
+                            var sheetName = StringUtils.MidEllipsify(it.Title, ExcelConstants.MAX_SHEETNAME_LENGTH, "...");
                             reportSheet = templateSheet.Clone(sheetName, password, templateSheet.Visible == SheetVisibility.Visible, templateSheet);
                             // "---" asks for an empty copy of the template rather than a copy of
                             // its contents.
@@ -639,7 +639,7 @@ namespace WelraTro.ReportPlayer
             // Append a hash to reduce the risk of name conflicts.
             var hashString = Crypto.Base36Encode((uint)Hash.GetCode(name));
             // Restrict name length to 31
-            var maxLength = 31 - SheetWrapper<Workbook>.TemplatePrefix.Length - hashString.Length - 1;
+            var maxLength = ExcelConstants.MAX_SHEETNAME_LENGTH - SheetWrapper<Workbook>.TemplatePrefix.Length - hashString.Length - 1;
             return SheetWrapper<Workbook>.TemplatePrefix + StringUtils.MidEllipsify(name, maxLength, "...") + "_" + hashString;
         }
 
