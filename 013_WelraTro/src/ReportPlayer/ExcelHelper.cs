@@ -399,7 +399,7 @@ namespace WelraTro.ReportPlayer {
         }
 
         public MSExcel.Range GetRange(MSExcel.Worksheet ws, string range) {
-            if (range.Length <= 255) {
+            if (range.Length <= ExcelConstants.MAX_RANGE_STRING) {
                 return ws.Range[range];
             }
             else {
@@ -409,7 +409,7 @@ namespace WelraTro.ReportPlayer {
                 // Excel accepts a range address string of at most 255 characters, so a longer list
                 // is split into pieces of at most 255 characters and the pieces are combined with
                 // Union.
-                int i = 255;
+                int i = ExcelConstants.MAX_RANGE_STRING;
                 while (true) {
                     // Back track to the next list separator
                     while (builder[i] != ListSeparator[0]) {
@@ -421,7 +421,7 @@ namespace WelraTro.ReportPlayer {
 
                     // For example, a 600-character list might split at 250, then search back from
                     // 505. It stops once the next mark reaches or passes the end of the string.
-                    i = i + 255;
+                    i = i + ExcelConstants.MAX_RANGE_STRING;
                     if (i >= range.Length) {
                         break;
                     }
