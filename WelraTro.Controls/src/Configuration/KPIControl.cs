@@ -380,7 +380,7 @@ namespace WelraTro.Controls.Configuration
                             conflictedKpis.ForEach(k =>
                                 {
                                     int suffix = 2;
-                                    while (existing.Kpis.OfType<KpiNode>().Any(existing_kpi => existing_kpi.Name == k.Name + "_" + suffix))
+                                    while (existing.Kpis.OfType<KpiNode>().Any(existingKpi => existingKpi.Name == k.Name + "_" + suffix))
                                         { suffix++; }
                                     k.Name = k.Name + "_" + suffix;
                                 });

@@ -202,8 +202,8 @@ namespace WelraTro.CALSARIX.MetaProcessing
             }
             metaLink.ToAttributeNames = string.Join(",", metaLink.ToAttributes.Select(a => a.Name));
 
-            // _messages is never cleared, so only messages recorded by this call make this link
-            // fail and skip SetValid.
+            // Only messages recorded by this call make this link fail and skip SetValid; earlier
+            // ones stay in _messages.
             var isOk = _messages.Count == messageCount;
 
             if (isOk)
