@@ -176,17 +176,17 @@ namespace WelraTro.Controls.Report
         }
 
         /// <summary>
-        /// A parameter reference takes priority over a drill source. Without either, DefaultStyle
-        /// is masked by DialogStyle.
+        /// A parameter reference takes priority over a drill source, each only when its tab is
+        /// shown. Without either, DefaultStyle is masked by DialogStyle.
         /// </summary>
         private LookupDialogStyles GetInitialType()
         {
-            if (ExpressionTokens.GetParameterName(_initialExpression, false) != null)
+            if (ShowParameters && ExpressionTokens.GetParameterName(_initialExpression, false) != null)
             {
                 return LookupDialogStyles.Parameters;
             }
 
-            if (ExpressionInfoExtensions.IsDrillSource(_initialExpression))
+            if (ShowDrillTo && ExpressionInfoExtensions.IsDrillSource(_initialExpression))
             {
                 return LookupDialogStyles.DrillTo;
             }
@@ -211,11 +211,11 @@ namespace WelraTro.Controls.Report
                     break;
                 default:
                     m_lookup.Expression = _initialExpression;
-                    // The list tab is already selected at index 0, so Selecting does not fire for
-                    // it and the page has to be loaded here.
-                    PopulatePage(m_tabPageList);
                     break;
             }
+            // The first remaining tab is already selected at index 0, so Selecting does not fire
+            // for it and the page has to be loaded here.
+            PopulatePage(m_tabControl.SelectedTab);
         }
 
         private void PopulatePage(TabPage page)

@@ -51,5 +51,27 @@ namespace WelraTro.Tests.Controls
             });
             Assert.Equal(("'E','W'", "{@Cust}", "{DrillSource:Customer.Name}"), (list, parameter, dialog.Expression));
         }
+
+        [Fact]
+        public void LookupDialogOpensOnAndFillsATabItShows()
+        {
+            var parameters = new ParameterCollection { new Parameter("Cust", "Customer") { Source = new ParameterSource("Customer.Name") } };
+            // A parameter token with only the list tab shown, and only the parameter tab shown.
+            var listOnly = new LookupDialog(DataManager(new FakeMetaInfoService(), parameters), "{@Cust}") { LookupContext = "Customer.Name" };
+            var parametersOnly = new LookupDialog(DataManager(new FakeMetaInfoService(), parameters), "'W'") { LookupContext = "Customer.Name", DialogStyle = LookupDialogStyles.Parameters };
+            string[] rows = null, names = null;
+            Ui.Run(() => listOnly.ShowDialog(), form =>
+            {
+                rows = Ui.All(form).OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(r => r.Text).ToArray();
+                Ui.Click(form, "OK");
+            });
+            Ui.Run(() => parametersOnly.ShowDialog(), form =>
+            {
+                names = Ui.Find<ListBox>(Ui.Find<TabControl>(form, "m_tabControl").SelectedTab, "m_names").Items.Cast<string>().ToArray();
+                Ui.Click(form, "OK");
+            });
+            Assert.Equal(new[] { "E", "W" }, rows);
+            Assert.Equal(new[] { "Cust" }, names);
+        }
     }
 }
