@@ -398,11 +398,11 @@ namespace WelraTro.Controls
 				if (Helper.IncludeItem(inode))
 				{
 					TreeNode node = AddNode(nodes, inode);
-					if (expand) node.ExpandAll();
 					if (inode.HasChildren)
 					{
 						AddNodes(inode.Nodes, node.Nodes, expand);
 					}
+					if (expand) node.ExpandAll();
 				}
 			}
 		}
