@@ -49,11 +49,10 @@ namespace WelraTro.Security
 
         public static bool operator ==(Permission p1, Permission p2)
         {
-            // Two null references compare as not equal, and != returns true for them, so "p ==
-            // null" is false even when p is null.
+            // Two null references compare as equal, so "p == null" is true when p is null.
             if (ReferenceEquals(p1, null) && ReferenceEquals(p2, null))
             {
-                return false;
+                return true;
             }
 
             return p1?.Key == p2?.Key;
@@ -63,7 +62,7 @@ namespace WelraTro.Security
         {
             if (ReferenceEquals(p1, null) && ReferenceEquals(p2, null))
             {
-                return true;
+                return false;
             }
 
             return p1?.Key != p2?.Key;

@@ -67,5 +67,15 @@ namespace WelraTro.Tests.Server
         {
             Assert.Equal(expected, new AuthenticationRouting { Filter = filter }.IsMatch(username));
         }
+
+        [Fact]
+        public void PermissionsCompareByKeyAndNullEqualsNull()
+        {
+            Permission none = null;
+            Assert.True(new Permission("Tenants.Edit") == new Permission("Tenants.Edit"));
+            Assert.True(none == null);
+            Assert.False(none != null);
+            Assert.True(new Permission("Tenants.Edit") != none);
+        }
     }
 }
