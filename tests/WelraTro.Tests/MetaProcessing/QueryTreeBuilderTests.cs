@@ -85,5 +85,17 @@ namespace WelraTro.Tests.MetaProcessing
             Assert.Throws<MetaParametersNotFoundException>(() => Process("RETRIEVE [Customer].[Name], SUM([Sales].[Amount])", model));
             Assert.Single(Process("RETRIEVE [Customer].[Name], SUM([Sales].[Amount]) PARAMETERS [Sales].[Currency] = 'EUR'", model).Partitions);
         }
+
+        [Fact]
+        public void DoMetaProcessing_KeepsALinkedDimensionsAutoConditionAfterAnEarlierOneFails()
+        {
+            var model = Model();
+            model.FindDimension("Customer").AutoCondition = "[Name] +";
+            model.FindDimension("Period").AutoCondition = "[Year] > 2000";
+
+            var group = Assert.Single(Assert.Single(Process("RETRIEVE [Customer].[Name], [Period].[Year], SUM([Sales].[Amount])", model).Partitions).FactsetGroups);
+
+            Assert.Contains("[Period].[Year] > 2000", Flat(group.Links.Single(l => l.ToDimensionName == "Period").LinkConditionTree));
+        }
     }
 }

@@ -96,6 +96,7 @@ namespace WelraTro.CALSARIX.MetaProcessing
 			}
 
 			IQueryTree queryRootNode = null;
+			var messageCount = _messages.Count;
 
 			try
 			{
@@ -122,9 +123,9 @@ namespace WelraTro.CALSARIX.MetaProcessing
 				});
 			}
 
-			// Any message already in the list, even from an earlier dimension, makes this return
-			// null, so one failure makes every later parse on this instance fail too.
-			if (_messages.Count > 0)
+			// A message recorded while parsing this dimension makes this return null; messages of
+			// earlier dimensions do not.
+			if (_messages.Count > messageCount)
 			{
 				return null;
 			}
