@@ -421,11 +421,9 @@ namespace WelraTro.ReportDesigner
                                     bool saveAs = string.IsNullOrEmpty(wb.Path);
                                     try
                                     {
+                                        // The save's own result decides: a save that went
+                                        // through lets the close go on, a cancelled one stops it.
                                         addIn.SaveAndUploadReport(manager, saveAs, ref cancel);
-                                        // Set after the save so that the add-in's own save and
-                                        // upload replaces the close. Excel's close is cancelled
-                                        // either way.
-                                        cancel = true;
                                     }
                                     catch (Exception ex)
                                     {

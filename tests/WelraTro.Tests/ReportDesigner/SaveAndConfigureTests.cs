@@ -88,6 +88,35 @@ namespace WelraTro.Tests.ReportDesigner
         }
 
         [Fact]
+        public void ClosingAChangedReportWithYesSavesUploadsAndCloses()
+        {
+            var app = m_host.OpenReport("Close with yes.xlsx");
+            var store = m_host.Server.Store;
+            var id = m_host.Run(() => app.CurrentEnvironment.ReportId);
+            var original = store.Reports[id];
+            try
+            {
+                // "Changes not saved": Yes, then the upload's report.
+                Answer(Close(DialogResult.Yes), Close(DialogResult.OK));
+                var open = m_host.Run(() =>
+                {
+                    app.CurrentEnvironment.Definition.Header.Description = "Saved on close";
+                    var wb = app.CurrentEnvironment.Workbook;
+                    wb.Saved = false;
+                    wb.Close();
+                    return m_host.App.Workbooks.Cast<Microsoft.Office.Interop.Excel.Workbook>().Contains(wb);
+                });
+
+                Assert.False(open);
+                Assert.Equal("Saved on close", store.Reports[id].Definition.Header.Description);
+            }
+            finally
+            {
+                store.Reports[id] = original;
+            }
+        }
+
+        [Fact]
         public void UploadAfterADefinitionOnlyChangeSavesAndUploadsTheChange()
         {
             var app = m_host.OpenReport("Definition change.xlsx");
