@@ -162,8 +162,9 @@ namespace WelraTro.ReportPlayer
                         }
                         // Coordinate properties are replaced by the current value of the cell they
                         // point to; a Reference is scaled by this entry's value, e.g. 3 in the
-                        // entry and 2.5 in the referenced cell give 7.5.
-                        foreach (var prop in entry.Properties.Where(p => p.Value is Coordinate))
+                        // entry and 2.5 in the referenced cell give 7.5. A check for changes leaves
+                        // them in place, so a later enumeration still follows the referenced cells.
+                        foreach (var prop in entry.Properties.Where(p => p.Value is Coordinate && !ignoreStoreAlways))
                         {
                             var reference = prop.Value as Reference;
                             if (reference != null)

@@ -144,11 +144,11 @@ namespace WelraTro.ReportPlayer
             get { return GetValue("ContentFolder"); }
             set
             {
-                SetRawValue("ContentFolder", value);
                 // Cached values for other keys may have been expanded from the old ContentFolder,
                 // for example the folder defaults and %Config% tokens, so the whole cache is
-                // dropped.
+                // dropped before the new value is cached.
                 ResetAppSettings();
+                SetRawValue("ContentFolder", value);
             }
         }
 

@@ -67,6 +67,8 @@ namespace WelraTro.Tests.ReportDesigner
             Assert.False(budget.HasChanges);
 
             ws.Cells[2, 3].Value2 = 4.0;
+            // A check for changes first, as a close or a switch to design does before the store.
+            Assert.True(budget.HasChanges);
             var changed = budget.GetStorageEntries().Single();
             Assert.Equal(StorageStrategy.Insert, changed.Strategy);
             Assert.Equal(new object[] { 3.0, 12.0 }, changed.Properties.Select(p => p.Value));
@@ -143,6 +145,22 @@ namespace WelraTro.Tests.ReportDesigner
 
             Assert.True(manager.IsPortalReport);
             Assert.Equal(("42", "http://portal", true), (manager.Manifest.ReportId, manager.Manifest.Url, manager.Manifest.RunOnlyMode));
+        }
+
+        [Fact]
+        public void AContentFolderSetInCodeIsReadBack()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "welratro-content");
+            try
+            {
+                Settings.ContentFolder = folder;
+                Assert.Equal(folder, Settings.ContentFolder);
+            }
+            finally
+            {
+                // The value was not persisted: the next read takes the configured one again.
+                Settings.ResetAppSettings();
+            }
         }
     }
 }
