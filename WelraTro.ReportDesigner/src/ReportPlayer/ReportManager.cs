@@ -318,7 +318,7 @@ namespace WelraTro.ReportPlayer
                     _transportSw.Stop();
                     Logger.Performance.LogInfo("ExecuteReport server call + data transfer took: " + StringUtils.ToString(_transportSw));
                 }
-            }, cancellationTokenSource.Token);
+            });
 
             return cancellationTokenSource;            
         }
@@ -365,7 +365,7 @@ namespace WelraTro.ReportPlayer
                     {
                         CallExecuteCallback(callback, default, tokenSource.IsCancellationRequested, ex);
                     }
-                }, tokenSource);
+                });
             }
             else if (viewModel.Status == "cancelled")
             {
@@ -548,6 +548,7 @@ namespace WelraTro.ReportPlayer
                     modelHistory.Dictionary = System.Globalization.CultureInfo.CurrentUICulture.Name;
                 }
                 ReportInfo.Dictionary = modelHistory.Dictionary;
+                ReportInfo.Parameters = new ParameterCollection(Definition.Header.Parameters.Select(p => new Parameter(p)));
                 if (mergeHistory)
                 {
                     // Saved parameter values are only merged when requested; a missing history
@@ -559,7 +560,6 @@ namespace WelraTro.ReportPlayer
                     }
                 }
 
-                ReportInfo.Parameters = new ParameterCollection(Definition.Header.Parameters.Select(p => new Parameter(p)));
                 ReportInfo.ParameterValues = await GetParameterValues(parameterValues);               
                 callback?.Invoke(new AsyncResult<GetReportInfoResult>(ReportInfo, null, false));
             }

@@ -121,6 +121,27 @@ namespace WelraTro.Tests.ReportDesigner
         }
 
         [Fact]
+        public void ReportInfoLeavesOutTheSavedValueOfAParameterThatKeepsNoHistory()
+        {
+            var app = m_host.OpenReport("Parameter history.xlsx", "C01");
+            var env = m_host.Run(() => app.CurrentEnvironment);
+            var name = m_host.Run(() =>
+            {
+                var parameter = new Parameter("AccountCode", "Account", typeof(string), ParameterType.LookupEdit) { KeepHistory = false };
+                parameter.Source.Attribute = new AttributeInfo("Account", "Code").UniqueName;
+                env.AddParameter(parameter, true, true);
+                var values = new ParameterValueCollection();
+                values.Add(parameter.Name, "4100");
+                env.ReportingApp.HistorySettings.ParametersHistory.SetHistory(env.ReportingApp.User, env.ReportId, System.IO.Path.GetFileNameWithoutExtension(env.ExcelContext.WorkbookName), values);
+                return parameter.Name;
+            });
+
+            string value = null;
+            Assert.True(m_host.Run(() => env.GetReportInfoAsync(r => value = r.Success ? Convert.ToString(r.Result.ParameterValues[name]) : "error " + r.Error, true)).Wait(60000));
+            Assert.True(value != null && value != "4100" && !value.StartsWith("error"), value);
+        }
+
+        [Fact]
         public void RunPageLookupListsTheServersAccountsAndFillsThePickedOne()
         {
             var app = m_host.OpenReport("Parameter lookup.xlsx", "C01");
