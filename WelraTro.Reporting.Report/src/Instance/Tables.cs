@@ -187,10 +187,10 @@ namespace WelraTro.Reporting.Report.Instance
     public static class ResultExtensions
     {
         /// <summary>
-        /// ExecuteResult is a struct passed by value, so this assignment changes only the local
-        /// copy and the caller's result keeps its old Properties.
+        /// ExecuteResult is a struct, so it is passed by reference for the caller's result to take
+        /// the new Properties.
         /// </summary>
-        public static void SetProperties(this ExecuteResult result, ReportHeader header)
+        public static void SetProperties(this ref ExecuteResult result, ReportHeader header)
         {
             var list = new NameValueItemCollection();
             list.Add(ReportProperties.ForceRefresh.ToString(), header.ForceRefresh);

@@ -80,11 +80,13 @@ namespace WelraTro.Tests.Reporting
             var drill = new DrillDownInfo { Sheet = "Sheet1" };
             drill.DrillDowns.Add(new DrillDownEntry { Row = 2, Column = 3 });
             result.DrillDowns = new DrillDownInfoCollection { drill };
+            result.SetProperties(new WelraTro.Reporting.Report.Definition.ReportHeader { ProtectInput = true });
 
             var back = XmlUtils.DeserializeFromString<ExecuteResult>(XmlUtils.SerializeToString(result));
 
             var values = back.Instances.Single().DataBlocks.Single().Values;
             Assert.Equal(("Data", "B2:C3"), (back.DataSheet, back.Instances[0].DataBlocks[0].Range));
+            Assert.Equal(true, result.Properties[ReportProperties.ProtectInput.ToString()]);
             Assert.Equal(new object[] { "a", 1.5, null, 3 }, values);
             Assert.Empty(back.DrillDowns.Single().DrillDowns.Single().QueryIndexes);
         }
