@@ -805,20 +805,23 @@ namespace WelraTro.Toolkit
 
 						buf.AppendFormat( "{0}={1}", fi.Name, fi.GetValue( obj ) );
 
-						buf.AppendLine();
+						buf.Append( options.InsertNewline ? Environment.NewLine : " " );
 					}
 				}
 				if ( ( binding & BindingFlags.GetProperty ) == BindingFlags.GetProperty )
 				{
 					foreach ( PropertyInfo pi in type.GetProperties( binding ) )
 					{
+						// An indexer has no value without its index arguments.
+						if ( pi.GetIndexParameters().Length > 0 )
+							continue;
 						buf.Append( indent );
 						if ( options.IncludeType )
 							buf.Append( pi.PropertyType.ToString() ).Append( ' ' );
 
 						buf.AppendFormat( "{0}={1}", pi.Name, pi.GetValue( obj, null ) );
 
-						buf.AppendLine();
+						buf.Append( options.InsertNewline ? Environment.NewLine : " " );
 					}
 				}
 			}

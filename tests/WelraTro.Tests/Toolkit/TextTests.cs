@@ -65,6 +65,15 @@ namespace WelraTro.Tests.Toolkit
         }
 
         [Fact]
+        public void ObjectToStringDumpsAListOnOneLine()
+        {
+            var dump = StringUtils.ObjectToString(new System.Collections.Generic.List<string> { "a" }, true);
+
+            Assert.Contains("Count=1", dump);
+            Assert.DoesNotContain(Environment.NewLine, dump);
+        }
+
+        [Fact]
         public void RollingLogWritesTodaysFile()
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
