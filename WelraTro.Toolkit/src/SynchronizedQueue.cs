@@ -17,8 +17,8 @@ namespace WelraTro.Toolkit
 
         public SynchronizedQueue(int size = int.MaxValue)
         {
-            // Release throws SemaphoreFullException once the count would pass size. The item is
-            // already queued by then, so size is a limit that fails after the fact.
+            // Release throws SemaphoreFullException once the count would pass size, before the
+            // item is queued.
             _semaphore = new Semaphore(0, size);
         }
 
@@ -37,13 +37,13 @@ namespace WelraTro.Toolkit
             if (item == null)
                 throw new ArgumentNullException(nameof(item));
 
+            // Released inside the lock, before the item is queued: a full queue takes no item, and
+            // a woken consumer waits for the lock and so always finds the item there.
             lock (_q)
             {
+                _semaphore.Release();
                 _q.Enqueue(item);
             }
-            // Released outside the lock, after the item is queued, so a woken consumer always
-            // finds the item there.
-            _semaphore.Release();
         }
 
         public T Dequeue()

@@ -19,5 +19,16 @@ namespace WelraTro.Tests.Toolkit
             Assert.Equal(7, result);
             Assert.IsType<InvalidOperationException>(error);
         }
+
+        [Fact]
+        public void AFullBoundedQueueRefusesAnItemWithoutQueuingIt()
+        {
+            using var queue = new WelraTro.Toolkit.SynchronizedQueue<string>(1);
+            queue.Enqueue("a");
+
+            Assert.Throws<SemaphoreFullException>(() => queue.Enqueue("b"));
+            Assert.Equal(1, queue.Count);
+            Assert.Equal("a", queue.Dequeue());
+        }
     }
 }
