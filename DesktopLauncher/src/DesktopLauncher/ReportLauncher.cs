@@ -133,7 +133,8 @@ namespace DesktopLauncher
 			}
 			catch (AuthenticationException)
 			{
-				MsgBox.ErrorBox(mainForm, WelraTro.Framework.Resources.AuthenticationFailed);
+				// This runs on the background worker: the box is shown on the launcher window's thread.
+				mainForm.Invoke(new MethodInvoker(() => MsgBox.ErrorBox(mainForm, WelraTro.Framework.Resources.AuthenticationFailed)));
 				return null;
 			}
 
@@ -182,8 +183,9 @@ namespace DesktopLauncher
 				return false;
 			}
 
-			// File mapping exists but actual file doesn't.  Ask user what to do next.
-			var answer = MsgBox.QuestionBox(mainForm, string.Format(WelraTro.Framework.Resources.SelectedLocationDoesNotExist, fileMapping.FilePath), MessageBoxButtons.YesNo);
+			// File mapping exists but actual file doesn't.  Ask user what to do next, on the launcher
+			// window's thread, as this runs on the background worker; so is the file dialog below.
+			var answer = (DialogResult)mainForm.Invoke(new Func<DialogResult>(() => MsgBox.QuestionBox(mainForm, string.Format(WelraTro.Framework.Resources.SelectedLocationDoesNotExist, fileMapping.FilePath), MessageBoxButtons.YesNo)));
 
 			if (answer != DialogResult.Yes)
 			{
@@ -207,7 +209,7 @@ namespace DesktopLauncher
 			var directoryName = Path.GetDirectoryName(fileMapping.FilePath);
 			if (Directory.Exists(directoryName)) saveDialog.InitialDirectory = directoryName;
 
-			if (saveDialog.ShowDialog(mainForm) != DialogResult.OK)
+			if ((DialogResult)mainForm.Invoke(new Func<DialogResult>(() => saveDialog.ShowDialog(mainForm))) != DialogResult.OK)
 			{
 				filePath = GetDefaultFilePath(fileName);
 				fileMappings.ReportFileMappings.Remove(fileMapping);

@@ -102,6 +102,23 @@ namespace WelraTro.Tests.Launcher
             Assert.False(Directory.Exists(Path.Combine(Path.GetTempPath(), "SOLRODOR", m_report.Id.ToString())));
         }
 
+        [Fact]
+        public void AMappingToAMissingFileIsAskedAboutOnTheLauncherWindowsThread()
+        {
+            var mappings = FileMappings.LoadSettings(MappingsFile);
+            mappings.ReportFileMappings[m_report.Id].FilePath = Path.Combine(m_dir, "gone", "Mine.xlsx");
+            FileMappings.SaveSettings(mappings);
+            bool? onWindowThread = null;
+
+            // The question is closed without a Yes: the report goes to the default place and the mapping is dropped.
+            var error = Launch(m_server.Store.LaunchLink(m_report), form => (onWindowThread = onWindowThread ?? !form.InvokeRequired) != null);
+
+            Assert.True(error == null || error is Win32Exception, error?.ToString());
+            Assert.True(onWindowThread);
+            Assert.Equal(m_bytes, File.ReadAllBytes(Path.Combine(Path.GetTempPath(), "SOLRODOR", m_report.Id.ToString(), "Launch Test.xlsx")));
+            Assert.False(FileMappings.LoadSettings(MappingsFile).ReportFileMappings.Contains(m_report.Id.ToString()));
+        }
+
         public void Dispose()
         {
             m_server.Dispose();
