@@ -20,8 +20,7 @@ namespace WelraTro.Framework.Meta
             switch (dataType)
             {
                 case DataType.Text: return typeof(String);
-                // Long maps to Int32, so values outside the 32-bit range will not fit.
-                case DataType.Long: return typeof(Int32);
+                case DataType.Long: return typeof(Int64);
                 case DataType.Money: return typeof(Decimal);
                 case DataType.Number: return typeof(Double);
                 case DataType.DateTime: return typeof(DateTime);

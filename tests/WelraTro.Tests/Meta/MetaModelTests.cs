@@ -94,6 +94,7 @@ namespace WelraTro.Tests.Meta
             Assert.Same(customer, model.FindLinkByName("Sales", "Customer").ToDimension);
             Assert.Contains(customer.ReverseLinks.Cast<Link>(), l => l.FromDimension == sales);
             Assert.Equal(DataType.Money, model.FindAttribute("Sales", "Amount").DataType);
+            Assert.Equal(5000000000L, Convert.ChangeType("5000000000", model.FindAttribute("Period", "Year").DataType.ToType(), System.Globalization.CultureInfo.InvariantCulture));
             Assert.Same(model.FindDimension("Period"), model.PeriodDimension);
 
             var xml = Save(model);
