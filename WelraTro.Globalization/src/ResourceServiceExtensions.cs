@@ -98,8 +98,7 @@ namespace WelraTro.Globalization
         public static string GetResourceString(this IResourceService service, string key, Dictionary<string, object> extraProperties = null)
         {
             var resource = service.GetResource(key);
-            // Null when the resource is missing; ReplaceProperty then throws, because
-            // Regex.Matches rejects null input.
+            // Null when the resource is missing; ReplaceProperty passes null on.
             var result = resource?.Value;
             if (extraProperties == null)
                 return result;
@@ -120,7 +119,7 @@ namespace WelraTro.Globalization
 
         private static string ReplaceProperty(string content, Dictionary<string, object> extraProperties)
         {
-            if (extraProperties == null)
+            if (extraProperties == null || content == null)
                 return content;
 
             var result = content;

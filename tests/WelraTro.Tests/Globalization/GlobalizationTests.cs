@@ -61,6 +61,7 @@ namespace WelraTro.Tests.Globalization
                 Assert.Equal("Hallo Ann", service.GetResourceString("Hello", german, new Dictionary<string, object> { ["Name"] = "Ann" }));
                 Assert.Equal("Bye", service.GetResource("Bye", german).Value);
                 Assert.Null(service.GetResource("None", german));
+                Assert.Null(service.GetResourceString("None", german, new Dictionary<string, object> { ["Name"] = "Ann" }));
                 Assert.Equal(new[] { "Bye", "Hallo {Name}", "Missing {Name}" }, service.GetResources("part", german).Select(r => r.Value).OrderBy(v => v));
                 Assert.Equal("Missing Ann", service.GetExceptionMessage(new NotFoundException("Ann")));
             }
