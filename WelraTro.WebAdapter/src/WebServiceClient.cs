@@ -373,7 +373,9 @@ namespace WelraTro.WebAdapter
 			// deserialized.
 			RestClient client = CreateClient();
 			IRestResponse response = client.Execute(request);
-			ValidateResponse(response);
+			Exception ex = ValidateResponse(response);
+			if (ex != null)
+				throw ex;
 			// The cookie is taken only after validation, so a failed reply throws before any
 			// cookie it carries is stored.
 			GetAuthenticationCookie(response);

@@ -88,6 +88,17 @@ namespace WelraTro.Tests.WebAdapter
         }
 
         [Fact]
+        public void AVoidPostThatTheServerRefusesThrows()
+        {
+            using var server = new FakeReportServer();
+            server.Routes["setconfiguration"] = _ => new FakeReportServer.Answer(400, FakeReportServer.Json, "{\"ServerTime\":\"2024-05-01T10:00:00Z\",\"ErrorInfo\":{\"Message\":\"Unknown company\"}}");
+
+            var ex = Assert.Throws<WebResponseException>(() => Connect(server).SetConfiguration("r1", Guid.Empty, "C9"));
+
+            Assert.Equal((HttpStatusCode.BadRequest, "Unknown company"), (ex.StatusCode, ex.ErrorInfoMessage));
+        }
+
+        [Fact]
         public async Task TokenSignInKeepsTheSessionCookieForLaterCalls()
         {
             using var server = new FakeReportServer();
