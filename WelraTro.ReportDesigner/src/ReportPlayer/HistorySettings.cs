@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using System.Xml.Serialization;
 using WelraTro.Controls;
 using WelraTro.Reporting.Report.Definition;
@@ -170,11 +172,21 @@ namespace WelraTro.ReportPlayer
 
         public static string Encrypt(string text)
         {
-            return Crypto.Scramble(text);
+            // Protected for the current user, so only that user can read it back.
+            return string.IsNullOrEmpty(text) ? text : Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(text), null, DataProtectionScope.CurrentUser));
         }
 
         public static string Decrypt(string text)
         {
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(text), null, DataProtectionScope.CurrentUser));
+            }
+            catch (Exception ex) when (ex is FormatException || ex is CryptographicException)
+            {
+                // Not protected: a value written before, scrambled or keyed, is read below.
+            }
+
             try
             {
                 var result = Crypto.Unscramble(text);

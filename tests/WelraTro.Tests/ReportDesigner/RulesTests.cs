@@ -105,6 +105,18 @@ namespace WelraTro.Tests.ReportDesigner
             Assert.Equal("2024", back.ParametersHistory.GetHistory("ann", report, "Sales", null).Values.Single().Value);
         }
 
+        [Fact]
+        public void ARememberedPasswordIsStoredProtectedAndAScrambledOneStillReads()
+        {
+            var settings = HistorySettings.LoadSettings(TempFile("history.xml"));
+            settings.CurrentPassword = "secret";
+
+            Assert.DoesNotContain("secret", new[] { settings.EncryptedPassword, WelraTro.Toolkit.Crypto.Unscramble(settings.EncryptedPassword) });
+            Assert.Equal("secret", settings.CurrentPassword);
+            settings.EncryptedPassword = WelraTro.Toolkit.Crypto.Scramble("older");
+            Assert.Equal("older", settings.CurrentPassword);
+        }
+
         [Theory]
         [InlineData(null)]
         [InlineData("")]
