@@ -101,6 +101,15 @@ namespace WelraTro.DataAccess
             // Made it so that regardless of the type of element to return, it ensures to return an IEnumerable result
             var isEnumerable = typeof(TResult).Name == "IEnumerable`1";
 
+            // A scalar operator (Count, Any, First, ...) runs on the rows of every database combined.
+            if (!isEnumerable && expression is MethodCallExpression call)
+            {
+                var sequenceType = typeof(IEnumerable<>).MakeGenericType(GetElementType(call.Arguments[0].Type));
+                var rows = GetType().GetMethods().Single(m => m.Name == nameof(Execute) && m.IsGenericMethod).MakeGenericMethod(sequenceType).Invoke(this, new object[] { call.Arguments[0] });
+                var combined = ((IEnumerable)rows).AsQueryable();
+                return combined.Provider.Execute<TResult>(call.Update(call.Object, new[] { combined.Expression }.Concat(call.Arguments.Skip(1))));
+            }
+
             // Get all connection strings from the db config
             var allConnectionStringsResolver = DatabaseConfigurations.GetConfigurationForType<T>().AllConnectionStringsResolver;
             var allConnectionStrings = allConnectionStringsResolver();
@@ -119,7 +128,7 @@ namespace WelraTro.DataAccess
                     using (var unitOfWorkScope = DatabaseConfigurations.UnitOfWorkScopeFactoryResolver().CreateReadOnly(UnitOfWorkScopeOption.JoinExisting, connectionString))
                     {
                         // Results are appended in database order; ordering, paging or counting
-                        // apply per database, not across the combined list.
+                        // inside the sequence apply per database, not across the combined list.
                         foreach (var item in (IEnumerable)(TResult)ExecuteCore(expression, isEnumerable))
                         {
                             list.Add(item);

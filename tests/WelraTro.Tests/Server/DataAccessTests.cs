@@ -51,6 +51,7 @@ namespace WelraTro.Tests.Server
             var query = new CrossTenantQuery<TenantRow>(() => rows[factory.Tag].AsQueryable());
 
             Assert.Equal(new[] { 2, 3, 5 }, query.Where(r => r.N > 1).Select(r => r.N).ToList());
+            Assert.Equal((3, 5, true), (query.Count(r => r.N > 1), query.First(r => r.N > 3).N, query.Any(r => r.N == 0)));
         }
 
         [Fact]
