@@ -19,7 +19,7 @@ namespace WelraTro.Controls.Report
         /// refresh that throws is tried again on the next visit.
         /// </summary>
         private LookupDialogStyles _populatedTab;
-        private readonly string _initialExpression;
+        private string _initialExpression;
 
         private IContainer components;
         private LookupControl m_lookup;
@@ -96,6 +96,7 @@ namespace WelraTro.Controls.Report
             }
             set
             {
+                _initialExpression = value;
                 m_lookup.Expression = value;
                 m_parameter.Expression = value;
             }

@@ -59,7 +59,14 @@ namespace WelraTro.Tests.Controls
             // A parameter token with only the list tab shown, and only the parameter tab shown.
             var listOnly = new LookupDialog(DataManager(new FakeMetaInfoService(), parameters), "{@Cust}") { LookupContext = "Customer.Name" };
             var parametersOnly = new LookupDialog(DataManager(new FakeMetaInfoService(), parameters), "'W'") { LookupContext = "Customer.Name", DialogStyle = LookupDialogStyles.Parameters };
-            string[] rows = null, names = null;
+            // An expression set after the one-argument constructor is the one the dialog opens on.
+            var setLater = new LookupDialog(DataManager(new FakeMetaInfoService(), parameters)) { LookupContext = "Customer.Name", MultiSelection = true, Expression = "'W'" };
+            string[] rows = null, names = null, setLaterChecked = null;
+            Ui.Run(() => setLater.ShowDialog(), form =>
+            {
+                setLaterChecked = Ui.All(form).OfType<ListView>().Single().CheckedItems.Cast<ListViewItem>().Select(r => r.Text).ToArray();
+                Ui.Click(form, "OK");
+            });
             Ui.Run(() => listOnly.ShowDialog(), form =>
             {
                 rows = Ui.All(form).OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(r => r.Text).ToArray();
@@ -72,6 +79,8 @@ namespace WelraTro.Tests.Controls
             });
             Assert.Equal(new[] { "E", "W" }, rows);
             Assert.Equal(new[] { "Cust" }, names);
+            Assert.Equal(new[] { "W" }, setLaterChecked);
+            Assert.Equal("'W'", setLater.Expression);
         }
     }
 }
