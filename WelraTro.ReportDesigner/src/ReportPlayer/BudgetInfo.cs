@@ -83,9 +83,11 @@ namespace WelraTro.ReportPlayer
             var usedRange = sheet.Range[sheet.Cells[1, 1], used[used.Count]];
             if (usedRange.Count > 1) return (object[,])usedRange.Value2;
 
-            // Value2 of a single cell is a scalar, not an array, so it is wrapped to keep the
-            // one-based-style [1,1] indexing working.
-            return new object[1, 1] { { usedRange.Value2 } }; //This is needed when the sheet and cells are scalar
+            // Value2 of a single cell is a scalar, not an array, so it is wrapped in a one-based
+            // array to keep the [1,1] indexing working.
+            var single = (object[,])Array.CreateInstance(typeof(object), new[] { 1, 1 }, new[] { 1, 1 });
+            single[1, 1] = usedRange.Value2; //This is needed when the sheet and cells are scalar
+            return single;
         }
 
         _Worksheet GetSheet(string sheetName)

@@ -75,6 +75,18 @@ namespace WelraTro.Tests.ReportDesigner
 
             ws.Cells[2, 2].Value2 = "0.00";
             Assert.Equal(StorageStrategy.Delete, budget.GetStorageEntries().Single().Strategy);
+
+            // A sheet whose used range is the single cell A1.
+            var one = NewWorkbook();
+            var a1 = (Excel.Worksheet)one.Worksheets[1];
+            a1.Cells[1, 1].Value2 = 5.0;
+            var a1Info = new StorageInfo { Sheet = a1.Name };
+            var a1Entry = new StorageEntry { Row = 1, Column = 1 };
+            a1Entry.Properties.Add(StorageProperty.CreateValueProperty("Budget", "Amount", null));
+            a1Info.StorageEntries.Add(a1Entry);
+            var a1Budget = new BudgetInfo(new ExecuteResult { Storages = new StorageInfoCollection(new[] { a1Info }) }, new ExcelContext(one, null), false);
+            a1.Cells[1, 1].Value2 = 6.0;
+            Assert.Equal(6.0, a1Budget.GetStorageEntries().Single().Properties[0].Value);
         }
 
         [Theory]
