@@ -198,9 +198,8 @@ namespace WelraTro.Toolkit
 			int previ = 0;
 			int i = 0;
 
-			// An empty oldValue matches at previ every time, so this loop never ends for an empty
-			// search string.
-			while ( ( i = str.IndexOf( oldValue, previ, comparisonType ) ) > -1 )
+			// An empty oldValue would match at previ every time, so it replaces nothing.
+			while ( oldValue.Length > 0 && ( i = str.IndexOf( oldValue, previ, comparisonType ) ) > -1 )
 			{
 				sb.Append( str.Substring( previ, i - previ ) ).Append( newValue );
 				previ = i + oldValue.Length;

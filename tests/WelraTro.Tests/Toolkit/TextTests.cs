@@ -74,6 +74,13 @@ namespace WelraTro.Tests.Toolkit
         }
 
         [Fact]
+        public void ReplaceIgnoresCaseAndAnEmptySearchStringReplacesNothing()
+        {
+            Assert.Equal("x-x", StringUtils.Replace("Ab-aB", "ab", "x"));
+            Assert.Equal("ab", StringUtils.Replace("ab", "", "x"));
+        }
+
+        [Fact]
         public void RollingLogWritesTodaysFile()
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
