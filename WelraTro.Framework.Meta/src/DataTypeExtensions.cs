@@ -22,7 +22,7 @@ namespace WelraTro.Framework.Meta
                 case DataType.Text: return typeof(String);
                 case DataType.Long: return typeof(Int64);
                 case DataType.Money: return typeof(Decimal);
-                case DataType.Number: return typeof(Double);
+                case DataType.Number: return typeof(Decimal);
                 case DataType.DateTime: return typeof(DateTime);
                 case DataType.Boolean: return typeof(Boolean);
                 // Any type not listed, including new enum members, falls back to Object.

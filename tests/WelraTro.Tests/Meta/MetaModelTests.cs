@@ -95,6 +95,7 @@ namespace WelraTro.Tests.Meta
             Assert.Contains(customer.ReverseLinks.Cast<Link>(), l => l.FromDimension == sales);
             Assert.Equal(DataType.Money, model.FindAttribute("Sales", "Amount").DataType);
             Assert.Equal(5000000000L, Convert.ChangeType("5000000000", model.FindAttribute("Period", "Year").DataType.ToType(), System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal(0.1m, Convert.ChangeType("0.1", DataType.Number.ToType(), System.Globalization.CultureInfo.InvariantCulture));
             Assert.Same(model.FindDimension("Period"), model.PeriodDimension);
 
             var xml = Save(model);
