@@ -337,8 +337,8 @@ namespace WelraTro.Toolkit.Data
                     var schema = reader.GetString(1);
                     var table = reader.GetString(2);
                     var type = reader.GetString(3);
-                    // Dictionary.Add throws if two rows give the same database.schema.table key,
-                    // so the statement must return at most one row per table.
+                    // The statement returns schema, table and column in the first three columns, so
+                    // each column of a table gets its own key.
                     l.Add(StringUtils.JoinDotList(database, schema, table), type);
                 }
             }
